@@ -1,0 +1,30 @@
+using System;
+using UnityEngine;
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+using Rentetor.Reflection;
+using Rentetor.Attributes;
+using Sirenix.Serialization;
+using UnityEngine.Rendering;
+using Rentetor;
+using Rentetor.CollectionHelpers;
+
+namespace Rentetor.Tools
+{
+    /// <summary>
+    /// Exports a sprite to disk.
+    /// </summary>
+    internal class ExportSprite : RentetorScriptableObject
+    {
+        [NonSerialized]
+        string _folder;
+        [NonSerialized]
+        string _filename;
+
+        private void SaveToDisk(Sprite sprite)
+        {
+            TextureUtilities.SaveToDisk(sprite, _folder, _filename);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Rentetor.Tools.Localization
+{
+    /// <summary>
+    /// Name of the text style to apply.
+    /// </summary>
+    public interface IStylisable
+    {
+        string StyleName { get; }
+    }
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+
+namespace Rentetor.Tools
+{
+    /// <summary>
+    ///     Notifies the parents when this object gets enabled or disabled
+    /// </summary>
+    public class OnChildActivationChangedMessage : MonoBehaviour
+    {
+        private void OnEnable()
+        {
+            SendMessage();
+        }
+
+        private void OnDisable()
+        {
+            SendMessage();
+        }
+
+        /// <summary>
+        /// Starts from the parent so the handler on this object itself is not notified; the object
+        /// must have a parent.
+        /// </summary>
+        private void SendMessage()
+        {
+            InterfaceMessage.ExecuteInParent(gameObject.transform.parent.gameObject, ChildActivationInterfaceMessage.ChildActivationHandler);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace Rentetor.Tools.References
+{
+    [CreateAssetMenu(menuName = "Rentetor/References/Layer")]
+    public class LayerReference : ScriptableObject
+    {
+        /// <summary>
+        /// The field is not serialized, so it stays at its default unless set at runtime.
+        /// </summary>
+        int _intLayer;
+
+        public int Layer => _intLayer;
+
+        /// <summary>
+        /// Assigns the layer to the object and all of its descendants, depth first.
+        /// </summary>
+        public void SetLayerRecursively(GameObject gameObject)
+        {
+            gameObject.layer = Layer;
+            for ( int i = 0, iLength = gameObject.transform.childCount; i < iLength; i++ )
+            {
+                SetLayerRecursively(gameObject.transform.GetChild(i).gameObject);
+            }
+        }
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using Values;
+
+namespace Rentetor.Tools.ValueTarget
+{
+    public abstract class Vector2Target : ValueTarget<Vector2,Vector2Value, Vector2ValueRef>
+    {
+    }
+}
