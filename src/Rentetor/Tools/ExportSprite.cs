@@ -3,12 +3,10 @@ using UnityEngine;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif
-using Rentetor.Reflection;
 using Rentetor.Attributes;
 using Sirenix.Serialization;
 using UnityEngine.Rendering;
 using Rentetor;
-using Rentetor.CollectionHelpers;
 
 namespace Rentetor.Tools
 {

@@ -2,7 +2,7 @@ using System.Text;
 
 namespace Rentetor.Tools
 {
-	public class PoolableStringBuilder : IPoolable, IPoolable<StringBuilder>
+	public class PoolableStringBuilder : IPoolable, IPoolable<StringBuilder>, System.IDisposable
 	{
 		public StringBuilder Builder { get; private set; }
 

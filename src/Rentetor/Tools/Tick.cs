@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 
 namespace Rentetor.Tools

@@ -85,5 +85,13 @@ namespace Rentetor.Tools
 
 			return time.HasFlag(ETime.Unscaled) ? Time.unscaledTimeAsDouble : Time.timeAsDouble;
 		}
+
+		/// <summary>
+		/// 0 seconds gives no time limit (Regex.InfiniteMatchTimeout).
+		/// </summary>
+		public static System.TimeSpan SecondsToTimeSpan(this float seconds)
+		{
+			return seconds == 0 ? System.Text.RegularExpressions.Regex.InfiniteMatchTimeout : System.TimeSpan.FromSeconds(seconds);
+		}
 	}
 }

@@ -94,7 +94,7 @@ namespace UnityEngine.InputSystem
         }
         private static void InputSystem_onActionChange(object actionOrMapOrAsset, InputActionChange change)
         {
-            using PoolableStringBuilder.Handle _ = PoolableStringBuilder.Pool(out StringBuilder builder);
+            using PoolableStringBuilder _ = PoolableStringBuilder.Pool(out StringBuilder builder);
             builder.Append('[').Append(Time.frameCount).Append(']').Append(change);
             // Actions get their name and active control; anything else, or an action without an
             // active control, logs only its name.
@@ -166,7 +166,7 @@ namespace UnityEngine.InputSystem
             {
                 return $"User[Invalid](id: {mainUser.id})";
             }
-            using PoolableStringBuilder.Handle _ = PoolableStringBuilder.Pool(out StringBuilder builder);
+            using PoolableStringBuilder _ = PoolableStringBuilder.Pool(out StringBuilder builder);
             builder.Append("User[").Append(mainUser.index).Append("](id:")
                 .Append(mainUser.id).Append("devices[").Append(mainUser.pairedDevices.Count).Append("]) |");
             builder.AppendJoin("| |", mainUser.pairedDevices).Append('|');

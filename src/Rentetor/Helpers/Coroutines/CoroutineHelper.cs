@@ -68,8 +68,8 @@ namespace Rentetor.Helpers.Coroutines
 
             // Destroyed runners are dropped first, so first is null only when no live registered
             // runner remains.
-            _runners.RemoveNull();
-            var first = _runners.First();
+            Runners.RemoveNull();
+            var first = Runners.First();
 
             if (first.IsNull())
             {
@@ -78,7 +78,7 @@ namespace Rentetor.Helpers.Coroutines
                     _temporaryRunner = new GameObject("(TEMPORARY) CoroutineRunner").AddComponent<CoroutineRunner>();
                     // The temporary runner may register itself when added; removing it keeps it
                     // out of the list, so a real runner is preferred later.
-                    _runners.Remove(_temporaryRunner);
+                    Runners.Remove(_temporaryRunner);
                 }
 
                 return _temporaryRunner;

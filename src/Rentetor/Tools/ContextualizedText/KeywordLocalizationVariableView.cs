@@ -1,4 +1,3 @@
-using Rentetor.Tools.GUI.UIInterfaces;
 using Rentetor.Tools.Localization;
 using UnityEngine;
 using UnityEngine.Localization;

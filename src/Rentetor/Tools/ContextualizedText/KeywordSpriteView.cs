@@ -1,4 +1,3 @@
-using Rentetor.Tools.GUI.UIInterfaces;
 using Rentetor.Tools.Tables;
 using Rentetor.Tools.ValueTarget;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Rentetor.Tools.GUI.UIInterfaces;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

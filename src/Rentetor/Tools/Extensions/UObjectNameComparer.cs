@@ -1,4 +1,3 @@
-using Rentetor.Tools.Comparers;
 using Rentetor.Tools.Extensions;
 using System;
 using System.Collections;

@@ -4,6 +4,7 @@ using System.Collections;
 using UnityEngine;
 using Rentetor.Tools.References;
 using Values;
+using Rentetor.Tools.ValueTarget;
 
 public abstract class ACollectionCountFsmCondition<TList, TListValue> : FsmCondition 
     where TList : ICollection
@@ -12,7 +13,7 @@ public abstract class ACollectionCountFsmCondition<TList, TListValue> : FsmCondi
     [SerializeField]
     private TListValue _list;
     [SerializeField]
-    private EIntComparer _compare;
+    private IntTargetCompare.EIntComparer _compare;
     [SerializeField]
     private IntValueRef _count;
 

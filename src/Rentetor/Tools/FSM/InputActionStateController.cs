@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DevTools.Extensions;
-using Rentetor.Extensions.Miscellaneous;
 using Rentetor.Tools.Inputs;
 using UnityEngine;
 using UnityEngine.InputSystem;

@@ -1,4 +1,3 @@
-using DTTools;
 using Rentetor.Helpers.Coroutines;
 using System.Collections;
 using UnityEngine;

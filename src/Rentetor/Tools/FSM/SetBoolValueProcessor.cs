@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Rentetor.Helpers.Coroutines;
-using Rentetor.Tools.Values;
+using Values;
 using Rentetor.Tools.ValueTarget;
 using UnityEngine;
 

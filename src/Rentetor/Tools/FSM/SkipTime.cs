@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Rentetor.Helpers.Coroutines;
 using Rentetor.Tools.Extensions;
-using Rentetor.Tools.Values;
+using Values;
 using Rentetor.Tools.Inputs;
 using UnityEngine;
 using UnityEngine.InputSystem;

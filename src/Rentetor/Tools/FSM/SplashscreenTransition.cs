@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Rentetor.Helpers.Coroutines;
 using Rentetor.Tools.GUI;
 using Rentetor.Tools.References;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using DTTools.Helpers.Logging;
-using Rentetor.PoolSystem;
 using Sirenix.OdinInspector;
 using UnityEngine;
 namespace Rentetor.Tools.FSM

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Rentetor.Helpers.Coroutines;
 using UnityEngine;
-using Rentetor.Tools.Attributes;
 namespace Rentetor.Tools.FSM
 {
     /// <summary>

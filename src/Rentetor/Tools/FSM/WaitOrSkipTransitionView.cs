@@ -1,6 +1,6 @@
 using System.Collections;
 using Rentetor.Helpers.Coroutines;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 
 namespace Rentetor.Tools.FSM

@@ -1,7 +1,7 @@
 using System;
 using Rentetor.Tools.Extensions;
 using Rentetor.Tools.ValueTarget;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 using UnityEngine.UI;
 

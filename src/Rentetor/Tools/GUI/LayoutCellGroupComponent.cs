@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Rentetor.Tools.Values;
+using Values;
 
 namespace Rentetor.Tools.GUI
 {

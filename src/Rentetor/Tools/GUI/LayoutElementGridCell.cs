@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Rentetor.Tools.Values;
+using Values;
 
 namespace Rentetor.Tools.GUI
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Rentetor.Tools.Values;
+using Values;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.EventSystems;

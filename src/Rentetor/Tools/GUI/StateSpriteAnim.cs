@@ -1,4 +1,4 @@
-using Rentetor.Tools.Values;
+using Values;
 using Rentetor.Tools.ValueTarget;
 using Sirenix.OdinInspector;
 using System;

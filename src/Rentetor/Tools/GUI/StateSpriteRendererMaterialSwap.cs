@@ -1,5 +1,5 @@
 using Rentetor.Tools.References;
-using Rentetor.Tools.Values;
+using Values;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 using CameraReference = Rentetor.Tools.References.CameraReference;
 

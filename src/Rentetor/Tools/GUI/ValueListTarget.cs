@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Rentetor.Tools.Values;
+using Values;
 using Rentetor.Tools.ValueTarget;
 
 namespace Rentetor.Tools.GUI

@@ -1,4 +1,4 @@
-using Rentetor.Tools.Values;
+using Values;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;

@@ -1,4 +1,4 @@
-using Rentetor.Tools.Values;
+using Values;
 using Sirenix.OdinInspector;
 using System;
 using System.Collections.Generic;

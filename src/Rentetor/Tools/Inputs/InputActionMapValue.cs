@@ -1,4 +1,4 @@
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 
 namespace Rentetor.Tools.Inputs

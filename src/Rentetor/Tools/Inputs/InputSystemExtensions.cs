@@ -1,5 +1,5 @@
 using Rentetor.Tools.Extensions;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

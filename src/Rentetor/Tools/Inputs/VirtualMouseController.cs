@@ -1,8 +1,5 @@
 using System;
-using DTTools;
-using Rentetor.Tools.External;
 using Rentetor.Tools.GUI;
-using Rentetor.Tools.GUI.UIInterfaces;
 using Rentetor.Tools.IMGUI;
 using Rentetor.Tools.ValueTarget;
 using UnityEngine;

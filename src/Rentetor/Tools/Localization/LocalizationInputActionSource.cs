@@ -12,7 +12,6 @@ namespace Rentetor.Tools.Localization
 {
 	using Extensions;
 	using GUI;
-	using StaticExtensionsAndUtils;
 	using Tools.Inputs;
 
 	[Serializable]

@@ -16,10 +16,8 @@ using InfoMessageType = Sirenix.OdinInspector.InfoMessageType;
 
 namespace Rentetor.Tools.Localization
 {
-	using Core;
 	using Extensions;
 	using Generic;
-	using StaticExtensionsAndUtils;
 	using Tools;
 
 	[SafeInitializeOnLoad] // Editor only : https://docs.unity3d.com/ScriptReference/InitializeOnLoadAttribute.html

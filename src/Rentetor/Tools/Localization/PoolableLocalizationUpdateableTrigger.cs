@@ -5,7 +5,6 @@ using UnityEngine.Localization.SmartFormat.PersistentVariables;
 namespace Rentetor.Tools.Localization
 {
 	using GUI;
-	using StaticExtensionsAndUtils;
 
 	/// <summary>
 	/// Pooled trigger that turns a variable's update callback into a smart-string ValueChanged

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Rentetor.Attributes;
 using Rentetor.Tools.GUI;
 using Rentetor.Tools.Navigation.Internal;
-using Rentetor.Tools.Pools;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Values;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SingletonPatternBase;
 using UnityEngine.EventSystems;
-using SystemExtension;
 
 namespace Rentetor.Tools.Navigation
 {

@@ -4,14 +4,12 @@ using Rentetor.Tools.Inputs;
 using Rentetor.Tools.References;
 using Rentetor.Tools.Extensions;
 using UnityEngine;
-using SingletonPatternBase;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using System;
 using Values;
 using UnityEngine.InputSystem.UI;
-using SystemExtension;
 using Object = UnityEngine.Object;
 
 namespace Rentetor.Tools.Navigation

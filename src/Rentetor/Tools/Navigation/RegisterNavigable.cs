@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 using Rentetor.Tools.GUI;
 using Rentetor.Tools.References;
-using Rentetor.Tools.Values;
+using Values;
 
 using Debug = UnityEngine.Debug;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Rentetor.Tools.Extensions;
 using Rentetor.Tools.GUI;
 using Rentetor.Tools.GUI.Popups;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

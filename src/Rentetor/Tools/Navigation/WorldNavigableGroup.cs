@@ -6,7 +6,7 @@ using UnityEngine.Serialization;
 
 using NaughtyAttributes;
 
-using Rentetor.Tools.Values;
+using Values;
 using Rentetor.Tools.Extensions;
 
 namespace Rentetor.Tools.Navigation {

@@ -1,5 +1,4 @@
 using System;
-using Rentetor.Tools.Pooling;
 using UnityEngine;
 
 namespace Rentetor.Tools.Reporting

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Rentetor;
-using Rentetor.Helpers.Collections;
 using Sirenix.Utilities;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Rentetor.Helpers.Collections;
 using Rentetor.Tools.Tables;
 using Sirenix.Utilities;
 using UnityEngine;

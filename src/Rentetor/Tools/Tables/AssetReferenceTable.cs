@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Rentetor.Helpers.Collections;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Assertions;

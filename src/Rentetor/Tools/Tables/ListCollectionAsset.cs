@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Rentetor.Tools.Collections.Generic;
 using UnityEngine;
 using Values;
 

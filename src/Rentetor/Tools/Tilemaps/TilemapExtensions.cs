@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Rentetor;
-using Rentetor.Helpers.Collections;
 using Rentetor.Helpers.Coroutines;
 using UnityEngine;
 using UnityEngine.Tilemaps;

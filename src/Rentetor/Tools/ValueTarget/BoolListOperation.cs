@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Rentetor.Tools.GUI;
 using Rentetor.Tools.PropertyDriver;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,5 +1,5 @@
 using Rentetor.Helpers.Coroutines;
-using Rentetor.Tools.Values;
+using Values;
 using System;
 using System.Collections;
 using System.Collections.Generic;

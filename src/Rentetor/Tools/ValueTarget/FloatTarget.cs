@@ -1,4 +1,4 @@
-using Rentetor.Tools.Values;
+using Values;
 
 namespace Rentetor.Tools.ValueTarget{
 	/// <summary>

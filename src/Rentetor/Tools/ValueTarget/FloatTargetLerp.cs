@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Rentetor.Tools.PropertyDriver;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 using UnityEngine.Serialization;
 

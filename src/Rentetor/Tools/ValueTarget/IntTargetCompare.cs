@@ -71,21 +71,28 @@ namespace Rentetor.Tools.ValueTarget
 		private bool CheckCondition(int value)
 		{
 			int compare = _compare.SafeGetValue();
-			return _comparer switch
-			{
-				EIntComparer.Equals => value == compare,
-				EIntComparer.NotEquals => value != compare,
-				EIntComparer.LessOrEquals => value <= compare,
-				EIntComparer.Less => value < compare,
-				EIntComparer.GreaterOrEquals => value >= compare,
-				EIntComparer.Greater => value > compare,
-				_ => false
-			};
+			return _comparer.Compare(value, compare);
 		}
 
 		private void Register(bool toggle)
 		{
 			_compare.SafeRegister(this, OnGetterChangeCallback, toggle);
+		}
+	}
+	public static class EIntComparerExtensions
+	{
+		public static bool Compare(this IntTargetCompare.EIntComparer comparer, int value, int compare)
+		{
+			return comparer switch
+			{
+				IntTargetCompare.EIntComparer.Equals => value == compare,
+				IntTargetCompare.EIntComparer.NotEquals => value != compare,
+				IntTargetCompare.EIntComparer.LessOrEquals => value <= compare,
+				IntTargetCompare.EIntComparer.Less => value < compare,
+				IntTargetCompare.EIntComparer.GreaterOrEquals => value >= compare,
+				IntTargetCompare.EIntComparer.Greater => value > compare,
+				_ => false
+			};
 		}
 	}
 }

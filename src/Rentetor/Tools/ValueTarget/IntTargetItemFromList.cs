@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Rentetor.Tools.Values;
+using Values;
 
 namespace Rentetor.Tools.ValueTarget
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Rentetor.Tools.Values;
+using Values;
 
 namespace Rentetor.Tools.ValueTarget
 {

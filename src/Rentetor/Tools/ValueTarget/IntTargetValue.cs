@@ -1,5 +1,5 @@
 using UnityEngine;
-using Rentetor.Tools.Values;
+using Values;
 
 namespace Rentetor.Tools.ValueTarget
 {

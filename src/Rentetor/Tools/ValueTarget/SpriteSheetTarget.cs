@@ -1,6 +1,6 @@
 using Rentetor.Tools.GUI;
 using Rentetor.Tools.PropertyDriver;
-using Rentetor.Tools.Values;
+using Values;
 using UnityEngine;
 
 namespace Rentetor.Tools.ValueTarget

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Rentetor.Tools.ValueTarget;
-using Rentetor.Tools.Values;
+using Values;
 
 namespace Rentetor.Tools.FSM.Controllers
 {

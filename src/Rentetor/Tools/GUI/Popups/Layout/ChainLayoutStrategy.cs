@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SerializedDictionary;
 using UnityEngine;
 
 namespace Rentetor.Tools.GUI.Popups.Layout

@@ -1,0 +1,84 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using Debug = UnityEngine.Debug;
+
+namespace Rentetor.Tools
+{
+    /// <summary>
+    /// Steps routines by hand, outside a coroutine runner.
+    /// </summary>
+    public static class EnumeratorExtensions
+    {
+        /// <summary>
+        /// Steps a nested routine held in Current first, then the routine itself. An exception is
+        /// logged and ends the routine.
+        /// </summary>
+        public static bool SafeExceptionMoveNext(this IEnumerator routine)
+        {
+            try
+            {
+                if (routine.Current is IEnumerator nested && nested.SafeExceptionMoveNext())
+                    return true;
+                return routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Runs the routine to its end in this call.
+        /// </summary>
+        public static void Foreach(this IEnumerator routine)
+        {
+            while (routine.SafeExceptionMoveNext())
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs the routine in this call for at most maxSeconds of real time; true when the time
+        /// ran out before the routine ended.
+        /// </summary>
+        public static bool MoveNextTime(this IEnumerator routine, float maxSeconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (routine.SafeExceptionMoveNext())
+                if (watch.Elapsed.TotalSeconds > maxSeconds)
+                    return true;
+            return false;
+        }
+
+        /// <summary>
+        /// A routine that steps the given one for up to maxSecondsPerFrame of real time each
+        /// frame; without yieldBetween it runs it to its end at once.
+        /// </summary>
+        public static IEnumerator ForeachTime(this IEnumerator routine, float maxSecondsPerFrame, bool yieldBetween)
+        {
+            while (true)
+            {
+                if (!yieldBetween)
+                {
+                    routine.Foreach();
+                    yield break;
+                }
+                if (!routine.MoveNextTime(maxSecondsPerFrame))
+                    yield break;
+                yield return null;
+            }
+        }
+
+        /// <summary>
+        /// Disposes and returns default, so a field can be cleared in the same line.
+        /// </summary>
+        public static T TryDispose<T>(this T disposable) where T : IDisposable
+        {
+            if (disposable != null)
+                disposable.Dispose();
+            return default;
+        }
+    }
+}
