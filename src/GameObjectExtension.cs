@@ -21,7 +21,7 @@ public static class GameObjectExtension {
     }
 
     /// <summary> Determines whether the specified obj is null, taking Unity's lifetime-checks into account. </summary>
-    private static bool SafeIsUnityNull(this Object obj) {
+    public static bool SafeIsUnityNull(this Object obj) {
         // If the reference is null, then we're done
         if ( (object)obj == null ) return true;
 

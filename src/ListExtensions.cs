@@ -453,8 +453,7 @@ public static partial class ListExtensions
         if(list.IsNullOrEmpty())
             return 0;
 
-        // This is the LINQ Count() on a List, which returns the same value as Count.
-        int count = list.Count();
+        int count = list.Count;
         int i = 0;
         // Finds the first match; list elements before it are already in place and are never moved.
         while(i < count && !(item).SafeEquals(list[i])) {
@@ -693,8 +692,8 @@ public static partial class ListExtensions
 
     public static bool Identical<T>(this List<T> list, T[] compare)
     {
-        if(list.IsNullOrEmpty() && compare.IsNullOrEmpty()) return true;
-        if(list.IsNullOrEmpty() && !compare.IsNullOrEmpty() || compare.IsNullOrEmpty() && !list.IsNullOrEmpty()) return false;
+        if(list.IsNullOrEmpty() && ArrayExtensions.IsNullOrEmpty(compare)) return true;
+        if(list.IsNullOrEmpty() && !ArrayExtensions.IsNullOrEmpty(compare) || ArrayExtensions.IsNullOrEmpty(compare) && !list.IsNullOrEmpty()) return false;
         if(list.Count != compare.Length) return false;
         for (int i = 0, count = compare.Length; i < count; i++)
         {
@@ -746,7 +745,7 @@ public static partial class ListExtensions
         if(list.IsNullOrEmpty()) return default;
         // Out-of-range indices are clamped to the first or last element instead of throwing.
         if(index < 0) return list[0];
-        if(index >= list.Count) return list.Last();
+        if(index >= list.Count) return list[list.Count - 1];
         return list[index];
     }
     public static T SafeGetWithDefault<T>(this IList<T> list, int index) => list.SafeGetWithDefault(index, default);

@@ -1,3 +1,4 @@
+using Rentetor.Tools;
 using UnityEngine;
 
 public class RentetorScriptableObject : ScriptableObject

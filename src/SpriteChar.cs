@@ -1,3 +1,6 @@
+using System;
+using Rentetor.Tools;
+using Rentetor.Tools.ValueTarget;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,3 +1,4 @@
+using Rentetor.Tools;
 using System;
 using UnityEngine;
 

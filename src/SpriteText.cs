@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Rentetor.Helpers.Coroutines;
+using Rentetor.Tools;
+using Rentetor.Tools.GUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -769,22 +769,13 @@ namespace TMPro
 
         #region Dirtying and messages
         /// <summary>
-        /// Marks the text for generation at the end of the frame (and for the canvas rebuild).
+        /// Marks the text for generation before the frame renders (the TMP update manager, not
+        /// the canvas graphic queue, as TextMeshPro does).
         /// </summary>
         public override void SetVerticesDirty()
         {
             m_havePropertiesChanged = true;
             TMP_UpdateManager.RegisterTextForRebuild(this);
-            base.SetVerticesDirty();
-        }
-
-        public override void Rebuild(CanvasUpdate update)
-        {
-            if (update == CanvasUpdate.PreRender && m_havePropertiesChanged && IsActive())
-            {
-                GenerateTextInfo();
-            }
-            base.Rebuild(update);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for TMPro.TMP_UpdateManager (TextMeshPro): texts whose properties changed are generated
-// once per frame before rendering; here, on the stand-in host's AfterLateUpdate. Internal: the
-// project never calls it.
+// once per frame before rendering; here, on the stand-in host's AfterLateUpdate, joined on first
+// use so it runs after the canvas layout pass that subscribed when the module loaded. Internal:
+// the project never calls it.
 using System.Collections.Generic;
 
 namespace TMPro
@@ -9,16 +10,21 @@ namespace TMPro
     {
         private static readonly List<TMP_Text> _pending = new List<TMP_Text>();
         private static readonly HashSet<TMP_Text> _registered = new HashSet<TMP_Text>();
+        private static bool _hooked;
 
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {
-            StandIn.Host.AfterLateUpdate += DoRebuilds;
             StandIn.Host.Resetting += Clear;
         }
 
         internal static void RegisterTextForRebuild(TMP_Text text)
         {
+            if (!_hooked)
+            {
+                _hooked = true;
+                StandIn.Host.AfterLateUpdate += DoRebuilds;
+            }
             if (_registered.Add(text))
             {
                 _pending.Add(text);

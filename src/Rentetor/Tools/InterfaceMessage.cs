@@ -87,7 +87,7 @@ namespace Rentetor.Tools {
 		/// <param name="functor">Function that will be called. Must be created statically.</param>
 		/// <typeparam name="T">Interface type.</typeparam>
 		/// <param name="returnT">The returned value from the last T.method called.</param>
-		public static bool Execute<TReturn, T, TArg>( GameObject target, MessageFunctionReturn<T, TArg, TReturn> functor, TArg arg, out TReturn returnT )
+		public static bool Execute<TReturn, T, TArg>( this GameObject target, MessageFunctionReturn<T, TArg, TReturn> functor, TArg arg, out TReturn returnT )
 			where T : IInterfaceMessageHandler {
 			List<IInterfaceMessageHandler> handlers = _handlerListPool.Get();
 
@@ -166,7 +166,7 @@ namespace Rentetor.Tools {
 
 				for ( int i = 0; i < children; i++ ) {
 					Transform child = t.GetChild( i );
-					sent = sent || ExecuteInChildren( child.gameObject, functor );
+					sent |= ExecuteInChildren( child.gameObject, functor );
 				}
 			}
 
@@ -181,7 +181,7 @@ namespace Rentetor.Tools {
 		/// <param name="functor">Function that will be called. Must be created statically.</param>
 		/// <typeparam name="T">Interface type.</typeparam>
 		/// <returns>If handled stopped at any level in the parent line.</returns>
-		public static bool ExecuteInParent<T>( GameObject target, MessageFunction<T> functor ) where T : IInterfaceMessageHandler {
+		public static bool ExecuteInParent<T>( this GameObject target, MessageFunction<T> functor ) where T : IInterfaceMessageHandler {
 			// The walk starts at the parent, so the target itself never receives the message.
 			if ( target.IsNull() ) return false;
 

@@ -18,12 +18,12 @@ namespace Rentetor.Tools
         }
 
         /// <summary>
-        /// Starts from the parent so the handler on this object itself is not notified; the object
-        /// must have a parent.
+        /// ExecuteInParent starts from the parent, so the handler on this object itself is not
+        /// notified.
         /// </summary>
         private void SendMessage()
         {
-            InterfaceMessage.ExecuteInParent(gameObject.transform.parent.gameObject, ChildActivationInterfaceMessage.ChildActivationHandler);
+            InterfaceMessage.ExecuteInParent(gameObject, ChildActivationInterfaceMessage.ChildActivationHandler);
         }
     }
 }

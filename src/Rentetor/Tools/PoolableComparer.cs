@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Rentetor.Tools
 {
-	public class PoolableComparer<T> : IPoolable, IPoolable<Predicate<T>>
+	public class PoolableComparer<T> : IPoolable, IPoolable<Predicate<T>>, System.IDisposable
 	{
 		public static readonly EqualityComparer<T> Default = EqualityComparer<T>.Default;
 

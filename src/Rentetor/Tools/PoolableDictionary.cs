@@ -6,7 +6,7 @@ namespace Rentetor.Tools
     /// <summary>
     /// Wraps a reusable Dictionary that is kept across reuses and cleared when it is freed.
     /// </summary>
-    public class PoolableDictionary<TKey, TValue> : IPoolable<Dictionary<TKey, TValue>>, System.IDisposable
+    public class PoolableDictionary<TKey, TValue> : IPoolable, IPoolable<Dictionary<TKey, TValue>>, System.IDisposable
     {
         public Dictionary<TKey, TValue> Dictionary { get; private set; } = null;
 

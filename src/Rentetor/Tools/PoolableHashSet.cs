@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Rentetor.Tools
 {
-	public class PoolableHashSet<T> : IPoolable, IPoolable<HashSet<T>>
+	public class PoolableHashSet<T> : IPoolable, IPoolable<HashSet<T>>, System.IDisposable
 	{
 		public HashSet<T> Set { get; private set; }
 

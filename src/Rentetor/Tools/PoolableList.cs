@@ -7,7 +7,7 @@ namespace Rentetor.Tools
     /// Wraps a reusable List. The list is created on first Prepare and kept across reuses, and
     /// Clear leaves its capacity in place.
     /// </summary>
-    public class PoolableList<T> : IPoolable<List<T>>, System.IDisposable
+    public class PoolableList<T> : IPoolable, IPoolable<List<T>>, System.IDisposable
     {
         public List<T> List { get; private set; } = null;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Text;
 using Rentetor.Tools;
+using Rentetor.Helpers.Coroutines;
 using UnityEngine;
 
 namespace Rentetor.Tools {

@@ -11,7 +11,7 @@ namespace Rentetor.Tools {
             var lastRenderTexture = RenderTexture.active;
             var temp = RenderTexture.GetTemporary(source.width, source.height, 0, RenderTextureFormat.Default,
                 RenderTextureReadWrite.Linear);
-            Graphics.Blit(source, temp);
+            UnityEngine.Graphics.Blit(source, temp);
             // ReadPixels reads from the active render texture, so it must be set first and
             // restored afterwards.
             RenderTexture.active = temp;

@@ -22,7 +22,6 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true)]
     public class HideInInspector : Attribute
     {
     }

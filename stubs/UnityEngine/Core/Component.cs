@@ -223,6 +223,8 @@ namespace UnityEngine
 
         internal override bool EnabledFlag => _enabled;
 
+        internal void SetEnabledRaw(bool value) => _enabled = value;
+
         public bool isActiveAndEnabled => IsAlive && _enabledState;
     }
 

@@ -217,6 +217,21 @@ namespace StandIn
             ResumeWaiters(coroutine);
         }
 
+        // Stops every routine of an owner; all are marked first so that none resumes another of them.
+        internal static void StopAll(MonoBehaviour owner)
+        {
+            var owned = s_running.Where(c => c._owner == owner).ToList();
+            foreach (var coroutine in owned)
+            {
+                coroutine._done = true;
+            }
+            foreach (var coroutine in owned)
+            {
+                s_running.Remove(coroutine);
+                ResumeWaiters(coroutine);
+            }
+        }
+
         private static void Finish(Coroutine coroutine)
         {
             coroutine._done = true;

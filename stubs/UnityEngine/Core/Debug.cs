@@ -178,7 +178,16 @@ namespace UnityEngine
 
     public class Debug
     {
-        private static readonly ILogger s_logger = new Logger(new StandIn.ConsoleLogHandler());
+        private static readonly ILogHandler s_defaultHandler = new StandIn.ConsoleLogHandler();
+        private static readonly ILogger s_logger = new Logger(s_defaultHandler);
+
+        // Back to the console handler, enabled, all types (Host.Reset).
+        internal static void ResetLogger()
+        {
+            s_logger.logHandler = s_defaultHandler;
+            s_logger.logEnabled = true;
+            s_logger.filterLogType = LogType.Log;
+        }
 
         public static ILogger unityLogger => s_logger;
 

@@ -24,8 +24,14 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name)
+        public GameObject(string name) : this(name, true)
         {
+        }
+
+        // Instantiate builds clones inactive, so that nothing wakes before the copy is complete.
+        internal GameObject(string name, bool activeSelf)
+        {
+            _activeSelf = activeSelf;
             this.name = name;
             SceneManager.AddRoot(this, SceneManager.GetActiveScene().handle);
             AddComponent(typeof(Transform));
@@ -177,6 +183,22 @@ namespace UnityEngine
             component.RefreshState();
             return component;
         }
+
+        // Adds a component as a copy will: no [RequireComponent] or [DisallowMultipleComponent] checks.
+        internal Component AddComponentForClone(Type componentType)
+        {
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                return AddTransform(componentType);
+            }
+            var component = CreateComponent(componentType);
+            _components.Add(component);
+            Host.Register(component);
+            component.RefreshState();
+            return component;
+        }
+
+        internal void SetActiveSelfRaw(bool value) => _activeSelf = value;
 
         private Component CreateComponent(Type componentType)
         {

@@ -73,13 +73,7 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (var c in CoroutineScheduler.Running.Where(c => c._owner == this).ToList())
-            {
-                CoroutineScheduler.Stop(c);
-            }
-        }
+        public void StopAllCoroutines() => CoroutineScheduler.StopAll(this);
 
         public static void print(object message) => Debug.Log(message);
     }

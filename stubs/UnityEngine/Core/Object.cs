@@ -29,7 +29,7 @@ namespace UnityEngine
         private static readonly Dictionary<int, Object> s_live = new Dictionary<int, Object>();
         private static readonly List<KeyValuePair<Object, float>> s_pendingDestroys = new List<KeyValuePair<Object, float>>();
 
-        private readonly int _instanceId;
+        private int _instanceId;
         private string _name = string.Empty;
         private bool _destroyRequested;
 
@@ -40,6 +40,14 @@ namespace UnityEngine
             {
                 MarkAlive();
             }
+        }
+
+        // Gives an object made without its constructor (a clone) its own identity and life.
+        internal void AssignNewIdentity()
+        {
+            _instanceId = ++s_nextInstanceId;
+            _destroyRequested = false;
+            MarkAlive();
         }
 
         // Components are alive only when created by AddComponent, as in Unity.
@@ -186,6 +194,8 @@ namespace UnityEngine
                 }
             }
         }
+
+        internal static Object FindByInstanceId(int id) => s_live.TryGetValue(id, out var found) ? found : null;
 
         internal static List<Object> LiveObjects()
         {

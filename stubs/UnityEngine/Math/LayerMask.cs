@@ -6,25 +6,24 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
     [Serializable]
-    [JsonObject(MemberSerialization.OptIn)]
+    [JsonObject(MemberSerialization.Fields)]
     public struct LayerMask
     {
         [SerializeField]
-        [JsonProperty("m_Mask")]
-        private int m_Mask;
+        private int m_Bits;
 
         public int value
         {
-            get => m_Mask;
-            set => m_Mask = value;
+            get => m_Bits;
+            set => m_Bits = value;
         }
 
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator int(LayerMask mask) => mask.m_Bits;
 
         public static implicit operator LayerMask(int intVal)
         {
             LayerMask mask;
-            mask.m_Mask = intVal;
+            mask.m_Bits = intVal;
             return mask;
         }
 

@@ -71,10 +71,6 @@ namespace UnityEngine
             set => _filterMode = value;
         }
 
-        public int anisoLevel { get; set; } = 1;
-
-        public float mipMapBias { get; set; }
-
         public TextureWrapMode wrapMode
         {
             get => _wrapModeU;
@@ -111,13 +107,14 @@ namespace UnityEngine
     // Texels of one texture with all its mip levels, stored as bytes in the texture's format.
     internal sealed class TexelBuffer
     {
-        public readonly int Width;
-        public readonly int Height;
-        public readonly int MipCount;
-        public readonly TextureFormat Format;
-        public readonly int BytesPerPixel;
+        // Not readonly, so that Object.Instantiate copies a texture's texels.
+        public int Width;
+        public int Height;
+        public int MipCount;
+        public TextureFormat Format;
+        public int BytesPerPixel;
         public byte[] Data;
-        private readonly int[] _mipOffsets;
+        private int[] _mipOffsets;
 
         public TexelBuffer(int width, int height, TextureFormat format, bool mipChain)
         {

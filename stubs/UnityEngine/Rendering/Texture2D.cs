@@ -65,7 +65,7 @@ namespace UnityEngine
                     pixels[i] = color;
                 }
                 cache.SetPixels(pixels);
-                cache.Apply(false, true);
+                cache.Apply(false, false);
             }
             return cache;
         }
@@ -323,7 +323,7 @@ namespace UnityEngine
                         int ry = sy + row;
                         if (rx >= 0 && ry >= 0 && rx < active.width && ry < active.height)
                         {
-                            color = active._gpu.Get(rx, ry, 0);
+                            color = active.Target().Get(rx, ry, 0);
                         }
                     }
                     cpu.Set(tx, ty, 0, color);

@@ -93,7 +93,7 @@ namespace Rentetor.Extensions.StringExt
             // returned handle to give it back.
             var pool = PoolableList<string>.Pool(out split);
             
-            if (separators.IsNullOrEmpty() || original.IsNullOrEmpty())
+            if (ArrayExtensions.IsNullOrEmpty(separators) || original.IsNullOrEmpty())
                 return pool;
                 
             int sectionStart = 0;

@@ -10,7 +10,7 @@ namespace Rentetor.Tools.Stats
   /// data.
   /// </summary>
   [CreateAssetMenu(fileName = "Statistic.stats.asset", menuName = MenuPath + nameof(Statistic))]
-  public class Statistic : RentetorScriptableObject, IContextualizable
+  public class Statistic : RentetorScriptableObject, IContextualizable, IUpdateable
   {
     internal const string MenuPath = "Rentetor/Stats/";
     [SerializeField] private LocalizedStringHandler _displayName;

@@ -178,7 +178,9 @@ namespace UnityEngine
         // Runs the layout and graphic rebuilds now, as Unity does before rendering.
         public static void ForceUpdateCanvases()
         {
+            RaisePreWillRender();
             UnityEngine.UI.CanvasUpdateRegistry.PerformUpdate();
+            RaiseWillRender();
         }
 
         private void OnEnable()
@@ -264,15 +266,27 @@ namespace UnityEngine
                     ? 2f * _worldCamera.orthographicSize
                     : 2f * planeDistance * Mathf.Tan(0.5f * _worldCamera.fieldOfView * Mathf.Deg2Rad);
                 float unitsPerPixel = pixels.height > 0f ? worldHeight / pixels.height : 1f;
-                rect.position = cameraTransform.position + cameraTransform.forward * planeDistance;
-                rect.rotation = cameraTransform.rotation;
+                Place(rect, cameraTransform.position + cameraTransform.forward * planeDistance, cameraTransform.rotation);
                 SetLossyScale(rect, unitsPerPixel * scale);
                 return;
             }
 
-            rect.position = new Vector3(pixels.x + pixels.width * 0.5f, pixels.y + pixels.height * 0.5f, 0f);
-            rect.rotation = Quaternion.identity;
+            Place(rect, new Vector3(pixels.x + pixels.width * 0.5f, pixels.y + pixels.height * 0.5f, 0f), Quaternion.identity);
             SetLossyScale(rect, scale);
+        }
+
+        // Writes only what differs, so an unmoved canvas keeps hasChanged as it was.
+        private static void Place(RectTransform rect, Vector3 position, Quaternion rotation)
+        {
+            if (rect.rotation != rotation)
+            {
+                rect.rotation = rotation;
+            }
+
+            if ((rect.position - position).sqrMagnitude > 1e-8f)
+            {
+                rect.position = position;
+            }
         }
 
         private static void SetLossyScale(RectTransform rect, float scale)
@@ -282,7 +296,7 @@ namespace UnityEngine
                 parentScale.x != 0f ? scale / parentScale.x : scale,
                 parentScale.y != 0f ? scale / parentScale.y : scale,
                 parentScale.z != 0f ? scale / parentScale.z : scale);
-            if (rect.localScale != local)
+            if ((rect.localScale - local).sqrMagnitude > 1e-10f)
             {
                 rect.localScale = local;
             }
@@ -313,9 +327,13 @@ namespace UnityEngine
             }
         }
 
-        internal static void RaiseWillRender()
+        internal static void RaisePreWillRender()
         {
             preWillRenderCanvases?.Invoke();
+        }
+
+        internal static void RaiseWillRender()
+        {
             willRenderCanvases?.Invoke();
         }
 

@@ -35,6 +35,9 @@ namespace UnityEngine
         public RectTransform()
         {
             s_all.Add(this);
+            // The default anchors meet, so this rect does not depend on the parent to come.
+            _lastRect = rect;
+            _hasLastRect = true;
         }
 
         public Vector2 anchorMin
@@ -42,6 +45,11 @@ namespace UnityEngine
             get => _anchorMin;
             set
             {
+                if (_anchorMin == value)
+                {
+                    return;
+                }
+
                 _anchorMin = value;
                 GeometryChanged();
             }
@@ -52,6 +60,11 @@ namespace UnityEngine
             get => _anchorMax;
             set
             {
+                if (_anchorMax == value)
+                {
+                    return;
+                }
+
                 _anchorMax = value;
                 GeometryChanged();
             }
@@ -62,6 +75,11 @@ namespace UnityEngine
             get => _pivot;
             set
             {
+                if (_pivot == value)
+                {
+                    return;
+                }
+
                 _pivot = value;
                 GeometryChanged();
             }
@@ -72,6 +90,11 @@ namespace UnityEngine
             get => _sizeDelta;
             set
             {
+                if (_sizeDelta == value)
+                {
+                    return;
+                }
+
                 _sizeDelta = value;
                 GeometryChanged();
             }
@@ -82,6 +105,11 @@ namespace UnityEngine
             get => _anchoredPosition;
             set
             {
+                if (_anchoredPosition == value)
+                {
+                    return;
+                }
+
                 _anchoredPosition = value;
                 PositionChanged();
             }
@@ -244,14 +272,22 @@ namespace UnityEngine
             return p.position + Vector2.Scale(p.size, between);
         }
 
+        // This transform and its children moved.
         private void PositionChanged()
         {
-            hasChanged = true;
+            MarkChanged();
         }
 
+        // The rect may have changed, and with it the children's rects and positions.
         private void GeometryChanged()
         {
-            hasChanged = true;
+            MarkChanged();
+            NotifyDimensions(this);
+        }
+
+        // Sent by the Transform after a new parent: the rect is now measured against its rect.
+        private void OnTransformParentChanged()
+        {
             NotifyDimensions(this);
         }
 

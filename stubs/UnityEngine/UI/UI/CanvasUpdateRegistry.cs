@@ -158,8 +158,6 @@ namespace UnityEngine.UI
 
             registry._layoutQueue.RemoveAll(layout.Contains);
 
-            ClipperRegistry.instance.Cull();
-
             registry._graphicQueue.RemoveAll(IsGone);
             var graphics = new List<ICanvasElement>(registry._graphicQueue);
             registry._performingGraphics = true;
