@@ -356,6 +356,7 @@ namespace UnityEngine
             int sceneHandle = gameObject.scene.handle;
             var oldParent = _parent;
 
+            SendToHierarchy("OnBeforeTransformParentChanged");
             if (oldParent != null)
             {
                 oldParent._children.Remove(this);

@@ -1,5 +1,6 @@
 namespace Rentetor.Tools.FSM;
 
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Event = UnityEngine.Event;

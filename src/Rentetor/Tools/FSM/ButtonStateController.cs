@@ -1,4 +1,5 @@
 namespace Rentetor.Tools.FSM;
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -11,7 +11,7 @@ namespace Rentetor.Tools.Navigation
     /// <inheritdoc cref="Rentetor.Tools.Navigation.INavigable"/>
     [ExecuteAlways]
     [DisallowMultipleComponent]
-    public abstract class ANavigable : UIBehaviour, Rentetor.Tools.GUI.IUpdateableObject, Rentetor.Tools.GUI.IUpdateableObject<Action>, Navigation.INavigable, Navigation.INavigationViewProvider, Rentetor.Tools.GUI.IRegistrer<INavigationView>
+    public abstract class ANavigable : UIBehaviour, Rentetor.Tools.GUI.IUpdateableObject, Rentetor.Tools.GUI.IUpdateableObject<Action>, INavigable, INavigationViewProvider, Rentetor.Tools.GUI.IRegistrer<INavigationView>
     {
         private Action _onNavigationChange = null;
         private List<UnityEngine.Object> _listeners;
@@ -48,8 +48,8 @@ namespace Rentetor.Tools.Navigation
         #endregion
         #region INavigationViewProvider
 
-        /// <inheritdoc cref="Navigation.INavigationViewProvider.Fill{T}(NavigationContext, ICollection{T})"/>
-        public void Fill<T>(Navigation.NavigationContext context, ICollection<T> views)
+        /// <inheritdoc cref="INavigationViewProvider.Fill{T}(NavigationContext, ICollection{T})"/>
+        public void Fill<T>(NavigationContext context, ICollection<T> views)
         {
             _views.FillCast(views);
         }
