@@ -235,9 +235,7 @@ public static class GameObjectExtension {
         }
 
         if ( includeInactive ) {
-            // Unity's GetComponentInChildren without arguments skips inactive children, so
-            // inactive matches below the root are not found on this path.
-            component = gameObject.GetComponentInChildren<T>();
+            component = gameObject.GetComponentInChildren<T>(true);
             return component != null;
         }
 

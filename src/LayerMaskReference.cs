@@ -7,7 +7,7 @@ public class LayerMaskReference : Reference<LayerMask>
     /// <summary> Return the layerMask single layer number </summary>
     public int GetLayer()
     {
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < 32; i++)
         {
             // The condition is true when bit i is already set in the mask.
             if (Object.value == (Object.value | (1 << i)))
@@ -24,7 +24,7 @@ public class LayerMaskReference : Reference<LayerMask>
     public int[] GetLayers()
     {
         int layerCount = 0;
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < 32; i++)
         {
             if (Object.value == (Object.value | (1 << i)))
             {
@@ -33,7 +33,7 @@ public class LayerMaskReference : Reference<LayerMask>
         }
         int[] layers = new int[layerCount];
         int index = 0;
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < 32; i++)
         {
             if (Object.value == (Object.value | (1 << i)))
             {
@@ -45,11 +45,11 @@ public class LayerMaskReference : Reference<LayerMask>
     }
 
     /// <summary>
-    /// Returns the name of the lowest set layer, or an empty string when no bit in 0 to 30 is set.
+    /// Returns the name of the lowest set layer, or an empty string when no bit in 0 to 31 is set.
     /// </summary>
     public string GetLayerName()
     {
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < 32; i++)
         {
             if (Object.value == (Object.value | (1 << i)))
             {
@@ -62,7 +62,7 @@ public class LayerMaskReference : Reference<LayerMask>
     public string[] GetLayerNames()
     {
         int layerCount = 0;
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < 32; i++)
         {
             if (Object.value == (Object.value | (1 << i)))
             {
@@ -71,7 +71,7 @@ public class LayerMaskReference : Reference<LayerMask>
         }
         string[] layerNames = new string[layerCount];
         int index = 0;
-        for (int i = 0; i < 31; i++)
+        for (int i = 0; i < 32; i++)
         {
             if (Object.value == (Object.value | (1 << i)))
             {

@@ -790,8 +790,7 @@ public static partial class ListExtensions
         using var enumerator = collection.GetEnumerator();
         while (enumerator.MoveNext())
         {
-            // The test is against V, the collection type, not against the element type U.
-            if(enumerator.Current is V) {
+            if(enumerator.Current is U) {
                 value = enumerator.Current;
                 return true;
             }

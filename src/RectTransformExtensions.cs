@@ -128,7 +128,7 @@ public struct SRectOffset
     /// Takes right and top from the first vector, and left and bottom from the second, in the order
     /// of the main constructor.
     /// </summary>
-    public SRectOffset(Vector2Int rightTop, Vector2Int leftBottom) : this(rightTop.x, leftBottom.x, rightTop.y, leftBottom.y)
+    public SRectOffset(Vector2Int rightTop, Vector2Int leftBottom) : this(leftBottom.x, rightTop.x, rightTop.y, leftBottom.y)
     { }
 
     /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine.Localization.SmartFormat.Core.Extensions;
 using UnityEngine.Localization.SmartFormat.Core.Output;
 using UnityEngine.Localization.SmartFormat.Core.Parsing;
 using UnityEngine.Localization.SmartFormat.Core.Settings;
-using UnityEngine.Localization.SmartFormat.Linker;
 
 namespace Rentetor.Tools
 {

@@ -330,7 +330,7 @@ namespace Rentetor.Tools
 				if (distance > 0f && weightedDistance < delta) delta = weightedDistance;
 			}
 
-			if (delta <= 0f && float.IsInfinity(delta)) return rect; // No solution or direction is 0	
+			if (delta <= 0f || float.IsInfinity(delta)) return rect; // No solution or direction is 0	
 			rect.position += delta * direction;
 			return rect;
 		}

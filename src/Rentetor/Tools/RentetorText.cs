@@ -219,7 +219,7 @@ namespace Rentetor.Tools
                 rect = GetRect(ref character);
                 return;
             }
-            rect.Expand(GetRect(ref character));
+            rect = rect.Expand(GetRect(ref character));
         }
 
         private Rect GetRect(ref TMP_CharacterInfo character)

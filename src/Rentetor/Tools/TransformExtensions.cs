@@ -511,9 +511,9 @@ namespace Rentetor.Tools
 
                 float lerp = curve.SafeEvaluate(Mathf.Clamp01(timer / duration));
                 if(clamp)
-                    transform.position = Vector2.Lerp(origin, position, lerp);
+                    transform.position = Vector3.Lerp(origin, position, lerp);
                 else
-                    transform.position = Vector2.LerpUnclamped(origin, position, lerp);
+                    transform.position = Vector3.LerpUnclamped(origin, position, lerp);
             }
         }
         
@@ -559,9 +559,9 @@ namespace Rentetor.Tools
 
                 float lerp = curve.SafeEvaluate(Mathf.Clamp01(timer / duration));
                 if(clamp)
-                    transform.localPosition = Vector2.Lerp(origin, position, lerp);
+                    transform.localPosition = Vector3.Lerp(origin, position, lerp);
                 else
-                    transform.localPosition = Vector2.LerpUnclamped(origin, position, lerp);
+                    transform.localPosition = Vector3.LerpUnclamped(origin, position, lerp);
             }
         }
 
@@ -580,8 +580,8 @@ namespace Rentetor.Tools
                 timer += Time.deltaTime;
                 float lerp = Mathf.Clamp01(timer / duration);
                 float speed = curve.SafeEvaluate(lerp);
-                var heightOffset = verticalOffsetCurve.SafeEvaluate(lerp) * Vector2.up;
-                transform.position = Vector2.Lerp(origin, position, speed) + heightOffset;
+                var heightOffset = verticalOffsetCurve.SafeEvaluate(lerp) * Vector3.up;
+                transform.position = Vector3.Lerp(origin, position, speed) + heightOffset;
             }
             var lastHeightOffset = verticalOffsetCurve.SafeEvaluate(1) * Vector3.up;
             transform.position = position + lastHeightOffset;
@@ -602,8 +602,8 @@ namespace Rentetor.Tools
                 timer += Time.deltaTime;
                 float lerp = Mathf.Clamp01(timer / duration);
                 float speed = curve.SafeEvaluate(lerp);
-                var heightOffset = verticalOffsetCurve.SafeEvaluate(lerp) * Vector2.up;
-                transform.localPosition = Vector2.Lerp(origin, position, speed) + heightOffset;
+                var heightOffset = verticalOffsetCurve.SafeEvaluate(lerp) * Vector3.up;
+                transform.localPosition = Vector3.Lerp(origin, position, speed) + heightOffset;
             }
             var lastHeightOffset = verticalOffsetCurve.SafeEvaluate(1) * Vector3.up;
             transform.localPosition = position + lastHeightOffset;
@@ -792,7 +792,7 @@ namespace Rentetor.Tools
             if(transform.SafeIsUnityNull()) return;
 
             var snappedPosition = transform.GetSnappedPosition2D(ppu);
-            transform.position = snappedPosition;
+            transform.position = new Vector3(snappedPosition.x, snappedPosition.y, transform.position.z);
         }
         #endregion
     }

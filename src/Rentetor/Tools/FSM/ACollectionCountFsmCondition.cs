@@ -22,7 +22,7 @@ public abstract class ACollectionCountFsmCondition<TList, TListValue> : FsmCondi
     /// </summary>
     public override bool IsValid()
     {
-        var targetList = this._list.SafeGetValue();
+        var targetList = this._list.SafeGetValue<TList, TListValue>();
         var count = targetList != null ? targetList.Count : 0;
         // When the count reference is missing, the target falls back to its default value.
         var toTarget = this._count.SafeGetOrDefault();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Rentetor.Helpers.Coroutines;
 using Rentetor.Tools.Extensions;
 using Rentetor.Tools.ValueTarget;
@@ -55,7 +56,7 @@ internal class PlayAnimationSpriteTransition : ResetableTransitionView
     {
         // With nothing to show, the preview goes back to the reset sprite and restarts from the
         // first frame.
-        if (_spriteSheet.IsNullOrEmpty())
+        if (ArrayExtensions.IsNullOrEmpty(_spriteSheet))
         {
             EditorReset();
             return;

@@ -324,7 +324,7 @@ namespace Rentetor.Tools.FSM
 
         internal bool IsValid()
         {
-            if (_conditions.IsNullOrEmpty())
+            if (System.ArrayExtensions.IsNullOrEmpty(_conditions))
                 return true;
 
             foreach (var condition in _conditions)
@@ -348,7 +348,7 @@ namespace Rentetor.Tools.FSM
 
         public void FillConditions(List<FsmCondition> conditions)=>conditions.AddRangeNotNullNoDuplicate(_conditions);
 
-        public bool HasCondition(FsmCondition condition)=>!_conditions.IsNullOrEmpty() && _conditions.Contains(condition);
+        public bool HasCondition(FsmCondition condition)=>!System.ArrayExtensions.IsNullOrEmpty(_conditions) && _conditions.Contains(condition);
 
         private List<State> GetSubFsmStates() => _subFSM?.States;
 

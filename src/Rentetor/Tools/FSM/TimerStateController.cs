@@ -1,3 +1,4 @@
+using Rentetor.Tools.ValueTarget;
 using UnityEngine;
 namespace Rentetor.Tools.FSM
 {

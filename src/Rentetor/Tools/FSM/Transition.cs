@@ -91,7 +91,7 @@ namespace Rentetor.Tools.FSM
                 return false;
 
             // check conditions
-            if (_conditions.IsNullOrEmpty())
+            if (ArrayExtensions.IsNullOrEmpty(_conditions))
                 return true;
 
             foreach (FsmCondition c in _conditions)
@@ -104,7 +104,7 @@ namespace Rentetor.Tools.FSM
         }
 
         public void FillConditions(List<FsmCondition> conditions) => conditions.AddRangeNotNullNoDuplicate(_conditions);
-        public bool HasCondition(FsmCondition condition) => !_conditions.IsNullOrEmpty() && _conditions.Contains(condition);
+        public bool HasCondition(FsmCondition condition) => !ArrayExtensions.IsNullOrEmpty(_conditions) && _conditions.Contains(condition);
         #endregion
         #region object override
         public override string ToString()

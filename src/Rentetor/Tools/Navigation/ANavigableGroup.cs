@@ -15,7 +15,7 @@ namespace Rentetor.Tools.Navigation
     /// </summary>
     [DisallowMultipleComponent]
     public abstract class ANavigableGroup : ANavigable,
-        INavigableGroup,
+        INavigableGroup, INavigableGroupHandler,
         INavigableGroupPush,
         INavigableGroupPop,
         INavigationChangeHandler,
@@ -90,7 +90,7 @@ namespace Rentetor.Tools.Navigation
                 if (_isItemDirty)
                 {
                     CallRefreshItems(_items);
-                    _items.Listen(ref _registeredItems, this, OnItemChangeCallback);
+                    _items.Listen(ref _registeredItems, this, OnItemChangeCallback, true);
                 }
 
                 return _items;

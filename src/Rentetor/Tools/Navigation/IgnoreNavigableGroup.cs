@@ -7,7 +7,7 @@ namespace Rentetor.Tools.Navigation
     /// Runs in edit mode too, so its item list can be built outside play mode.
     /// </summary>
     [ExecuteAlways]
-    public class IgnoreNavigableGroup : ANavigable, INavigableExcludeFromGroup
+    public class IgnoreNavigableGroup : ANavigable, INavigableExcludeFromGroup, INavigableGroup
     {
         private bool _isDirty = true;
         /// <summary>

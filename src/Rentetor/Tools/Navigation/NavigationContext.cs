@@ -331,9 +331,9 @@ namespace Rentetor.Tools.Navigation
         {
             // Falls back first to the selection and then to the manager, so the log always points
             // at some object when one exists.
-            target = target ?? (UnityEngine.Object)Selected ?? Manager;
+            target = target ?? (Selected as UnityEngine.Object) ?? Manager;
 
-            var group = _navigationStack?.Select(LogName).Join("/");
+            var group = _navigationStack?.ConvertAll(LogName).Join("/");
             var ctrl = _controller.GetName();
             Manager?.LogContext(this, ctrl + "=>" + group + ":[" + LogName(Selected) + "] " + message + " ",
                 target, type, option);
@@ -727,7 +727,7 @@ namespace Rentetor.Tools.Navigation
         {
             if (!IsActive) return;
             else if (_inputActiveListeners == null) return;
-            else if (!_inputActiveListeners.TryGetValue(inputAction, out var listener)) return;
+            if (!_inputActiveListeners.TryGetValue(inputAction, out var listener)) return;
             using (SetEventData(_eventData, inputAction))
             {
                 // If the active listener does not use the input, the whole stack gets a chance at
@@ -792,7 +792,7 @@ namespace Rentetor.Tools.Navigation
                 {
                     foreach (var navigable in navigables)
                     {
-                        for (int i = navigableListeners.Count() - 1; i >= 0; i--)
+                        for (int i = navigableListeners.Count - 1; i >= 0; i--)
                         {
                             var input = navigableListeners[i];
                             if (input.IsListening(navigable) && input is INavigableInputListener inputListener)

@@ -425,8 +425,8 @@ namespace Rentetor.Tools.Navigation
             }
 
             // Block and force changes are listened to only between Init and Cleanup.
-            _blockNavigation.ListenValueRef(this, OnBlockChangeCallback, ref _blockValue);
-            _forceNavigation.ListenValueRef(this, OnForceChangeCallback, ref _forceValue);
+            _blockNavigation.ListenValueRef(this, OnBlockChangeCallback, ref _blockValue, true);
+            _forceNavigation.ListenValueRef(this, OnForceChangeCallback, ref _forceValue, true);
 
             // Block takes priority over force. Inside Init, IsInit is still false, so the setters
             // here only store the flag, and the branch below applies it.
@@ -679,7 +679,7 @@ namespace Rentetor.Tools.Navigation
         bool ForceCallOnStack<T>(NavigationManager.SEventInput eventInput, NavigationInterfaceMessage.MessageFunction<T> functor)
         {
             bool success = false;
-            using (_contexts.Values.Pool(out List<NavigationContext> contexts))
+            using ((_contexts?.Values).Pool(out List<NavigationContext> contexts))
             {
                 foreach (NavigationContext context in contexts)
                 {

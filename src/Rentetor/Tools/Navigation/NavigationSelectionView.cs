@@ -179,7 +179,7 @@ namespace Rentetor.Tools.Navigation
 
         private IEnumerator NoSelectionDelayRoutine()
         {
-            yield return new RentetorWaitForSeconds(ETime.Scaled, _noSelectionDelay);
+            yield return new RentetorWaitForSeconds(ETime.Time, _noSelectionDelay);
             ProcessNoSelection();
         }
     }

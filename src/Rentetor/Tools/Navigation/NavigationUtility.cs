@@ -255,7 +255,7 @@ namespace Rentetor.Tools.Navigation
             centerPosition = camera.WorldToScreenPoint(goTransform.position);
             dirPosition = centerPosition + dir;
             rect = new Rect(centerPosition, Vector2.zero);
-            rect.ExpandTo(dirPosition);
+            rect = rect.ExpandTo(dirPosition);
         }
     }
 }

@@ -207,7 +207,7 @@ namespace Rentetor.Tools.Navigation
                 return true;
             }
             
-            if (element.IsGroupElement(this, out item))
+            if (this.IsGroupElement(element, out item))
             {
                 index = items.IndexOf(item);
                 return index >= 0;

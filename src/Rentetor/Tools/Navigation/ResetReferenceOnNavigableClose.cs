@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Rentetor.Tools.GUI;
 using Rentetor.Tools.References;
 using NaughtyAttributes;
 

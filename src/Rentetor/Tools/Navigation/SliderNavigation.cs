@@ -26,7 +26,7 @@ namespace Rentetor.Tools.Navigation {
             if(!IsMoving(eventData.moveDir, _slider.direction, out var isNegative)) {
                 return;
             }
-            // ToSign is expected to give -1 for true, so a move toward the slider's minimum lowers
+            // ToSign gives +1 for true, so a move toward the slider's minimum lowers
             // the value; for LeftToRight, Left subtracts the step.
             _slider.value -= depl * isNegative.ToSign();
             eventData.Use();

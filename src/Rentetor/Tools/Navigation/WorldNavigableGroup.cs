@@ -39,7 +39,7 @@ namespace Rentetor.Tools.Navigation {
             var moveVector = context.AxisEventData.moveVector;
             var source = context.Selected;
             if(_forceGrid.SafeGetOrDefault()) {
-                moveVector = NavigationUtility.ToGrid(moveVector);
+                moveVector = NavigationUtility.ToGrid(moveVector, 1f);
             }
 
             if(source == null) {

@@ -18,6 +18,13 @@ namespace Rentetor.Tools.Platforms
             bool TryValidateText(string text, out string result);
         }
 
+        /// <summary>
+        /// The text input a platform opened for a request.
+        /// </summary>
+        public interface ITextInput
+        {
+        }
+
 
         /// <summary>
         /// Returning false means this platform cannot serve the request, which lets a composite try

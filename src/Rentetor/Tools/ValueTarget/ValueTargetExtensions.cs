@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using Rentetor.Tools.Extensions;
+using Object = UnityEngine.Object;
 using UnityEngine;
 
 namespace Rentetor.Tools.ValueTarget
