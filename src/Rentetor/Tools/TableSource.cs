@@ -54,11 +54,11 @@ namespace Rentetor.Tools
         {
             // A result from an earlier table lookup is unwrapped to its key, so chained selectors
             // keep resolving the same item.
-            if (LocalizationExtensions.TryGetWrappedValue<TableSourceResult>(selectorInfo, out var result))
+            if (Localization.LocalizationExtensions.TryGetWrappedValue<TableSourceResult>(selectorInfo, out var result))
             {
                 item = result.Key;
             }
-            else if (!LocalizationExtensions.TryGetWrappedValue<TKey>(selectorInfo, out item))
+            else if (!Localization.LocalizationExtensions.TryGetWrappedValue<TKey>(selectorInfo, out item))
             {
                 return false;
             }
@@ -96,9 +96,9 @@ namespace Rentetor.Tools
             // The link is filled even when this returns false; the result then carries whatever
             // link it produced.
             TryGetValue(item, out var link);
-            LocalizationExtensions.TryGetSourceValueRecursively<TValue>(selectorInfo, value, out var sourceValue);
+            Localization.LocalizationExtensions.TryGetSourceValueRecursively<TValue>(selectorInfo, value, out var sourceValue);
             var result = new TableSourceResult(item, format, sourceValue, link);
-            return LocalizationExtensions.SetWrappedResult(selectorInfo, result);
+            return Localization.LocalizationExtensions.SetWrappedResult(selectorInfo, result);
         }
 
         private void ResetSelectors()

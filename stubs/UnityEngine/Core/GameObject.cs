@@ -206,7 +206,9 @@ namespace UnityEngine
             Component.s_pendingGameObject = this;
             try
             {
-                return (Component)Activator.CreateInstance(componentType, true);
+                var component = (Component)Activator.CreateInstance(componentType, true);
+                SerializedFields.FillDefaults(component);
+                return component;
             }
             catch (System.Reflection.TargetInvocationException e)
             {

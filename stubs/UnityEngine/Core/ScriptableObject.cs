@@ -31,6 +31,7 @@ namespace UnityEngine
                 return null;
             }
             var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedFields.FillDefaults(instance);
             instance.Awaken();
             return instance;
         }

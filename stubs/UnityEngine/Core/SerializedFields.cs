@@ -117,5 +117,42 @@ namespace StandIn
             }
             return type.IsSerializable && !(type.Namespace ?? "").StartsWith("System", StringComparison.Ordinal);
         }
-    }
+            // A new object gets what Unity's serializer gives it: serialized fields of [Serializable]
+        // classes, arrays, lists and strings are never null (classes nested at most 7 deep).
+        internal static void FillDefaults(object target, int depth = 0)
+        {
+            if (target == null || depth > 7 || IsStandInType(target.GetType()))
+            {
+                return;
+            }
+            foreach (var field in Of(target.GetType()))
+            {
+                var type = field.FieldType;
+                if (field.GetValue(target) != null || type.IsValueType || field.IsDefined(typeof(UnityEngine.SerializeReference), true)
+                    || typeof(UnityEngine.Object).IsAssignableFrom(type))
+                {
+                    continue;
+                }
+                object value;
+                if (type == typeof(string))
+                {
+                    value = "";
+                }
+                else if (type.IsArray)
+                {
+                    value = Array.CreateInstance(type.GetElementType(), 0);
+                }
+                else if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    value = Activator.CreateInstance(type, true);
+                    FillDefaults(value, depth + 1);
+                }
+                else
+                {
+                    continue;
+                }
+                field.SetValue(target, value);
+            }
+        }
+}
 }

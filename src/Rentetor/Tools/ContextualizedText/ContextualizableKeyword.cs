@@ -11,7 +11,7 @@ namespace Rentetor.Tools.ContextualizedText
     /// name.
     /// </summary>
     [Serializable]
-    public class ContextualizableKeyword : IContextualizable, IUpdateable
+    public class ContextualizableKeyword : IContextualizable, IUpdateable, ILocalizable
     {
         public const string MenuItem = "Rentetor/ContextualizedText/";
 

@@ -28,7 +28,7 @@ namespace Rentetor.Tools.ContextualizedText
 
             Description<ContextualizableKeyword> description = new(keyword, keyword.Description);
             description.AddItem(EItemType.Text, _formatter.Format(keyword, _titleFormat));
-            description.AddItem(EItemType.Separator);
+            description.AddItem(EItemType.Separator, null);
             _formatter.ExpandKeywords(description);
             result = description;
             

@@ -28,7 +28,7 @@ namespace Rentetor.Tools.ContextualizedText
                     return null;
 
                 if (_defaultContext == null || _defaultContext.UniqueId != keyId)
-                    _defaultContext = new ContextualizableKeyword(_default?.UniqueId, _default.DisplayName);
+                    _defaultContext = new ContextualizableKeyword(_default?.UniqueId, _default.DisplayName, null);
 
                 return _defaultContext;
             }

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
+using Values;
 
 
 using EState = Rentetor.Tools.GUI.CanvasFade.EState;

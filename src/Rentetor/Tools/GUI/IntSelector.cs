@@ -64,7 +64,7 @@ namespace Rentetor.Tools.GUI
         /// </summary>
         private void Register(bool toggle)
         {
-            _button.Listen(OnSelectCallback, toggle);
+            System.EventExtensions.Listen(_button, OnSelectCallback, toggle);
         }
 
         private void OnSelect()

@@ -162,7 +162,7 @@ namespace Rentetor.Tools.GUI
             public bool IsComputing => value.IsOverride;
             public SEntry BeginComputing()
             {
-                value.SetOverride(-1);
+                value.SetOverride(-1f);
                 return this;
             }
             public SEntry SetResult(float result)

@@ -55,7 +55,7 @@ namespace Rentetor.Tools.GUI
 
             // Only a change in the axis values asks the receiver to rebuild, so a layout pass that
             // finds the same sizes does not start another rebuild of the receiver.
-            var newAxis = LayoutFunctors.GetLayoutProperties(tf, functor);
+            var newAxis = LayoutFunctors.GetLayoutProperties(tf, functor, 0);
 
             // The cached axes start at their default, so the first pass on each axis always
             // forwards a rebuild.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Rentetor.Tools.ValueTarget;
 using Sirenix.OdinInspector;

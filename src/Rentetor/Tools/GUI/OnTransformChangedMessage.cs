@@ -13,7 +13,7 @@ namespace Rentetor.Tools.GUI
 			if (transform.hasChanged)
 			{
 				transform.hasChanged = false;
-				gameObject.Execute<ITransformChangedHandler>(TransformInterfaceMessage.TransformChangeHandler);
+				InterfaceMessage.Execute<ITransformChangedHandler>(gameObject, TransformInterfaceMessage.TransformChangeHandler);
 			}
 		}
 	}

@@ -1,4 +1,3 @@
-using Rentetor.Attributes.Tools;
 using UnityEngine;
 
 namespace Rentetor.Tools.GUI

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using Rentetor.Tools.Inputs;
 using Rentetor.Tools.Navigation;
 using Rentetor.Tools.ValueTarget;
+using TMPro;
 using Values;
 
 namespace Rentetor.Tools.GUI
@@ -117,11 +118,11 @@ namespace Rentetor.Tools.GUI
 
             // Isolation goes on the first of LButton, Button or this component that is present.
             if (_lButton != null)
-                _lButton.SetNavigateIsolate(isNavigated);
+                InputSystemUtilities.SetNavigateIsolate(_lButton, isNavigated);
             else if (_button != null)
-                _button.SetNavigateIsolate(isNavigated);
+                InputSystemUtilities.SetNavigateIsolate(_button, isNavigated);
             else
-                this.SetNavigateIsolate(isNavigated);
+                InputSystemUtilities.SetNavigateIsolate(this, isNavigated);
         }
 
         public void SetAction(InputActionReference action)

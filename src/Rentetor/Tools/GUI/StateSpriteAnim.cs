@@ -104,7 +104,7 @@ namespace Rentetor.Tools.GUI
 
 		private bool TryUpdateSprite(Sprite[] animation, bool isLoop)
 		{
-			if (animation.IsNullOrEmpty())
+			if (ArrayExtensions.IsNullOrEmpty(animation))
 				return false;
 
 			if (isLoop)

@@ -21,7 +21,7 @@ namespace Rentetor.Tools.GUI
             var list = _valueRef.SafeGetOrDefault<List<T>>(null);
             // Lists held by a reference are never mutated. A fresh copy with a capacity of 16 is
             // set instead, so shared data stays untouched.
-            if (list is null || _valueRef.RefType != ValueReferenceType.Value)
+            if (list is null || _valueRef.RefType != ValueReference.ERefType.Fixed)
             {
                 list = new List<T>(16);
                 if(!items.IsNullOrEmpty())

@@ -57,15 +57,15 @@ namespace Rentetor.Tools.Localization
             var locales = Locales;
             foreach (Locale locale in locales)
             {
-                bool oldEnabled = GUI.enabled;
+                bool oldEnabled = UnityEngine.GUI.enabled;
                 // The button for the current locale is disabled; the previous GUI.enabled value is
                 // restored after each button so other controls are unaffected.
-                GUI.enabled = currentLocale != locale;
+                UnityEngine.GUI.enabled = currentLocale != locale;
                 if (GUILayout.Button(locale.name))
                 {
                     _settings.SetSelectedLocale(locale);
                 }
-                GUI.enabled = oldEnabled;
+                UnityEngine.GUI.enabled = oldEnabled;
             }
         }
 

@@ -803,6 +803,11 @@ namespace Rentetor.Tools.Localization
             return table.IsNotNull();
         }
 
+        /// <summary>
+        /// The default identifier (no code) stands for no locale.
+        /// </summary>
+        public static bool IsDefault(this LocaleIdentifier localeIdentifier) => string.IsNullOrEmpty(localeIdentifier.Code);
+
         public static bool TryGetLocale(this LocaleIdentifier localeIdentifier, out Locale locale)
         {
             locale = LocalizationSettings.AvailableLocales.GetLocale(localeIdentifier);

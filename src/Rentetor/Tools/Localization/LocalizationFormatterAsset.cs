@@ -29,7 +29,7 @@ namespace Rentetor.Tools.Localization
             foreach (var formatter in _formatters)
             {
                 var names = formatter.Names;
-                if (names.IsNullOrEmpty() || names.Contains(placeholder))
+                if (System.ArrayExtensions.IsNullOrEmpty(names) || names.Contains(placeholder))
                 {
                     if (formatter.TryEvaluateFormat(formattingInfo))
                     {

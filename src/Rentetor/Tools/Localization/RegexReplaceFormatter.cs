@@ -33,7 +33,7 @@ namespace Rentetor.Tools.Localization
             var patterns = formattingInfo.FormatterOptions.Split(_splitPattern, _splitPatternOption);
             var replaces = formattingInfo.Format.Split(_splitReplace, patterns.Length);
 
-            if (patterns.IsNullOrEmpty() || replaces.IsNullOrEmpty()) return false;
+            if (ArrayExtensions.IsNullOrEmpty(patterns) || replaces.IsNullOrEmpty()) return false;
 
             string value = formattingInfo.CurrentValue?.ToString();
             // _timeout is in seconds and bounds every IsMatch and Replace call. A call that

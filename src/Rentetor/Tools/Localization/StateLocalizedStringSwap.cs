@@ -1,4 +1,5 @@
 using Rentetor.Tools.GUI;
+using Rentetor.Tools.ValueTarget;
 using UnityEngine;
 using UnityEngine.Localization;
 

@@ -10,8 +10,8 @@ namespace Rentetor.Tools.References
         [SerializeField] GameObjectReference _reference;
         protected override void Register(bool register)
         {
-            // The toggle is passed as true in both directions, so disabling does not unregister.
-            _reference.RegisterObject(_gameObject, true);
+            // Forwards the enable or disable toggle unchanged.
+            _reference.RegisterObject(_gameObject, register);
         }
     }
 }

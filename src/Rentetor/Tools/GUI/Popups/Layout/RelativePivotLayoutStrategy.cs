@@ -104,7 +104,7 @@ public class RelativePivotLayoutStrategy : ILayoutStrategyGetter, ILayoutStrateg
         var popupRect = context.Popup.GetRect();
         popupRect = this.GetPopupRect(context, prevRect, popupRect);
         // The rect's min corner is used as the anchored position.
-        context.Popup.SetAnchoredPosition(popupRect.min);
+        context.Popup.SetAnchoredPosition(popupRect.min, Vector2.zero);
     }
 
     private bool IsValidWithPadding(ILayoutContext context, Rect rect, SRectOffset padding)
