@@ -6,6 +6,8 @@ public class ColorRenderer : MonoBehaviour
 {
     [NonSerialized]
     private List<Renderer> _renderers;
+    [NonSerialized]
+    private readonly Dictionary<Renderer, Material[]> _sharedMaterials = new();
 	public Color Color { get => _color; set => _color = value;}
 	public List<Renderer> Renderers => _renderers ??= new();
 	[SerializeField]
@@ -43,6 +45,7 @@ public class ColorRenderer : MonoBehaviour
         {
             // Reading materials creates per-renderer instances, so the shared materials stay
             // untinted.
+            _sharedMaterials.TryAdd(renderer, renderer.sharedMaterials);
             foreach (var material in renderer.materials)
             {
                 material.color = color;
@@ -55,7 +58,7 @@ public class ColorRenderer : MonoBehaviour
 		foreach (var renderer in Renderers)
 		{
 			// Swapping back to the shared materials drops the tinted instances.
-			renderer.materials = renderer.sharedMaterials;
+			if (_sharedMaterials.Remove(renderer, out var shared)) renderer.materials = shared;
 		}
 	}
 }

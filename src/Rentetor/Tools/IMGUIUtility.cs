@@ -43,11 +43,11 @@ namespace Rentetor.Tools
             Rect pixelRect = canvas.pixelRect;
 
             Rect imGuiRect = screenRect.ConvertToIMGUI(pixelRect);
-            Vector2 boxSize = GUI.skin.box.CalcSize(content);
+            Vector2 boxSize = UnityEngine.GUI.skin.box.CalcSize(content);
             Vector2 pos = imGuiRect.GetPositionByPivot(pivot);
 
             Rect boxRect = new Rect(Vector2.zero, boxSize).SetPositionByPivot(pivot, pos);
-            GUI.Box(boxRect, content);
+            UnityEngine.GUI.Box(boxRect, content);
             return boxRect;
         }
 
@@ -60,11 +60,11 @@ namespace Rentetor.Tools
             Vector2 pos = camera.WorldToScreenPoint(worldPosition);
             pos = new Vector2(pos.x, Screen.height - pos.y);
 
-            Vector2 boxSize = GUI.skin.box.CalcSize(content);
+            Vector2 boxSize = UnityEngine.GUI.skin.box.CalcSize(content);
             pos -= boxSize / 2;
 
             Rect boxRect = new Rect(pos, boxSize);
-            GUI.Box(boxRect, content);
+            UnityEngine.GUI.Box(boxRect, content);
             return boxRect;
         }
 
@@ -77,10 +77,10 @@ namespace Rentetor.Tools
             Vector2 pos = camera.WorldToScreenPoint(worldPosition);
             pos = new Vector2(pos.x, Screen.height - pos.y);
 
-            Vector2 boxSize = GUI.skin.button.CalcSize(content);
+            Vector2 boxSize = UnityEngine.GUI.skin.button.CalcSize(content);
             pos -= boxSize / 2;
 
-            return GUI.Button(new Rect(pos, boxSize), content);
+            return UnityEngine.GUI.Button(new Rect(pos, boxSize), content);
         }
 
         #region IntField
@@ -117,14 +117,14 @@ namespace Rentetor.Tools
 
                     if (value + changeAmount < minValue)
                     {
-                        Color backupColor = GUI.color;
-                        GUI.color = red;
+                        Color backupColor = UnityEngine.GUI.color;
+                        UnityEngine.GUI.color = red;
 
                         if (GUILayout.Button(new GUIContent(minValue.ToString(), "Min"),
                             GUILayout.ExpandWidth(false), GUILayout.MinWidth(30)))
                             value = minValue;
 
-                        GUI.color = backupColor;
+                        UnityEngine.GUI.color = backupColor;
                         continue;
                     }
 
@@ -151,14 +151,14 @@ namespace Rentetor.Tools
 
                     if (value + changeAmount > maxValue)
                     {
-                        Color backupColor = GUI.color;
-                        GUI.color = red;
+                        Color backupColor = UnityEngine.GUI.color;
+                        UnityEngine.GUI.color = red;
 
                         if (GUILayout.Button(new GUIContent(maxValue.ToString(), "Max"),
                             GUILayout.ExpandWidth(false), GUILayout.MinWidth(30)))
                             value = maxValue;
 
-                        GUI.color = backupColor;
+                        UnityEngine.GUI.color = backupColor;
                         continue;
                     }
 
@@ -223,12 +223,12 @@ namespace Rentetor.Tools
         #region Color
         public static void PushBackgroundColor(Color color)
         {
-            _previousBackgroundColor = GUI.backgroundColor;
-            GUI.backgroundColor = color;
+            _previousBackgroundColor = UnityEngine.GUI.backgroundColor;
+            UnityEngine.GUI.backgroundColor = color;
         }
         public static void PopBackgroundColor()
         {
-            GUI.backgroundColor = _previousBackgroundColor;
+            UnityEngine.GUI.backgroundColor = _previousBackgroundColor;
         }
         #endregion
 
@@ -249,7 +249,7 @@ namespace Rentetor.Tools
         }
         public static bool Toggle(string label, bool initialValue, PoolableWrapper<bool> value, params GUILayoutOption[] options)
         {
-            bool res = GUILayout.Toggle(initialValue, label, GUI.skin.button, options);
+            bool res = GUILayout.Toggle(initialValue, label, UnityEngine.GUI.skin.button, options);
             if (value != null)
                 value.value = res;
             return res != initialValue;
@@ -313,12 +313,12 @@ namespace Rentetor.Tools
             static Color _previousBackgroundColor;
             public BackgroundColorScope(Color color)
             {
-                _previousBackgroundColor = GUI.backgroundColor;
-                GUI.backgroundColor = color;
+                _previousBackgroundColor = UnityEngine.GUI.backgroundColor;
+                UnityEngine.GUI.backgroundColor = color;
             }
             public void Dispose()
             {
-                GUI.backgroundColor = _previousBackgroundColor;
+                UnityEngine.GUI.backgroundColor = _previousBackgroundColor;
             }
         }
         public struct ColorScope : IDisposable
@@ -326,12 +326,12 @@ namespace Rentetor.Tools
             static Color _previousColor;
             public ColorScope(Color color)
             {
-                _previousColor = GUI.color;
-                GUI.color = color;
+                _previousColor = UnityEngine.GUI.color;
+                UnityEngine.GUI.color = color;
             }
             public void Dispose()
             {
-                GUI.color = _previousColor;
+                UnityEngine.GUI.color = _previousColor;
             }
         }
         public struct BoxScope : IDisposable

@@ -48,8 +48,9 @@ namespace Rentetor.Tools {
 					else {
 						sb.Append( log.LogType.ToString() );
 						if ( log.Context.IsNotNull() ) {
-							sb.Append( " on [" ).Append( log.Context?.ToString() ?? "\"null\"" ).AppendLine( "]" );
+							sb.Append( " on [" ).Append( log.Context?.ToString() ?? "\"null\"" ).Append( "]" );
 						}
+						sb.AppendLine();
 
 						sb.AppendLine( log.Message ).AppendLine();
 					}

@@ -81,8 +81,8 @@ namespace Rentetor.Tools
 
         public void Dispose()
         {
-            // Nothing is logged when the counts are equal. The log object is not returned to its
-            // pool here.
+            // Nothing is logged when the counts are equal. The log object then goes back to its
+            // pool.
             if (Pooler.UsedCount != UsedCount)
             {
                 var count = Pooler.UsedCount - UsedCount;
@@ -97,6 +97,7 @@ namespace Rentetor.Tools
                         Debug.Log(message); break;
                 }
             }
+            StaticPooler<LogPooler>.Free(this);
         }
     }
 }

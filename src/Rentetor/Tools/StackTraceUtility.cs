@@ -7,10 +7,10 @@ namespace Rentetor.Tools
     public static class StackTraceUtility
     {
         /// <summary>
-        /// Keeps only frames whose text ends in a backslash-separated path to a .cs file with a
-        /// line number; frames without file information do not match.
+        /// Keeps only frames whose text ends in a backslash- or slash-separated path to a .cs file
+        /// with a line number; frames without file information do not match.
         /// </summary>
-        private static string _regexPattern = @"[\w+\.]*\.(?<class>\w+)\.(?<method>\w+).*\\(?<file>\w*.cs:\d*)";
+        private static string _regexPattern = @"[\w+\.]*\.(?<class>\w+)\.(?<method>\w+).*[\\/](?<file>\w*.cs:\d*)";
         private static Regex _regex = null;
         private static Regex Regex => _regex ?? (_regex = new Regex(_regexPattern));
 

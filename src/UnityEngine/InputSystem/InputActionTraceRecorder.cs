@@ -110,7 +110,7 @@ namespace UnityEngine.InputSystem
             string log = builder.ToString();
             Queue<string> q = _logs ??= new();
             q.Enqueue(log);
-            while (q.Count > _capacity && q.TryDequeue(out _)) ;
+            while (q.Count > _capacity && q.TryDequeue(out var _)) ;
             Debug.Log("[InputActionTrace]" + log);
             // Clears the cached text so the window rebuilds it on the next draw.
             _computedLogs = null;

@@ -588,7 +588,7 @@ namespace UnityEngine.InputSystem
       {
         using var _ = action.SafePoolControls(out var resolved);
         foreach (var control in resolved)
-          if (action.TryGetBindingForControl(control, out _, out var bindingIndex))
+          if (action.TryGetBindingForControl(control, out var _, out var bindingIndex))
           {
             var displayString = action.SafeGetBindingDisplayString(bindingIndex, options);
             if (!displayString.IsNullOrEmpty()) return displayString;

@@ -126,6 +126,10 @@ namespace UnityEngine
         {
             get
             {
+                if (s_platform.HasValue)
+                {
+                    return s_platform.Value;
+                }
                 if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                 {
                     return RuntimePlatform.WindowsPlayer;
@@ -174,6 +178,11 @@ namespace UnityEngine
             logMessageReceived?.Invoke(condition, stackTrace, type);
             logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
         }
+
+        // Stand-in only: plays another platform (null: the machine's OS again); Host.Reset clears it.
+        private static RuntimePlatform? s_platform;
+
+        internal static void SetPlatform(RuntimePlatform? platform) => s_platform = platform;
 
         internal static void SetFocus(bool focused)
         {

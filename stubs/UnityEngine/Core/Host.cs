@@ -121,6 +121,7 @@ namespace StandIn
             Screen.ResetScreen();
             Debug.ResetLogger();
             Application.SetFocus(true);
+            Application.SetPlatform(null);
             s_initializedAssemblies.Clear();
             Resetting?.Invoke();
         }

@@ -147,6 +147,13 @@ namespace StandIn
                     value = Activator.CreateInstance(type, true);
                     FillDefaults(value, depth + 1);
                 }
+                else if (!IsListType(type))
+                {
+                    // Without a parameterless constructor Unity still creates the object, with
+                    // no constructor run (as Instantiate does here).
+                    value = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+                    FillDefaults(value, depth + 1);
+                }
                 else
                 {
                     continue;

@@ -166,11 +166,11 @@ namespace Rentetor.Helpers.Coroutines
                 return CoroutineHelper.NoWaitForCoroutine;
             // The random suffix lets the same routine run several times under distinct keys.
             var name = $"{routine}_{RandHash()}";
-            var coroutine = RentetorCoroutine.Pool(routine, name, flags, yieldSpeed);
             // The uniqueness check matches names by the "routine_" prefix, so any running routine
             // with the same ToString counts.
             if (unique && IsRunning(routine))
                 return CoroutineHelper.NoWaitForCoroutine;
+            var coroutine = RentetorCoroutine.Pool(routine, name, flags, yieldSpeed);
             _routines[name] = coroutine;
             // The first step runs at once; a routine that ends on it returns the shared no-wait
             // value.

@@ -72,7 +72,7 @@ namespace Rentetor.Helpers.Coroutines
         {
             _done = true;
             var coroutine = _coroutine;
-            _coroutine = null;
+            Coroutine = null;
             if (coroutine == null || coroutine.HasEnded)
                 return;
             _coroutineCallback?.Invoke(this, coroutine);
@@ -88,6 +88,7 @@ namespace Rentetor.Helpers.Coroutines
             _done = true;
             Coroutine = null;
             _coroutineCallback = null;
+            AdditionalReset();
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ internal class PauseFSMStateController : StateController
 
     protected override void Deactivate()
     {
-        this.PauseFSM(!this._duringTransition);
+        this.PauseFSM(this._duringTransition);
     }
 
     protected override void CleanUp()

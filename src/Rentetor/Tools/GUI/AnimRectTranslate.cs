@@ -100,7 +100,7 @@ namespace Rentetor.Tools.GUI {
         private bool TryGetRectConstraint(out Rect constraint) {
             if(_loopRect.IsNull()) {
                 // A root object without a parent has no constraint.
-                constraint = transform.parent.GetWorldRect();
+                constraint = transform.parent.IsNotNull() ? transform.parent.GetWorldRect() : default;
                 return transform.parent.IsNotNull();
             }
             constraint = _loopRect.GetWorldRect();

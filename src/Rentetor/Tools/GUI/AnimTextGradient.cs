@@ -59,10 +59,10 @@ namespace Rentetor.Tools.GUI
 
         private void OnTick()
         {
-            if (_text == null) return;
+            // A duration of zero or less would divide by zero, so the animation pauses instead.
+            if (_text == null || _tickDuration <= 0) return;
 
-            // Position in the cycle, e.g. tick 20 with a duration of 15 gives 5/15 = 0.33. A
-            // duration of zero divides by zero.
+            // Position in the cycle, e.g. tick 20 with a duration of 15 gives 5/15 = 0.33.
             int frame = Tick.CurrentFrame % _tickDuration;
 
             var topLeft = _top.Evaluate((float)frame / _tickDuration);

@@ -302,6 +302,7 @@ namespace Rentetor.Tools.GUI
                 PerformImmediate();
             else
             {
+                InvokeCallback(ref _fadeInCallback);
                 State = EState.FadeOut;
                 CheckStates();
             }

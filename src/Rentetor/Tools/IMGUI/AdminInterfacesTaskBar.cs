@@ -31,7 +31,7 @@ namespace Rentetor.Tools.IMGUI
                 return;
 
             var controlId = GUIUtility.GetControlID(FocusType.Passive);
-            _windowRect = GUI.Window(controlId, _windowRect, Draw, _windowName);
+            _windowRect = UnityEngine.GUI.Window(controlId, _windowRect, Draw, _windowName);
         }
 
         void Draw(int windowId)
@@ -49,7 +49,7 @@ namespace Rentetor.Tools.IMGUI
             }
 
             // Make the window be draggable by the top title bar.
-            GUI.DragWindow(new Rect(0, 0, 10000, 20));
+            UnityEngine.GUI.DragWindow(new Rect(0, 0, 10000, 20));
         }
 #endregion
     }

@@ -130,9 +130,9 @@ namespace Rentetor.Tools.IMGUI
 
             // The skin is swapped for this window only and restored after, so other OnGUI code
             // keeps its own.
-            var storeSkin = GUI.skin;
+            var storeSkin = UnityEngine.GUI.skin;
             if (_newSkin != null)
-                GUI.skin = _newSkin;
+                UnityEngine.GUI.skin = _newSkin;
             BeforeOnGUI();
 
             // The window is laid out at the reference size and scaled to the screen. For example,
@@ -141,9 +141,9 @@ namespace Rentetor.Tools.IMGUI
             var ratioY = Screen.height / _screenSizeReference.y;
             GUIUtility.ScaleAroundPivot(new Vector2(ratioX, ratioY), Vector2.zero);
             var controlId = GUIUtility.GetControlID(FocusType.Passive);
-            _windowRect = GUI.Window(controlId, _windowRect, Draw, _windowName);
+            _windowRect = UnityEngine.GUI.Window(controlId, _windowRect, Draw, _windowName);
             AfterOnGUI();
-            GUI.skin = storeSkin;
+            UnityEngine.GUI.skin = storeSkin;
         }
         
         /// <summary>
@@ -184,7 +184,7 @@ namespace Rentetor.Tools.IMGUI
             GUILayout.EndScrollView();
 
             // Make the window be draggable by the top title bar.
-            GUI.DragWindow(new Rect(0, 0, 10000, 20));
+            UnityEngine.GUI.DragWindow(new Rect(0, 0, 10000, 20));
         }
 
         protected virtual void BeforeOnGUI()

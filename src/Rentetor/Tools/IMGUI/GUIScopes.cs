@@ -15,8 +15,8 @@ namespace Rentetor.Tools.IMGUI
         {
             // The value is captured at construction and restored on Dispose. Nested scopes must be
             // disposed in reverse order, or an outer value gets overwritten by a stale one.
-            _backup = GUI.enabled;
-            GUI.enabled = enabled;
+            _backup = UnityEngine.GUI.enabled;
+            UnityEngine.GUI.enabled = enabled;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Rentetor.Tools.IMGUI
         /// </summary>
         public void Dispose()
         {
-            GUI.enabled = _backup;
+            UnityEngine.GUI.enabled = _backup;
         }
 
         bool _backup = false;
@@ -42,8 +42,8 @@ namespace Rentetor.Tools.IMGUI
         public GUIColorScope(Color color)
         {
             // GUI.color tints both background and content of everything drawn until Dispose.
-            _backup = GUI.color;
-            GUI.color = color;
+            _backup = UnityEngine.GUI.color;
+            UnityEngine.GUI.color = color;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Rentetor.Tools.IMGUI
         /// </summary>
         public void Dispose()
         {
-            GUI.color = _backup;
+            UnityEngine.GUI.color = _backup;
         }
 
         Color _backup;
@@ -69,8 +69,8 @@ namespace Rentetor.Tools.IMGUI
         public GUIBackgroundColorScope(Color color)
         {
             // Tints only backgrounds. It combines with any GUI.color in effect.
-            _backup = GUI.backgroundColor;
-            GUI.backgroundColor = color;
+            _backup = UnityEngine.GUI.backgroundColor;
+            UnityEngine.GUI.backgroundColor = color;
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Rentetor.Tools.IMGUI
         /// </summary>
         public void Dispose()
         {
-            GUI.backgroundColor = _backup;
+            UnityEngine.GUI.backgroundColor = _backup;
         }
 
         Color _backup;

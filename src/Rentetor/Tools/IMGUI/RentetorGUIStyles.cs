@@ -35,7 +35,7 @@ namespace Rentetor.Tools.IMGUI
         /// All styles resolve against the current GUI.skin, so these getters belong inside OnGUI,
         /// and a skin swap changes what they return.
         /// </summary>
-        static GUISkin UsedSkin => GUI.skin;
+        static GUISkin UsedSkin => UnityEngine.GUI.skin;
 
         /// <summary>
         /// The style cache is valid only for this skin; switching skins clears it.
@@ -409,7 +409,7 @@ namespace Rentetor.Tools.IMGUI
                 if (!TryGetStyle(UsedSkin, styleName, out var gridStyle))
                 {
                     // Unnamed copy of the button, cached only for the current skin.
-                    var defaultStyle = GUI.skin.button;
+                    var defaultStyle = UnityEngine.GUI.skin.button;
                     gridStyle = new GUIStyle(defaultStyle);
                     AddStyle(UsedSkin, styleName, gridStyle);
                 }

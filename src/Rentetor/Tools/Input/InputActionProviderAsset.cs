@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Rentetor.Tools.Extensions;
 using Rentetor.Tools.Inputs;
 using Rentetor.Tools.Tables;
@@ -66,12 +67,12 @@ namespace Rentetor.Tools.Input
             var callback = this.OnChangeCallback;
             // Listening is renewed on every rebuild so that later edits to the referenced lists
             // mark the cache dirty again.
-            _actions.ListenValueRef(context: this, callback,
-                registeredListReference: ref _registeredActionListValue);
+            _actions.ListenValueRef(this, callback,
+                ref _registeredActionListValue, toggle: true);
 
-            _maps.ListenValueRef(context: this, callback, dequeueCallback: callback,
-                registeredListReference: ref _registeredMaps,
-                registeredListReferenceValue: ref _registeredMapListValue);
+            _maps.ListenValueRef(this, callback, callback,
+                ref _registeredMaps,
+                ref _registeredMapListValue, toggle: true);
 
             // Null refs, null lists and null entries are skipped. An action present both loose and
             // in a map is stored once.
@@ -91,12 +92,12 @@ namespace Rentetor.Tools.Input
             this._dirty = true;
 
             var callback = this.OnChangeCallback;
-            _actions.ListenValueRef(context: this, callback, forceRegister: false,
-                registeredListReference: ref _registeredActionListValue);
+            _actions.ListenValueRef(this, callback,
+                ref _registeredActionListValue, toggle: false);
 
-            _maps.ListenValueRef(context: this, callback, callback, forceRegister: false,
-                registeredListReference: ref _registeredMaps,
-                registeredListReferenceValue: ref _registeredMapListValue);
+            _maps.ListenValueRef(this, callback, callback,
+                ref _registeredMaps,
+                ref _registeredMapListValue, toggle: false);
         }
 
         private List<string> DebugAllActions()

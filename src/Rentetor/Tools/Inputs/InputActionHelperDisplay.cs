@@ -2,6 +2,7 @@ using Rentetor.Attributes;
 using Rentetor.Tools.ValueTarget;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.Localization;
 
 namespace Rentetor.Tools.Inputs

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Rentetor.Tools.Extensions;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Rentetor.Tools.Extensions;
 using Rentetor.Tools.PropertyDriver;
 using Rentetor.Tools.ValueTarget;

@@ -90,7 +90,7 @@ namespace Rentetor.Tools.Inputs
             {
                 m_RegisteredAction = action;
 
-                action.SafeRegisterPerform(OnPerformCallback);
+                action.SafeRegisterPerform(OnPerformCallback, true);
                 action.canceled += InputAction_canceled;
                 action.started += InputAction_started;
             }

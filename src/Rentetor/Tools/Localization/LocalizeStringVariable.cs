@@ -142,7 +142,7 @@ namespace Rentetor.Tools.Localization
         private void Register(bool toggle)
         {
             // Only variables that report changes are subscribed; others notify nothing.
-            if (_variable is not IVariableValueChanged valueChanged)
+            if (Variable is not IVariableValueChanged valueChanged)
                 return;
 
             if (toggle)

@@ -265,17 +265,18 @@ namespace Rentetor.Tools.Localization
 
             if (output == null) return found;
 
-            // The new target gets the handler's locale and the configured string as an argument,
-            // so its formatting can read the original's variables.
-            UsedLocalizedString.LocaleOverride = OverrideLocale;
-            if (output.Arguments == null)
+            // The new target gets the handler's locale (when it has one, else it keeps the locale
+            // an override entry set) and, when it is another string, the configured string as an
+            // argument, so its formatting can read the original's variables.
+            UsedLocalizedString.LocaleOverride = OverrideLocale ?? UsedLocalizedString.LocaleOverride;
+            if (output.Arguments == null && output != _localizedString)
             {
                 output.Arguments = new List<object>()
                 {
                     _localizedString
                 };
             }
-            else
+            else if (output != _localizedString)
             {
                 output.Arguments.Add(_localizedString);
             }
@@ -320,7 +321,7 @@ namespace Rentetor.Tools.Localization
                 return exception.Message;
             }
             var exceptionType = exception.GetType().Name;
-            var message = ErrorSmartFormat.LFormatSmart(
+            var message = ErrorSmartFormat.LFormatSmart<object>(
                 ErrorTypeToken, exceptionType,
                 EntryToken, result,
                 ExceptionToken, exception);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Rentetor.Attributes;
 using Rentetor.Tools.GUI;
+using Rentetor.Tools.ValueTarget;
 using Rentetor.Tools.Navigation.Internal;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,5 +1,6 @@
 using Rentetor.Tools.FSM;
 using Rentetor.Tools.Inputs;
+using Rentetor.Tools.ValueTarget;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Values;

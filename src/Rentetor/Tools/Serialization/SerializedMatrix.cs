@@ -133,6 +133,7 @@ namespace Rentetor.Tools.Serialization
         /// A null matrix reports a size of zero.
         /// </summary>
         public static Vector2Int GetSize<T>(this SerializedMatrix<T> matrix) => matrix?.Size ?? Vector2Int.zero;
+        public static Vector2Int GetSize<T>(this T[,] matrix) => matrix == null ? Vector2Int.zero : new Vector2Int(matrix.GetLength(0), matrix.GetLength(1));
         public static int GetArea<T>(this SerializedMatrix<T> matrix)
         {
             Vector2Int size = matrix.GetSize();

@@ -7,7 +7,7 @@ namespace Rentetor.Tools.Tables
     /// <summary>
     /// Table that stores collections of items as simple lists with no extra mapping needed. This allows for easy serialization directly in the inspector.
     /// </summary>
-    public class ListCollectionAsset<TAsset> : Tables.Generic.CollectionAsset<TAsset> where TAsset : Object
+    public class ListCollectionAsset<TAsset> : CollectionAsset<TAsset> where TAsset : Object
     {
         /// <summary>
         /// The serialized list is exposed directly as Collection, so changes through Collection
