@@ -26,6 +26,18 @@ namespace Rentetor.Tests
         public string DisplayName { get; set; }
     }
 
+    public class CoreLinkModule : LinkResolverModule
+    {
+        public string Id;
+        public string Text;
+
+        public override bool TryGetValue(string link, out Description result)
+        {
+            result = link == Id ? new Description(Text) : null;
+            return result != null;
+        }
+    }
+
     public enum CoreFruit
     {
         Apple,
@@ -195,6 +207,8 @@ namespace Rentetor.Tests
             Assert.Equal(new Rect(0, 0, 4, 4), new Rect(-5, 0, 4, 4).MoveIn(new Rect(0, 0, 10, 10)));
 
             Assert.Equal("FF000080", new Color(1, 0, 0, .5f).ToHex());
+            var matrix = Matrix4x4.TRS(new Vector3(1, 2, 3), Quaternion.identity, Vector3.one);
+            Assert.Equal(new Vector4(1, 2, 3, 2), matrix.Offset(new Vector4(0, 0, 0, 1)));
             var merged = new BoundsInt(0, 0, 0, 1, 1, 1).Merge(new BoundsInt(2, 2, 0, 1, 1, 1));
             Assert.Equal(new Vector3Int(3, 3, 1), merged.max);
 
@@ -406,8 +420,10 @@ namespace Rentetor.Tests
             tmp.text = "<link=\"fire\">Burn</link> and <link=\"ice\">Cold</link> then <link=\"fire\">Flame</link>";
             Frames(2);
             Assert.Equal(2, poolerComponent.Items.Count);
-            foreach (var item in poolerComponent.Items)
-                Assert.True(item.Rect.rect.width > 0);
+            var burn = tmp.textInfo.linkInfo[0];
+            var characters = tmp.textInfo.characterInfo;
+            float burnWidth = characters[burn.linkTextfirstCharacterIndex + burn.linkTextLength - 1].bottomRight.x - characters[burn.linkTextfirstCharacterIndex].topLeft.x;
+            Assert.Equal(burnWidth, poolerComponent.Items[0].Rect.rect.width, 3);
             Assert.True(poolerComponent.Items[0].Rect.position.x < poolerComponent.Items[1].Rect.position.x);
         }
 
@@ -421,10 +437,34 @@ namespace Rentetor.Tests
             Assert.True(text.TryGetLink(0, out LinkInfo link));
             var info = tmp.textInfo;
             int first = info.linkInfo[0].linkTextfirstCharacterIndex;
-            int lastLine = info.characterInfo[first + info.linkInfo[0].linkTextLength].lineNumber;
-            Assert.True(lastLine > info.characterInfo[first].lineNumber);
-            float height = Mathf.Abs(link.end.y - link.start.y);
-            Assert.True(height > info.lineInfo[0].lineHeight);
+            var firstChar = info.characterInfo[first];
+            var afterLink = info.characterInfo[first + info.linkInfo[0].linkTextLength];
+            Assert.True(afterLink.lineNumber > firstChar.lineNumber);
+            Assert.True(link.end.y >= firstChar.topLeft.y);
+            Assert.True(link.start.y <= afterLink.bottomLeft.y);
+        }
+
+        [Fact]
+        public void Job7_LinkResolverAsksModulesInOrder()
+        {
+            var first = ScriptableObject.CreateInstance<CoreLinkModule>();
+            first.Id = "fire";
+            first.Text = "Burns";
+            var second = ScriptableObject.CreateInstance<CoreLinkModule>();
+            second.Id = "fire";
+            second.Text = "Never reached";
+            var third = ScriptableObject.CreateInstance<CoreLinkModule>();
+            third.Id = "ice";
+            third.Text = "Freezes";
+            var resolver = ScriptableObject.CreateInstance<LinkResolver>();
+            Set(resolver, "_modules", new List<LinkResolverModule> { first, second, third });
+
+            Assert.True(resolver.TryGetLinkedText("fire", out Description fire));
+            Assert.Equal("Burns", fire.description);
+            Assert.True(resolver.TryGetLinkedText("ice", out Description ice));
+            Assert.Equal("Freezes", ice.description);
+            Assert.False(resolver.TryGetLinkedText("mud", out Description mud));
+            Assert.Null(mud);
         }
 
         // ---------------------------------------------------------------- job 8
@@ -467,15 +507,17 @@ namespace Rentetor.Tests
             int delayed = 0;
             SafeEditorUtility.DelayUpdateCall += () => delayed++;
             Assert.Equal(0, delayed);
-            Frames(2);
+            Frames(1);
+            Assert.Equal(1, delayed);
+            Frames(1);
             Assert.Equal(1, delayed);
 
             var resolution = new SScreenResolution(1920, 1080, FullScreenMode.FullScreenWindow, SScreenResolution.DontChangeRefreshRate);
             Assert.Equal("[1920x1080]FullScreenWindow", resolution.ToString());
-            ScreenResolutionUtility.SetResolutionAsync(resolution);
+            ScreenResolutionUtility.SetResolutionAsync(new SScreenResolution(1280, 720, FullScreenMode.Windowed, SScreenResolution.DontChangeRefreshRate));
+            Assert.Equal((1280, 720, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
+            Assert.True(ScreenResolutionUtility.TryGetApplyRoutine(out _));
             Frames(6);
-            Assert.Equal(1920, Screen.width);
-            Assert.Equal(1080, Screen.height);
             Assert.False(ScreenResolutionUtility.TryGetApplyRoutine(out _));
         }
 
@@ -534,6 +576,13 @@ namespace Rentetor.Tests
             string error = null;
             Assert.False(Validator.CheckList(new List<Object> { new GameObject("a"), null }, ref error));
             Assert.Equal("Has null elements !", error);
+
+            var asset = ScriptableObject.CreateInstance<LinkResolver>();
+            Resources.Register("Data/Resolver", asset);
+            var request = RentetorResources.LoadAsync<LinkResolver>("Data/Resolver");
+            Frames(1);
+            Assert.True(request.isDone);
+            Assert.Same(asset, request.asset);
 
             var host = new GameObject("Host").AddComponent<Image>();
             var clone = host.SafeInstantiate(host.gameObject);

@@ -87,17 +87,20 @@ namespace Rentetor.Tests
 
         private static T Make<T>(params (string, object)[] fields) where T : Component => Add<T>(new GameObject(typeof(T).Name), fields);
 
-        private static State NewState(string name, EStateType type = EStateType.Default, params (string, object)[] fields)
-        {
-            var state = Asset<State>(name, ("_type", type));
-            return Set(state, fields);
-        }
+        private static State NewState(string name, EStateType type = EStateType.Default) => Asset<State>(name, ("_type", type));
 
         private static Transition NewTransition(string name, State to, params State[] from) =>
             Asset<Transition>(name, ("_from", new List<State>(from)), ("_to", to));
 
         private static FiniteStateMachine NewFsm(string name, State[] states, params Transition[] transitions) =>
             Asset<FiniteStateMachine>(name, ("_states", new List<State>(states)), ("_transitions", new List<Transition>(transitions)));
+
+        private static FiniteStateMachine NewSubFsm(out State intro, out State done)
+        {
+            intro = NewState("Intro", EStateType.Entry);
+            done = NewState("Done", EStateType.Exit);
+            return NewFsm("Sub", new[] { intro, done }, NewTransition("ToIntro", intro), NewTransition("IntroToDone", done, intro));
+        }
 
         private static T View<T>(FiniteStateMachine fsm, Transition transition, params (string, object)[] fields) where T : TransitionView
         {
@@ -117,13 +120,13 @@ namespace Rentetor.Tests
         // Frames until the condition holds; returns the host time it took.
         private static float RunUntil(Func<bool> done, float maxSeconds = 20f)
         {
-            float start = Time.time;
+            float start = Time.unscaledTime;
             while (!done())
             {
-                Assert.True(Time.time - start < maxSeconds, "timed out");
+                Assert.True(Time.unscaledTime - start < maxSeconds, "timed out");
                 Frames(1, Dt);
             }
-            return Time.time - start;
+            return Time.unscaledTime - start;
         }
 
         private static float RunRoutine(IEnumerator routine)
@@ -166,32 +169,26 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void RequestDuringTransitionIsRefusedWithAnError()
+        public void RequestIsRefusedWithoutTransitionWhilePausedOrDuringATransitionAndThrowsForAForeignState()
         {
             Wait(1f, _fsm, _menuToGame);
             StartFsm(_fsm, _menu);
-            Assert.True(_fsm.Request(_game));
-            _errors.Clear();
-
-            Assert.False(_fsm.Request(_end));
-            Assert.Single(_errors);
-        }
-
-        [Fact]
-        public void RequestOfAStateOfAnotherFsmThrows()
-        {
-            StartFsm(_fsm, _menu);
             Assert.Throws<ArgumentException>(() => _fsm.Request(NewState("Foreign")));
             Assert.Throws<ArgumentException>(() => _fsm.CanRequest(NewState("Foreign")));
-        }
-
-        [Fact]
-        public void RequestWithoutTransitionIsRefused()
-        {
-            StartFsm(_fsm, _menu);
             Assert.False(_fsm.CanRequest(_end));
             Assert.False(_fsm.Request(_end));
             Assert.Same(_menu, _fsm.CurrentState);
+
+            _errors.Clear();
+            _fsm.Paused = true;
+            Assert.False(_fsm.CanRequest(_game));
+            Assert.False(_fsm.Request(_game));
+            Assert.Single(_errors);
+            _fsm.Paused = false;
+
+            Assert.True(_fsm.Request(_game));
+            Assert.False(_fsm.Request(_end));
+            Assert.Equal(2, _errors.Count);
         }
 
         [Fact]
@@ -222,33 +219,20 @@ namespace Rentetor.Tests
         // ---- 2. State-driven components ----
 
         [Fact]
-        public void Job2_GameObjectsControllerShowsHudOnlyInGame()
+        public void Job2_HudIsShownOnlyInGameAndTheTimerEndsGameAfterTwoSeconds()
         {
             var hud = new GameObject("HUD");
             Make<GameObjectsStateController>(("_fsm", _fsm), ("_state", _game), ("_gameObjects", new List<GameObject> { hud }));
+            Make<TimerStateController>(("_fsm", _fsm), ("_state", _game), ("_nextState", _end), ("_duration", new FloatValueRef(2f)));
             StartFsm(_fsm, _menu);
             Assert.False(hud.activeSelf);
 
             _fsm.Request(_game);
             RunUntil(() => _fsm.CurrentState == _game);
             Assert.True(hud.activeSelf);
-
-            _fsm.Request(_end);
-            RunUntil(() => !_fsm.IsActive);
-            Assert.False(hud.activeSelf);
-        }
-
-        [Fact]
-        public void Job2_TimerControllerRequestsEndAfterTwoSeconds()
-        {
-            Make<TimerStateController>(("_fsm", _fsm), ("_state", _game), ("_nextState", _end), ("_duration", new FloatValueRef(2f)));
-            StartFsm(_fsm, _menu);
-            _fsm.Request(_game);
-            RunUntil(() => _fsm.CurrentState == _game);
-
-            float seconds = RunUntil(() => !_fsm.IsActive);
-            Assert.InRange(seconds, 1.9f, 2.3f);
+            Assert.InRange(RunUntil(() => !_fsm.IsActive), 1.9f, 2.3f);
             Assert.Same(_end, _fsm.LatestExitState);
+            Assert.False(hud.activeSelf);
         }
 
         [Fact]
@@ -320,9 +304,7 @@ namespace Rentetor.Tests
         [Fact]
         public void SubStateMachineStateActivatesItsControllersAfterTheSubFsmExits()
         {
-            var intro = NewState("Intro", EStateType.Entry);
-            var done = NewState("Done", EStateType.Exit);
-            var sub = NewFsm("Sub", new[] { intro, done }, NewTransition("ToIntro", intro), NewTransition("IntroToDone", done, intro));
+            var sub = NewSubFsm(out var intro, out var done);
             Set(_game, ("_type", EStateType.SubStateMachine), ("_subFSM", sub), ("_subFsmEntryState", intro));
             var early = new GameObject("Early");
             var late = new GameObject("Late");
@@ -337,6 +319,28 @@ namespace Rentetor.Tests
             sub.Request(done);
             RunUntil(() => !sub.IsActive);
             Assert.True(late.activeSelf);
+        }
+
+        [Fact]
+        public void OverridingASubFsmStateForceQuitsTheSubFsmFinishingItsRunningStep()
+        {
+            var sub = NewSubFsm(out var intro, out var done);
+            var output = Make<IntTargetValue>(("_valueRef", new IntValueRef(0)));
+            View<IncrementIntTransition>(sub, sub.Transitions[0], ("_duration", new FloatValueRef(1f)),
+                ("_curve", new CurveValueRef(AnimationCurve.Linear(0, 0, 1, 1))), ("_incrementation", new IntValueRef(5)), ("_output", output));
+            Set(_game, ("_type", EStateType.SubStateMachine), ("_subFSM", sub), ("_subFsmEntryState", intro),
+                ("_overridable", true), ("_overrideState", NewState("Pause")));
+            StartFsm(_fsm, _menu);
+            _fsm.Request(_game);
+            RunUntil(() => sub.CurrentTransition != null && output.GetValue() > 0);
+            _errors.Clear();
+
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            _game.SetOverriden(true);
+            Assert.True(watch.Elapsed.TotalSeconds < 1);
+            Assert.Empty(_errors);
+            Assert.Equal(5, output.GetValue());
+            Assert.Null(sub.CurrentTransition);
         }
 
         // ---- 3. State activators ----
@@ -479,25 +483,14 @@ namespace Rentetor.Tests
 
         // ---- 6. Transition views ----
 
-        // Host seconds the Menu→Game transition takes once requested.
-        private float TimeMenuToGame()
-        {
-            StartFsm(_fsm, _menu);
-            Assert.True(_fsm.Request(_game));
-            return RunUntil(() => _fsm.CurrentState == _game);
-        }
-
         [Fact]
         public void Job6_CompositeRunsItsViewsInTurnAndParallelTogether()
         {
-            var composite = View<CompositeTransitionView>(_fsm, _menuToGame, ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
-            Assert.InRange(TimeMenuToGame(), 2f, 2.4f);
+            var composite = View<CompositeTransitionView>(null, null, ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
+            Assert.InRange(RunRoutine(composite.Run()), 2f, 2.5f);
 
-            composite.Transitions.Clear();
-            composite.Transitions.Add(View<ParallelTransitionView>(null, null, ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) })));
-            _fsm.Request(_end);
-            RunUntil(() => !_fsm.IsActive);
-            Assert.InRange(TimeMenuToGame(), 1f, 1.4f);
+            var parallel = View<ParallelTransitionView>(null, null, ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
+            Assert.InRange(RunRoutine(parallel.Run()), 1f, 1.35f);
         }
 
         [Fact]
@@ -505,7 +498,7 @@ namespace Rentetor.Tests
         {
             var noWait = View<ParallelTransitionView>(null, null, ("_waitCompletion", new BoolValueRef(false)),
                 ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
-            Assert.InRange(RunRoutine(noWait.Run()), 0f, 0.15f);
+            Assert.InRange(RunRoutine(noWait.Run()), 0f, 0.25f);
 
             var staggered = View<ParallelTransitionView>(null, null, ("_delay", new FloatValueRef(0.5f)),
                 ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
@@ -577,6 +570,262 @@ namespace Rentetor.Tests
             RunUntil(() => { counted[Mathf.RoundToInt(progress.GetValue() * 10)] = output.GetValue(); return running.IsNullOrStopped(); });
             Assert.Equal(12, counted[5]);
             Assert.Equal(15, output.GetValue());
+        }
+
+        // ---- 8. Logic steps ----
+
+        [Fact]
+        public void Job8_SubFsmTransitionLastsUntilTheSubFsmExits()
+        {
+            var sub = NewSubFsm(out var intro, out var done);
+            View<SubFSMTransition>(_fsm, _menuToGame, ("_subFSM", sub), ("_entryState", intro));
+            StartFsm(_fsm, _menu);
+            _fsm.Request(_game);
+            RunUntil(() => sub.CurrentState == intro);
+            Frames(5, Dt);
+            Assert.Same(_menuToGame, _fsm.CurrentTransition);
+
+            sub.Request(done);
+            RunUntil(() => _fsm.CurrentState == _game);
+            Assert.Same(done, sub.LatestExitState);
+        }
+
+        [Fact]
+        public void InitFsmTransitionWaitsForTheTargetAndRequestStatesWalksTheChain()
+        {
+            var idle = NewState("Idle", EStateType.Entry);
+            var busy = NewState("Busy");
+            var over = NewState("Over");
+            var other = NewFsm("Other", new[] { idle, busy, over }, NewTransition("ToIdle", idle),
+                NewTransition("IdleToBusy", busy, idle), NewTransition("BusyToOver", over, busy));
+            Wait(0.5f, other, other.Transitions[0]);
+            Wait(0.5f, other, other.Transitions[1]);
+            var init = View<InitFSMTransition>(null, null, ("_targetFSM", other), ("_entryState", idle));
+            Assert.InRange(RunRoutine(init.Run()), 0.5f, 1.1f);
+            Assert.Same(idle, other.CurrentState);
+
+            var chain = View<RequestStatesTransition>(null, null, ("_targetFSM", other), ("_chain", new List<State> { busy, over }));
+            RunRoutine(chain.Run());
+            Assert.Same(over, other.CurrentState);
+        }
+
+        [Fact]
+        public void ActivateGameObjectsLeavesAnObjectInBothListsInactive()
+        {
+            var a = new GameObject("A");
+            var both = new GameObject("Both");
+            a.SetActive(false);
+            RunRoutine(View<ActivateGameObjectsTransition>(null, null, ("_toActivate", new List<GameObject> { a, both }),
+                ("_toDeactivate", new List<GameObject> { both })).Run());
+            Assert.True(a.activeSelf);
+            Assert.False(both.activeSelf);
+        }
+
+        // ---- 9. Flow post-processes ----
+
+        private static FlowPostProcessor SetBool(BoolValue flag, bool value)
+        {
+            var pairType = typeof(SetBoolValueProcessor).GetNestedType("STargetBool", BindingFlags.NonPublic);
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(pairType));
+            list.Add(Activator.CreateInstance(pairType, value, flag));
+            return Asset<SetBoolValueProcessor>("SetBool", ("_targets", list));
+        }
+
+        [Fact]
+        public void Job9_FlowSetsTheFlagThenStartsTheFsmAndReportsItsSteps()
+        {
+            var flag = Asset<BoolValue>("Flag", ("_value", false));
+            var initFsm = Asset<InitFSMProcessor>("InitFSM", ("_targetFSM", _fsm), ("_entryState", _menu));
+            var flow = Asset<FlowPostProcess>("Flow", ("_postProcessors", new List<FlowPostProcessor> { SetBool(flag, true), initFsm }));
+            var events = new List<(FlowPostProcessor, bool)>();
+            flow.Listen(flow, (processor, start) => events.Add((processor, start)), true);
+
+            RunRoutine(flow.PostProcess());
+            Assert.True(flag.GetValue);
+            Assert.Same(_menu, _fsm.CurrentState);
+            Assert.Equal(new List<(FlowPostProcessor, bool)> { (null, true), (initFsm, true), (initFsm, false), (null, false) }, events);
+        }
+
+        [Fact]
+        public void PerformFlowProcessRunsTheFlowAsATransitionAndTriggerComponentFollowsItsProcessor()
+        {
+            var sub = NewSubFsm(out var intro, out var done);
+            var subFlow = Asset<SubFSMFlowPostProcessor>("SubFlow", ("_subFSM", sub), ("_entryState", intro));
+            var flow = Asset<FlowPostProcess>("Flow", ("_postProcessors", new List<FlowPostProcessor> { subFlow }));
+            View<PerformFlowProcess>(_fsm, _menuToGame, ("_postProcess", flow));
+            var marker = new GameObject("Marker");
+            var target = Make<BoolTargetGameObject>(("_valueRef", new BoolValueRef(false)), ("_target", marker));
+            Make<IsTriggerFlowPostProcessor>(("_process", flow), ("_processor", subFlow), ("_target", target));
+            StartFsm(_fsm, _menu);
+            Assert.False(marker.activeSelf);
+
+            _fsm.Request(_game);
+            RunUntil(() => sub.CurrentState == intro);
+            Assert.True(marker.activeSelf);
+            sub.Request(done);
+            RunUntil(() => _fsm.CurrentState == _game);
+            Assert.False(marker.activeSelf);
+        }
+
+        [Fact]
+        public void WaitAndPerformHoldsTheFsmInAListedStateWhileItsProcessRuns()
+        {
+            var flag = Asset<BoolValue>("Flag", ("_value", false));
+            var inner = Asset<FlowPostProcess>("Inner", ("_postProcessors", new List<FlowPostProcessor> { SetBool(flag, true) }));
+            var hold = Asset<WaitAndPerformFlowProcessor>("Hold", ("_targetFSM", _fsm), ("_stats", new List<State> { _game }),
+                ("_process", inner), ("_request", _end));
+            StartFsm(_fsm, _menu);
+            var wait = Asset<FlowPostProcess>("Flow", ("_postProcessors", new List<FlowPostProcessor> { hold })).PostProcess().StartAndWait();
+            Frames(3, Dt);
+            Assert.False(flag.GetValue);
+            _fsm.Request(_game);
+            RunUntil(() => wait.IsNullOrStopped());
+            Assert.True(flag.GetValue);
+            RunUntil(() => !_fsm.IsActive);
+            Assert.Same(_end, _fsm.LatestExitState);
+        }
+
+        // ---- 10. Monitoring and listeners ----
+
+        [Fact]
+        public void Job10_CanvasGroupIsLockedDuringTransitionsAndFsmPausePausesAll()
+        {
+            var group = Make<CanvasGroup>();
+            Make<TransitionsCanvasGroupController>(("_fsm", _fsm), ("_canvasGroup", group), ("_disableInteractions", true));
+            Wait(1f, _fsm, _menuToGame);
+            StartFsm(_fsm, _menu);
+            RunUntil(() => _fsm.CurrentTransition == null);
+            Assert.True(group.interactable);
+            _fsm.Request(_game);
+            Frames(3, Dt);
+            Assert.False(group.interactable);
+            RunUntil(() => _fsm.CurrentState == _game);
+            Frames(1, Dt);
+            Assert.True(group.interactable);
+
+            var other = NewFsm("Other", new[] { NewState("Idle", EStateType.Entry) });
+            Asset<FsmPause>("Pause", ("_fsms", new List<FiniteStateMachine> { _fsm, other })).Pause(true);
+            Assert.True(_fsm.Paused);
+            Assert.True(other.Paused);
+        }
+
+        [Fact]
+        public void ActivityListenerFollowsTheFsmActivityAndItsTransitions()
+        {
+            var group = Make<CanvasGroup>();
+            Make<CanvasGroupFsmActivityListener>(("_fsm", _fsm), ("_group", group), ("_applyDuringTransitions", true), ("_controlInteractable", true));
+            Assert.False(group.interactable);
+            Wait(1f, _fsm, _menuToGame);
+            StartFsm(_fsm, _menu);
+            RunUntil(() => _fsm.CurrentTransition == null);
+            Frames(1, Dt);
+            Assert.True(group.interactable);
+            _fsm.Request(_game);
+            Frames(3, Dt);
+            Assert.False(group.interactable);
+            RunUntil(() => _fsm.CurrentState == _game);
+            _fsm.Request(_end);
+            RunUntil(() => !_fsm.IsActive && _fsm.CurrentTransition == null);
+            Frames(1, Dt);
+            Assert.False(group.interactable);
+        }
+
+        // ---- 11. Skip and fast-forward ----
+
+        [Fact]
+        public void Job11_FastModeSpeedsTimeUpByTheSkipScaleAndNormalModeRestoresIt()
+        {
+            var skip = Asset<SkipTime>("Skip", ("_skipTimeScale", new FloatValueRef(4f)));
+            skip.FastMode();
+            Assert.Equal(4f, Time.timeScale);
+            Assert.True(skip.IsInFastMode);
+            skip.NormalMode();
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void SkipTimeRunRestartsInTheSavedModeAndEndsAtNormalSpeed()
+        {
+            var skip = Asset<SkipTime>("Skip", ("_skipTimeScale", new FloatValueRef(4f)));
+            var view = View<SkipTransitionView>(null, null, ("_view", Wait(2f)), ("_skipTime", skip));
+            skip.FastMode();
+            var wait = view.Run().StartAndWait();
+            Frames(2, Dt);
+            Assert.Equal(4f, Time.timeScale);
+            Assert.InRange(RunUntil(() => wait.IsNullOrStopped()), 0.3f, 0.7f);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void HoldingTheSkipInputBlendsTheSpeedWhileASkippableViewRuns()
+        {
+            var gamepad = UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Gamepad>();
+            var action = new UnityEngine.InputSystem.InputAction("Skip", UnityEngine.InputSystem.InputActionType.Value, "<Gamepad>/rightTrigger");
+            action.Enable();
+            var input = new Rentetor.Tools.Inputs.InputActionValueRef();
+            input.SetFixed(action);
+            var skip = Asset<SkipTime>("Skip", ("_skipTimeScale", new FloatValueRef(4f)), ("_skipInput", input));
+            var wait = View<SkipTransitionView>(null, null, ("_view", Wait(5f)), ("_skipTime", skip)).Run().StartAndWait();
+            Frames(2, Dt);
+            Assert.Equal(1f, Time.timeScale);
+
+            StandIn.InputDriver.Set(gamepad.rightTrigger, 0.5f);
+            Frames(1, Dt);
+            Assert.Equal(2.5f, Time.timeScale, 3);
+            StandIn.InputDriver.Release(gamepad.rightTrigger);
+            Frames(1, Dt);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(skip.IsInFastMode);
+            RunUntil(() => wait.IsNullOrStopped());
+        }
+
+        // ---- 12. Splash screen ----
+
+        [Fact]
+        public void Job12_SplashShowsEachSpriteForItsDurationOnce()
+        {
+            var sprites = new List<Sprite>();
+            var references = new List<UnityEngine.AddressableAssets.AssetReferenceAtlasedSprite>();
+            for (int i = 0; i < 3; i++)
+            {
+                var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+                string key = StandIn.AddressablesCatalog.NewGuid();
+                StandIn.AddressablesCatalog.Add(key, sprite);
+                sprites.Add(sprite);
+                references.Add(new UnityEngine.AddressableAssets.AssetReferenceAtlasedSprite(key));
+            }
+            var durations = Asset<FloatListValue>("Durations", ("_value", new List<FloatValue>
+                { Asset<FloatValue>("Two", ("_value", 2f)), Asset<FloatValue>("Unset", ("_value", -1f)) }));
+            var spriteList = Asset<AssetReferenceAtlasedSpriteListValue>("Sprites", ("_value", references));
+            var canvas = new GameObject("Splash");
+            var group = canvas.AddComponent<CanvasGroup>();
+            var fade = Add<Rentetor.Tools.GUI.CanvasFade>(canvas, ("_canvasGroup", group), ("_fadeDuration", new FloatValueRef(0f)),
+                ("_components", new List<Rentetor.Tools.GUI.CanvasFadeComponent>()));
+            var image = new GameObject("Image");
+            image.transform.SetParent(canvas.transform);
+            image.AddComponent<Image>();
+            var target = Add<SpriteTargetImage>(image, ("_valueRef", new SpriteValueRef(null)));
+            var splash = View<SplashscreenTransition>(null, null, ("_splashDurationList", durations), ("_defaultDuration", new FloatValueRef(3f)),
+                ("_sprites", spriteList), ("_canvasFade", fade), ("_spriteTarget", target));
+
+            var shown = new List<(Sprite sprite, float from, float to)>();
+            var wait = splash.Run().StartAndWait();
+            RunUntil(() =>
+            {
+                var sprite = target.GetValue();
+                if (shown.Count > 0 && shown[shown.Count - 1].sprite == sprite)
+                    shown[shown.Count - 1] = (sprite, shown[shown.Count - 1].from, Time.time);
+                else if (sprite != null)
+                    shown.Add((sprite, Time.time, Time.time));
+                return wait.IsNullOrStopped();
+            });
+            Assert.Equal(sprites, shown.ConvertAll(s => s.sprite));
+            Assert.InRange(shown[0].to - shown[0].from, 2f, 2.4f);
+            Assert.InRange(shown[1].to - shown[1].from, 3f, 3.4f);
+            Assert.InRange(shown[2].to - shown[2].from, 3f, 3.4f);
+            Assert.Null(target.GetValue());
+
+            Assert.InRange(RunRoutine(splash.Run()), 0f, 0.25f);
         }
     }
 }

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Rentetor.Tools;
+using Rentetor.Tools.ContextualizedText;
 using Rentetor.Tools.Localization;
+using Rentetor.Tools.References;
+using Rentetor.Tools.Reporting;
 using StandIn;
 using TMPro;
 using UnityEngine;
@@ -10,6 +13,8 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.SmartFormat;
 using UnityEngine.Localization.SmartFormat.Core.Extensions;
+using UnityEngine.Localization.SmartFormat.Core.Formatting;
+using UnityEngine.Localization.SmartFormat.PersistentVariables;
 using Xunit;
 
 namespace Rentetor.Tests
@@ -94,7 +99,7 @@ namespace Rentetor.Tests
         public void LocalizeTMP_EmptyEntryWithIgnoreKeepsTheTextAndRaisesTheEmptyFlag()
         {
             LocalizationSetup.AddString("UI", "en", "blank", "");
-            var _ = LocalizationSettings.StringDatabase.MissingTranslationState = 0;
+            LocalizationSettings.StringDatabase.MissingTranslationState = 0;
             var go = new GameObject("Label");
             var tmp = go.AddComponent<TextMeshProUGUI>();
             var empty = Add<Rentetor.Tools.ValueTarget.BoolTargetGameObject>(new GameObject("Empty"), ("_valueRef", new Values.BoolValueRef(false)));
@@ -172,12 +177,12 @@ namespace Rentetor.Tests
             Shared("attack").Metadata.AddMetadata(new VariableValueOverrideEntry(weapon, "{key}_{weapon}", "key"));
 
             var handler = new LocalizedStringHandler("UI", "attack") { SupportOverrides = true };
-            var value = new UnityEngine.Localization.SmartFormat.PersistentVariables.StringVariable { Value = "sword" };
+            var value = new StringVariable { Value = "sword" };
             handler.Add("weapon", value);
             Assert.Equal("Slash", handler.GetLocalizedString(false));
 
             var other = new LocalizedStringHandler("UI", "attack") { SupportOverrides = true };
-            other.Add("weapon", new UnityEngine.Localization.SmartFormat.PersistentVariables.StringVariable { Value = "axe" });
+            other.Add("weapon", new StringVariable { Value = "axe" });
             Assert.Equal("Attack", other.GetLocalizedString(false));
         }
 
@@ -214,14 +219,30 @@ namespace Rentetor.Tests
         }
 
         [Fact]
+        public void Variables_StyleAndLinkOfTheVariableComponentWrapItsValue()
+        {
+            AddFormatters(new TMPLinkableFormatter(), new TMPStyleFormatter(), new WrapperLocalizable(), new LocalizableFormatter());
+            var variable = Add<LocalizeStringVariable>(new GameObject("n"), ("_key", "n"), ("_format", new SFormat(true, null)));
+            variable.SetValue(3);
+            variable.SetStyle("Title");
+            var handler = new LocalizedStringHandler("UI", "count");
+            LocalizationSetup.AddString("UI", "en", "count", "x{n}");
+            handler.Add(variable.Key, variable);
+            Assert.Equal("x<style=Title>3</style>", handler.GetLocalizedString(false));
+
+            variable.SetValue(Burn);
+            Assert.Equal("x<style=Title><nobr><link=Burn>Burn</link></nobr></style>", handler.GetLocalizedString(false));
+        }
+
+        [Fact]
         public void Variables_SwappingAPooledValueUnsubscribesFromIt()
         {
             var variable = Add<LocalizeStringVariable>(new GameObject("n"), ("_key", "n"));
             int changes = 0;
             variable.ValueChanged += _ => changes++;
             variable.SetValue(3);
-            var pooled = (UnityEngine.Localization.SmartFormat.PersistentVariables.Variable<int>)variable.Variable;
-            variable.SetPersistentVariable(new UnityEngine.Localization.SmartFormat.PersistentVariables.IntVariable());
+            var pooled = (Variable<int>)variable.Variable;
+            variable.SetPersistentVariable(new IntVariable());
             changes = 0;
             pooled.Value = 9;
             Assert.Equal(0, changes);
@@ -255,7 +276,7 @@ namespace Rentetor.Tests
             AddFormatters(new RomanIntegerFormatter());
             Assert.Equal("mcmxciv", "{0:roman}".LFormatSmart((object)1994));
             Assert.Equal("", "{0:r}".LFormatSmart((object)0));
-            Assert.Throws<UnityEngine.Localization.SmartFormat.Core.Formatting.FormattingException>(() => "{0:r}".LFormatSmart((object)5L));
+            Assert.Throws<FormattingException>(() => "{0:r}".LFormatSmart((object)5L));
         }
 
         [Fact]
@@ -271,9 +292,30 @@ namespace Rentetor.Tests
         {
             AddFormatters(new TMPLinkableFormatter(), new TMPStyleFormatter(), new WrapperLocalizable());
             var fire = new Linkable { Link = "fire", Item = "Fire" };
-            Assert.Equal("<nobr><link=fire>Fire</link></nobr>", "{0:link}".LFormatSmart((object)fire));
+            Assert.Equal("<nobr><link=fire>Fire</link></nobr>", "{0}".LFormatSmart((object)fire));
             Assert.Equal("<style=Title><nobr><link=fire>Fire</link></nobr></style>",
                 "{0}".LFormatSmart((object)new Stylisable { StyleName = "Title", Item = fire }));
+        }
+
+        [Fact]
+        public void Formatters_FormatterAssetTriesItsFormattersInOrderAndNamelessOnesForAnyName()
+        {
+            var asset = ScriptableObject.CreateInstance<LocalizationFormatterAsset>();
+            Set(asset, ("_names", new[] { "case" }), ("_formatters", new List<IFormatter>
+            {
+                new RomanIntegerFormatter { Names = new[] { "other" } },
+                new WrapperLocalizable(),
+                new UpperStringFormatter { Names = new[] { "case" } },
+                new LowerStringFormatter { Names = new[] { "case" } },
+            }));
+            string guid = StandIn.AddressablesCatalog.NewGuid();
+            StandIn.AddressablesCatalog.Add(guid, asset);
+            Smart.FormatterExtensions.Add(Set(new LocalizationFormatterAssetReference(),
+                ("_assetRef", new UnityEngine.AddressableAssets.AssetReferenceT<LocalizationFormatterAsset>(guid))));
+
+            Assert.Equal("ABC", "{0:case}".LFormatSmart((object)"abc"));
+            Assert.Equal("ABC", "{0:case}".LFormatSmart((object)new Linkable { Item = "abc" }));
+            Assert.Throws<FormattingException>(() => "{0:case}".LFormatSmart((object)""));
         }
 
         // ---- 5. the project's sources ----
@@ -310,7 +352,7 @@ namespace Rentetor.Tests
         [Fact]
         public void Sources_ReferenceTableSourceResolvesAReferencedObject()
         {
-            var hero = ScriptableObject.CreateInstance<Rentetor.Tools.References.GameObjectReference>();
+            var hero = ScriptableObject.CreateInstance<GameObjectReference>();
             hero.SetObject(new GameObject("Bob"));
             var entries = NewEntries(typeof(LocalizationReferenceTableSource), ("item", hero));
             AddSources(Set(new LocalizationReferenceTableSource(), ("_entries", entries)));
@@ -319,7 +361,7 @@ namespace Rentetor.Tests
         }
 
         // The source's private SEntry list, filled as the inspector would.
-        private static object NewEntries(Type owner, params (string key, Rentetor.Tools.References.Reference reference)[] items)
+        private static object NewEntries(Type owner, params (string key, Reference reference)[] items)
         {
             var entryType = owner.GetNestedType("SEntry", BindingFlags.NonPublic);
             var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
@@ -334,28 +376,29 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Sources_SourceAssetTriesItsSourcesInOrder()
+        public void Sources_SourceAssetLoadedThroughItsReferenceTriesItsSourcesInOrder()
         {
-            var first = ScriptableObject.CreateInstance<Rentetor.Tools.References.GameObjectReference>();
-            first.SetObject(new GameObject("First"));
-            var second = ScriptableObject.CreateInstance<Rentetor.Tools.References.GameObjectReference>();
-            second.SetObject(new GameObject("Second"));
-            var asset = ScriptableObject.CreateInstance<LocalizationSourceAsset>();
-            Set(asset, ("_sources", new List<ISource>
+            var first = ScriptableObject.CreateInstance<Reference<string>>();
+            first.SetObject("Bob");
+            var second = ScriptableObject.CreateInstance<Reference<string>>();
+            second.SetObject("Ann");
+            var asset = Set(ScriptableObject.CreateInstance<LocalizationSourceAsset>(), ("_sources", new List<ISource>
             {
-                Set(new LocalizationReferenceTableSource(), ("_entries", NewEntries(typeof(LocalizationReferenceTableSource), ("item", first)))),
-                Set(new LocalizationReferenceTableSource(), ("_entries", NewEntries(typeof(LocalizationReferenceTableSource), ("item", second), ("other", second)))),
+                Set(new LocalizationReferenceTableSource(), ("_entries", NewEntries(typeof(LocalizationReferenceTableSource), ("hero", first)))),
+                Set(new LocalizationReferenceTableSource(), ("_entries", NewEntries(typeof(LocalizationReferenceTableSource), ("hero", second), ("friend", second)))),
             }));
-            AddSources(asset);
-            Assert.Equal("First Second", "{item.name} {other.name}".LFormatSmart());
+            string guid = StandIn.AddressablesCatalog.NewGuid();
+            StandIn.AddressablesCatalog.Add(guid, asset);
+            AddSources(Set(new LocalizationSourceAssetReference(), ("_assetRef", new UnityEngine.AddressableAssets.AssetReferenceT<LocalizationSourceAsset>(guid))));
+            Assert.Equal("Hi Bob and Ann", "Hi {hero} and {friend}".LFormatSmart());
         }
 
         [Fact]
         public void Sources_FallbackSourceWrapsWhatALaterSourceResolves()
         {
-            var weapon = ScriptableObject.CreateInstance<Rentetor.Tools.References.Reference<string>>();
+            var weapon = ScriptableObject.CreateInstance<Reference<string>>();
             weapon.SetObject("Sword");
-            var hero = ScriptableObject.CreateInstance<Rentetor.Tools.References.GameObjectReference>();
+            var hero = ScriptableObject.CreateInstance<GameObjectReference>();
             hero.SetObject(new GameObject("Bob"));
             AddSources(Set(new FallbackSource(), ("_format", new SFormat(true, "kw"))),
                 Set(new LocalizationReferenceTableSource(), ("_entries", NewEntries(typeof(LocalizationReferenceTableSource), ("hero", hero), ("weapon", weapon)))));
@@ -363,20 +406,324 @@ namespace Rentetor.Tests
             Assert.Equal("<style=kw><nobr><link=.weapon>Sword</link></nobr></style>", "{hero.weapon}".LFormatSmart());
         }
 
+        // A keyword text source over name and description tables of keyword assets.
+        private KeywordsTextSource KeywordTextSource(List<string> prefixes, List<string> suffixes, params string[] ids)
+        {
+            var keywords = new List<ContextualizableKeyword>();
+            var names = new Rentetor.Tools.Generic.SerializedDictionary<KeywordAsset, LocalizedStringHandler>();
+            var descriptions = new Rentetor.Tools.Generic.SerializedDictionary<KeywordAsset, LocalizedStringHandler>();
+            var table = Set(ScriptableObject.CreateInstance<KeywordsTable>(), ("_keywords", keywords));
+            foreach (var id in ids)
+            {
+                keywords.Add(new ContextualizableKeyword(id, id.ToUpperInvariant(), null));
+                var asset = Set(ScriptableObject.CreateInstance<KeywordAsset>(), ("_table", table), ("_uniqueId", id));
+                LocalizationSetup.AddString("Keywords", "en", id + "/name", "Name of " + id);
+                LocalizationSetup.AddString("Keywords", "en", id + "/desc", "Text of " + id);
+                names[asset] = new LocalizedStringHandler("Keywords", id + "/name");
+                descriptions[asset] = new LocalizedStringHandler("Keywords", id + "/desc");
+            }
+            var nameTable = Set(ScriptableObject.CreateInstance<KeywordsTextTable>(), ("_entries", names));
+            var descTable = Set(ScriptableObject.CreateInstance<KeywordsTextTable>(), ("_entries", descriptions));
+            var selectors = Set(new SelectorProvider<KeywordAsset>(), ("_idFormat", false),
+                ("_selectorPrefix", prefixes), ("_selectorSuffix", suffixes), ("_removes", new List<string>()));
+            return Set(new KeywordsTextSource(), ("_selectors", selectors), ("_default", nameTable),
+                ("_tables", new Rentetor.Tools.Generic.SerializedDictionary<string, KeywordsTextTable> { ["desc"] = descTable }),
+                ("_format", new SFormat(true, "kw")), ("_overrideFormat", new Rentetor.Tools.Generic.SerializedDictionary<string, SFormat> { ["desc"] = new SFormat(false, null) }));
+        }
+
+        [Fact]
+        public void Sources_TextTableSourceGivesTheKeywordTextStyledAndLinked()
+        {
+            AddSources(new SkipSelector(), KeywordTextSource(new List<string>(), new List<string>(), "fire", "ice"));
+            AddFormatters(new LocalizableFormatter(), new TMPLinkableFormatter(), new TMPStyleFormatter(), new WrapperLocalizable());
+            Assert.Equal("<style=kw><nobr><link=fire>Name of fire</link></nobr></style>", "{Fire}".LFormatSmart());
+            Assert.Equal("Text of ice", "{ice.desc}".LFormatSmart());
+        }
+
+        [Fact]
+        public void Sources_SelectorProviderConsumesPrefixAndSuffixSelectors()
+        {
+            AddSources(new SkipSelector(), KeywordTextSource(new List<string> { "kw" }, new List<string> { "effect", "card" }, "fire.card"));
+            AddFormatters(new LocalizableFormatter(), new TMPLinkableFormatter(), new TMPStyleFormatter(), new WrapperLocalizable());
+            Assert.Equal("<style=kw><nobr><link=fire.card>Name of fire.card</link></nobr></style>", "{fire.card}".LFormatSmart());
+            Assert.Equal("<style=kw><nobr><link=fire.card>Name of fire.card</link></nobr></style>", "{kw.fire.card}".LFormatSmart());
+            Assert.Equal("Text of fire.card", "{kw.fire.desc}".LFormatSmart());
+        }
+
+        // ---- 6. input bindings in text ----
+
+        [Fact]
+        public void Inputs_ActionBindingIsShownAndFollowsARebind()
+        {
+            UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Keyboard>();
+            var inputs = ScriptableObject.CreateInstance<UnityEngine.InputSystem.InputActionAsset>();
+            var jump = UnityEngine.InputSystem.InputActionSetupExtensions.AddAction(
+                UnityEngine.InputSystem.InputActionSetupExtensions.AddActionMap(inputs, "Player"), "Jump", binding: "<Keyboard>/space");
+            inputs.Enable();
+            AddSources(new SkipSelector(), Set(new LocalizationInputActionSource(), ("_inputs", inputs), ("_selector", Key("inputs")),
+                ("_device", Key("device")), ("_interaction", Key("interactions")), ("_validSelector", Key("valid")), ("_enabledSelector", Key("enabled"))));
+            AddFormatters(new LocalizationInputActionFormatter { SplitChar = '/' });
+            LocalizationSetup.AddString("UI", "en", "jump", "Jump: {inputs.Player.Jump}");
+
+            var go = new GameObject("Label");
+            var tmp = go.AddComponent<TextMeshProUGUI>();
+            Add<LocalizeTMP>(go, ("_tmp", tmp), ("_stringHandler", new LocalizedStringHandler("UI", "jump")));
+            Frames(1);
+            Assert.Equal("Jump: <style=\"input\">Space</style>", tmp.text);
+
+            UnityEngine.InputSystem.InputActionRebindingExtensions.ApplyBindingOverride(jump, 0, "<Keyboard>/enter");
+            Frames(1);
+            Assert.Equal("Jump: <style=\"input\">Enter</style>", tmp.text);
+
+            Assert.Equal("True True", "{inputs.Player.Jump.valid} {inputs.Jump.enabled}".LFormatSmart());
+            Assert.Equal("Keyboard", "{inputs.Player.Jump.device.name}".LFormatSmart());
+            Assert.Equal("Press <style=\"input\">Enter</style>", "{inputs.Player.Jump:Press {}/Unbound}".LFormatSmart());
+            jump.Disable();
+            UnityEngine.InputSystem.InputActionRebindingExtensions.ApplyBindingOverride(jump, 0, "");
+            Assert.Equal("Unbound", "{inputs.Player.Jump:Press {}/Unbound}".LFormatSmart());
+        }
+
+        // ---- 7. table tags and metadata ----
+
+        [Fact]
+        public void Tags_TaggingAnEntryFindsItByTagAndRemovingDropsIt()
+        {
+            LocalizationSetup.AddString("UI", "en", "old", "Old");
+            var table = LocalizationSetup.GetOrCreateSharedTableData("UI");
+            var entry = table.GetEntry("old");
+
+            table.AddTag<TrashTag>(entry);
+            Assert.Equal(new[] { "old" }, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(table.EntriesWithTag<TrashTag>(), e => e.Key)));
+            Assert.True(entry.IsIgnoredByTags());
+            Assert.True(new LocalizedStringHandler("UI", "old").IsIgnoredByTags());
+
+            table.RemoveTag<TrashTag>(entry);
+            Assert.Empty(table.EntriesWithTag<TrashTag>());
+            Assert.False(table.Metadata.HasMetadata<TrashTag>());
+            Assert.False(entry.IsIgnoredByTags());
+        }
+
+        [Fact]
+        public void Tags_FlagsAreSetAsAWholeOrThroughAnOperation()
+        {
+            var handler = new LocalizedStringHandler("UI", "greet");
+            handler.SetTagFlags(EEntryTagFlags.Trash | EEntryTagFlags.IsSmart);
+            Assert.Equal(EEntryTagFlags.Trash | EEntryTagFlags.IsSmart, handler.GetTagFlags());
+
+            handler.SetTagFlags(new SFlagsOperation<EEntryTagFlags>(EFlagsOperation.Add, EEntryTagFlags.EmptyIsValid));
+            handler.SetTagFlags(new SFlagsOperation<EEntryTagFlags>(EFlagsOperation.Remove, EEntryTagFlags.Trash));
+            Assert.Equal(EEntryTagFlags.IsSmart | EEntryTagFlags.EmptyIsValid, handler.GetTagFlags());
+
+            handler.SetTagFlags(EEntryTagFlags.None);
+            Assert.Equal(EEntryTagFlags.None, handler.GetTagFlags());
+        }
+
+        // An id tag as a game declares them (the project has only the abstract base).
+        public sealed class CharacterTag : IdTag
+        {
+        }
+
+        [Fact]
+        public void Tags_IdTagsAreSharedByEntriesOfTheSameId()
+        {
+            LocalizationSetup.AddString("UI", "en", "a", "A");
+            LocalizationSetup.AddString("UI", "en", "b", "B");
+            var table = LocalizationSetup.GetOrCreateSharedTableData("UI");
+            var a = table.GetEntry("a");
+            var b = table.GetEntry("b");
+
+            Assert.True(table.TrySetIdTag(a, "hero", out CharacterTag first));
+            Assert.True(table.TrySetIdTag(b, "hero", out CharacterTag second));
+            Assert.Same(first, second);
+            Assert.Equal(2, first.Count);
+
+            Assert.True(table.TrySetIdTag(a, "villain", out CharacterTag third));
+            Assert.NotSame(first, third);
+            Assert.Equal(1, first.Count);
+            Assert.True(a.TryGetIdTag(out string id, out CharacterTag _));
+            Assert.Equal("villain", id);
+
+            Assert.False(table.TrySetIdTag(b, " ", out CharacterTag _));
+            Assert.False(b.TryGetIdTag(out string _, out CharacterTag _));
+        }
+
+        [Fact]
+        public void Tags_SharedMetadataIsCountedAndDroppedWithItsLastEntry()
+        {
+            LocalizationSetup.AddString("UI", "en", "a", "A");
+            var table = LocalizationSetup.GetOrCreateSharedTableData("UI");
+            var comment = new UnityEngine.Localization.Metadata.Comment { CommentText = "shared" };
+            table.AddSharedMetadata(table.GetEntry("a"), comment);
+            table.AddSharedMetadata(table.GetEntry("greet"), comment);
+            Assert.Single(table.Metadata.MetadataEntries);
+
+            table.RemoveSharedMetadata(table.GetEntry("greet"), comment);
+            Assert.Single(table.Metadata.MetadataEntries);
+            Assert.False(table.GetEntry("greet").Metadata.Contains(comment));
+
+            table.RemoveSharedMetadata(table.GetEntry("a"), comment);
+            Assert.Empty(table.Metadata.MetadataEntries);
+        }
+
+        // ---- 8. empty-is-valid string database ----
+
+        [Fact]
+        public void EmptyValid_TaggedEmptyEntryGivesEmptyTextInsteadOfTheMissingMessage()
+        {
+            var database = new LLocalizedStringDatabase();
+            LocalizationSettings.StringDatabase = database;
+            LocalizationSetup.AddString("UI", "en", "note", "");
+            LocalizationSetup.AddString("UI", "en", "other", "");
+            LocalizationSetup.GetOrCreateSharedTableData("UI").AddTag<EmptyValidTag>(Shared("note"));
+
+            Assert.Equal("", new LocalizedString("UI", "note").GetLocalizedString());
+            Assert.Contains("No translation found", new LocalizedString("UI", "other").GetLocalizedString());
+            Assert.Equal("Hello", new LocalizedString("UI", "greet").GetLocalizedString());
+        }
+
+        // ---- 9. per-locale TMP fallback fonts ----
+
+        [Fact]
+        public void Fonts_SwitchingLocaleSetsTheRootFallbacksToThatLocaleFonts()
+        {
+            var root = ScriptableObject.CreateInstance<TMP_FontAsset>();
+            var latin = ScriptableObject.CreateInstance<TMP_FontAsset>();
+            var french = ScriptableObject.CreateInstance<TMP_FontAsset>();
+            LocalizationSetup.AddAsset("Fonts", "en", "fallbacks", Set(ScriptableObject.CreateInstance<FallbackFonts>(), ("_fallbacks", new List<TMP_FontAsset> { latin })));
+            LocalizationSetup.AddAsset("Fonts", "fr", "fallbacks", Set(ScriptableObject.CreateInstance<FallbackFonts>(), ("_fallbacks", new List<TMP_FontAsset> { french })));
+            var text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+            text.font = root;
+
+            var fallback = new LocalizedAsset<FallbackFonts>();
+            fallback.SetReference("Fonts", "fallbacks");
+            Add<LocalizedFallbackFonts>(new GameObject("Fonts"), ("_root", root), ("_fallback", fallback));
+            Frames(1);
+            Assert.Equal(new[] { latin }, root.fallbackFontAssetTable);
+
+            LocalizationSettings.SelectedLocale = Locale("fr");
+            Assert.Equal(new[] { french }, root.fallbackFontAssetTable);
+        }
+
+        // ---- 10. locale debug window ----
+
+        [Fact]
+        public void AdminWindow_ListsTheLocalesAndAClickSelectsOne()
+        {
+            var window = Add<LocalizationAdminInterface>(new GameObject("Admin"), ("_settings", _settings));
+            window.Active = true;
+            Frames(1);
+            string en = Locale("en").name, fr = Locale("fr").name;
+            Assert.Equal(new List<string> { en, fr }, StandIn.GuiDriver.Texts(StandIn.GuiControlKind.Button));
+            Assert.False(StandIn.GuiDriver.Find(StandIn.GuiControlKind.Button, en).Enabled);
+            Assert.True(StandIn.GuiDriver.Find(StandIn.GuiControlKind.Button, fr).Enabled);
+
+            StandIn.GuiDriver.Click(fr);
+            Frames(1);
+            Assert.Same(Locale("fr"), LocalizationSettings.SelectedLocale);
+            Assert.False(StandIn.GuiDriver.Find(StandIn.GuiControlKind.Button, fr).Enabled);
+            Assert.Contains($"Current selected locale \"{fr}\"", StandIn.GuiDriver.Texts(StandIn.GuiControlKind.Label));
+        }
+
+        // ---- 11. smart-format helpers and state swap ----
+
+        [Fact]
+        public void Helpers_NamedArgumentsAndTheSelectedLocaleFallback()
+        {
+            Assert.Equal("Hello Bob", "Hello {name}".LFormatSmart("name", "Bob"));
+            Assert.Equal("Bob is 3", "{name} is {age}".LFormatSmart<object>("name", "Bob", "age", 3));
+
+            Assert.Same(Locale("en"), LocalizationUtilities.SafeGetSelectedLocale());
+            LocalizationSettings.SelectedLocale = Locale("fr");
+            Assert.Same(Locale("fr"), LocalizationUtilities.SafeGetSelectedLocale());
+        }
+
+        [Fact]
+        public void Helpers_RangeFormattorWritesARangeOrItsMaximum()
+        {
+            var formattor = ScriptableObject.CreateInstance<Rentetor.Tools.Formattor.RangeFormattor>();
+            Assert.Equal("[2, 5]", formattor.Format(new Vector2Int(2, 5)));
+            Assert.Equal("5", formattor.Format(new Vector2Int(1, 5)));
+        }
+
+        [Fact]
+        public void StateSwap_StateOnAppliesTheOnTextAndOffOnlyWhenAsked()
+        {
+            LocalizationSetup.AddString("UI", "en", "on", "On!");
+            LocalizationSetup.AddString("UI", "en", "off", "Off");
+            var go = new GameObject("Label");
+            var tmp = go.AddComponent<TextMeshProUGUI>();
+            var target = Add<LocalizeTMP>(go, ("_tmp", tmp), ("_stringHandler", new LocalizedStringHandler("UI", "greet")));
+            var swap = Add<StateLocalizedStringSwap>(go, ("_target", target),
+                ("_textOn", new LocalizedStringHandler("UI", "on")), ("_textOff", new LocalizedStringHandler("UI", "off")));
+            var state = Add<Rentetor.Tools.GUI.State>(go, ("_components", new List<Rentetor.Tools.GUI.StateComponent> { swap }));
+            Frames(1);
+
+            state.Init();
+            Assert.Equal("Hello", tmp.text);
+            state.Activate();
+            Assert.Equal("On!", tmp.text);
+            state.Desactivate();
+            Assert.Equal("On!", tmp.text);
+
+            Set(swap, ("_applyOff", true));
+            state.Desactivate();
+            Assert.Equal("Off", tmp.text);
+        }
+
+        // ---- 13. progress reporting ----
+
+        [Fact]
+        public void Progress_WeightedSubTasksMoveTheMainTask()
+        {
+            var main = CancelableProgressBarReporter.Pool("Load", "start");
+            using (SubTaskReporterExtensions.PoolSubTask(main, 0.25f, out var first))
+            {
+                first.Start("maps", "");
+                first.ReportProgress("half", 0.5f);
+                Assert.Equal(0.125f, main.CurrentProgress, 3);
+            }
+            Assert.Equal(0.25f, main.CurrentProgress, 3);
+
+            SubTaskReporterExtensions.PoolSubTask(main, 0.75f, out var second);
+            second.Start("sounds", "");
+            second.ReportProgress("x", 0.4f);
+            Assert.Equal(0.55f, main.CurrentProgress, 3);
+            second.Fail("missing");
+            Assert.False(main.Started);
+            Assert.Contains(_errors, e => e.Contains("Load failed"));
+        }
+
+        [Fact]
+        public void Progress_DisposingTheMainReporterCompletesItAndLogsItsSummary()
+        {
+            var logs = new List<string>();
+            Application.LogCallback onLog = (message, stack, type) => logs.Add(message);
+            Application.logMessageReceived += onLog;
+            var main = CancelableProgressBarReporter.Pool("Save", "start");
+            Assert.True(main.Started);
+            main.Dispose();
+            Application.logMessageReceived -= onLog;
+
+            Assert.Equal(1f, main.CurrentProgress);
+            Assert.False(main.Started);
+            Assert.Contains("Save completed: Dispose call Completed", logs);
+            Assert.Contains(logs, l => l.StartsWith("Save took "));
+        }
+
         // ---- 12. keyword glossary, link tooltips and keyword views ----
 
-        private static Rentetor.Tools.ContextualizedText.KeywordsTable Keywords(params Rentetor.Tools.ContextualizedText.ContextualizableKeyword[] keywords) =>
-            Set(ScriptableObject.CreateInstance<Rentetor.Tools.ContextualizedText.KeywordsTable>(),
-                ("_keywords", new List<Rentetor.Tools.ContextualizedText.ContextualizableKeyword>(keywords)));
+        private static KeywordsTable Keywords(params ContextualizableKeyword[] keywords) =>
+            Set(ScriptableObject.CreateInstance<KeywordsTable>(),
+                ("_keywords", new List<ContextualizableKeyword>(keywords)));
 
-        private static Formatter NewFormatter(Rentetor.Tools.ContextualizedText.KeywordsTable table) =>
+        private static Formatter NewFormatter(KeywordsTable table) =>
             Set(ScriptableObject.CreateInstance<Formatter>(), ("_keywords", table), ("_keywordFormat", new SFormat(true, "kw")));
 
-        private static readonly Rentetor.Tools.ContextualizedText.ContextualizableKeyword Burn =
-            new Rentetor.Tools.ContextualizedText.ContextualizableKeyword("Burn", "Burn", "Deals [Fire] damage each turn.");
+        private static readonly ContextualizableKeyword Burn =
+            new ContextualizableKeyword("Burn", "Burn", "Deals [Fire] damage each turn.");
 
-        private static readonly Rentetor.Tools.ContextualizedText.ContextualizableKeyword Fire =
-            new Rentetor.Tools.ContextualizedText.ContextualizableKeyword("Fire", "Fire", "Hot.");
+        private static readonly ContextualizableKeyword Fire =
+            new ContextualizableKeyword("Fire", "Fire", "Hot.");
 
         [Fact]
         public void Keywords_ExpandKeywordsWrapsKnownKeywordsAndLeavesOthers()
@@ -392,7 +739,7 @@ namespace Rentetor.Tests
         public void Keywords_LinkResolverBuildsTheTooltipDescription()
         {
             var table = Keywords(Burn, Fire);
-            var resolver = Set(ScriptableObject.CreateInstance<Rentetor.Tools.ContextualizedText.KeywordLinkResolver>(),
+            var resolver = Set(ScriptableObject.CreateInstance<KeywordLinkResolver>(),
                 ("_table", table), ("_formatter", NewFormatter(table)), ("_titleFormat", new SFormat(false, "title")));
 
             Assert.True(resolver.TryGetValue("Burn", out Description description));
@@ -400,6 +747,36 @@ namespace Rentetor.Tests
             Assert.Equal(new[] { EItemType.Text, EItemType.Separator }, description.items.ConvertAll(i => i.type));
             Assert.Equal("<style=\"title\">Burn</style>", description.items[0].content);
             Assert.False(resolver.TryGetValue("Foo", out _));
+        }
+
+        [Fact]
+        public void Keywords_KeywordUIShowsTheSelectedKeywordTextOrItsDefault()
+        {
+            var ice = new ContextualizableKeyword("ice", "Ice", null);
+            var table = Keywords(Fire, ice);
+            var names = new Rentetor.Tools.Generic.SerializedDictionary<KeywordAsset, LocalizedStringHandler>();
+            KeywordAsset fireAsset = null;
+            foreach (var id in new[] { "Fire", "ice" })
+            {
+                var asset = Set(ScriptableObject.CreateInstance<KeywordAsset>(), ("_table", table), ("_uniqueId", id));
+                fireAsset ??= asset;
+                LocalizationSetup.AddString("Keywords", "en", id, id + " text");
+                names[asset] = new LocalizedStringHandler("Keywords", id);
+            }
+            var textTable = Set(ScriptableObject.CreateInstance<KeywordsTextTable>(), ("_entries", names));
+            var selected = ScriptableObject.CreateInstance<KeywordReference>();
+
+            var go = new GameObject("Keyword");
+            var tmp = go.AddComponent<TextMeshProUGUI>();
+            var target = Add<LocalizeTMP>(go, ("_tmp", tmp));
+            var view = Add<KeywordTextView>(go, ("_table", textTable), ("_target", target));
+            Add<KeywordUI>(go, ("_selectedInstance", selected), ("_default", fireAsset),
+                ("_views", new[] { (KeywordUiElement)view }));
+            Frames(1);
+            Assert.Equal("Fire text", tmp.text);
+
+            selected.SetObject(ice);
+            Assert.Equal("ice text", tmp.text);
         }
 
         [Fact]

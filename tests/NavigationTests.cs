@@ -144,7 +144,7 @@ namespace Rentetor.Tests
             return Add<Navigable>(go, list.ToArray());
         }
 
-        private static BoolTargetGetter Bool(string name = "Bool")
+        private static BoolTargetGetter Bool()
             => Make<BoolTargetGetter>(("_valueRef", new BoolValueRef(false)));
 
         private void Move(Vector2 vector)
@@ -175,6 +175,46 @@ namespace Rentetor.Tests
             Assert.Null(_eventSystem.currentSelectedGameObject);
             Assert.True(context.IsSuspended);
             Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void SubmitIsIgnoredForTheStartCooldownFrames()
+        {
+            var context = _manager.RequestContext(new Controller());
+            var button = new GameObject("Button").AddComponent<UnityEngine.UI.Button>();
+            int clicks = 0;
+            button.onClick.AddListener(() => clicks++);
+            context.Select(Nav("N", null, button.gameObject));
+
+            InputDriver.Press(_pad.startButton);
+            Frames(1);
+            Press(_pad.buttonSouth);
+            Assert.Equal(0, clicks);
+            Press(_pad.buttonSouth);
+            Assert.Equal(1, clicks);
+        }
+
+        [Fact]
+        public void SelectingTheProxyBeforeAnyContextExistsMakesLaterContextsActive()
+        {
+            Press(_pad.startButton);
+            _eventSystem.SetSelectedGameObject(_proxy);
+            Assert.True(_manager.IsActive);
+            Assert.True(_manager.RequestContext(new Controller()).IsActive);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void ActivationIsRefusedWhileTheImeIsOnAndSkippingIsAsked()
+        {
+            Set(_manager, ("_skipIMOOn", new BoolValueRef(true)));
+            var context = _manager.RequestContext(new Controller());
+            _module.input.imeCompositionMode = IMECompositionMode.On;
+
+            Press(_pad.startButton);
+            Assert.False(_manager.IsStarted);
+            Assert.Null(_eventSystem.currentSelectedGameObject);
+            Assert.True(context.IsSuspended);
         }
 
         // ---- 2. the context ----
@@ -265,71 +305,6 @@ namespace Rentetor.Tests
             Assert.Equal(1, clicks);
             Assert.False(down.GetValue());
             Assert.Empty(_errors);
-        }
-
-        [Fact]
-        public void AMoveOffTheEndOfAGroupFallsThroughToTheGroupBelow()
-        {
-            var context = Start();
-            var outer = Row("Outer", null, false, out var outerItems, "D");
-            var inner = Row("Inner", outer.transform, false, out var items, "A", "B", "C");
-            inner.transform.SetAsFirstSibling();
-            Assert.Equal(new INavigable[] { inner, outerItems[0] }, outer.Items);
-            context.Push(outer);
-            context.Push(inner);
-            context.Select(items[2]);
-
-            Move(Vector2.right);
-            Assert.Same(outerItems[0], context.Selected);
-            Assert.False(context.StackContains(inner));
-            Assert.True(context.StackContains(outer));
-        }
-
-        [Fact]
-        public void SelectingAPassiveGroupOpensItOnItsFirstItem()
-        {
-            var context = Start();
-            var row = Row("Row", null, false, out var items, "A", "B");
-            context.Select(row);
-            Assert.True(context.StackContains(row));
-            Assert.Same(items[0], context.Selected);
-        }
-
-        [Fact]
-        public void AnActiveGroupOpensOnSubmitAndClosesOnCancel()
-        {
-            var context = Start();
-            var row = Row("Row", null, false, out var items, "A", "B");
-            Set(row, ("_activeNavigation", new BoolValueRef(true)));
-            context.Select(row);
-            Assert.Same(row, context.Selected);
-            Assert.False(context.StackContains(row));
-
-            Press(_pad.buttonSouth);
-            Assert.True(context.StackContains(row));
-            Assert.Same(items[0], context.Selected);
-
-            Press(_pad.buttonEast);
-            Assert.False(context.StackContains(row));
-            Assert.Same(row, context.Selected);
-            Assert.Empty(_errors);
-        }
-
-        [Fact]
-        public void AnIgnoreGroupHidesItsChildrenFromTheEnclosingGroup()
-        {
-            var go = new GameObject("Row");
-            go.SetActive(false);
-            var row = go.AddComponent<DirectionNavigableGroup>();
-            var a = Nav("A", go.transform);
-            var ignore = new GameObject("Ignore");
-            ignore.transform.SetParent(go.transform, false);
-            ignore.AddComponent<IgnoreNavigableGroup>();
-            Nav("X", ignore.transform);
-            var b = Nav("B", go.transform);
-            go.SetActive(true);
-
-            Assert.Equal(new INavigable[] { a, b }, row.Items);
         }
 
         // ---- 3. controllers owning a context ----
@@ -458,6 +433,22 @@ namespace Rentetor.Tests
             Assert.Equal(new[] { "TN:Submit" }, _log);
         }
 
+        [Fact]
+        public void AProxyInAGroupStandsForTheNavigableItPointsAt()
+        {
+            var outside = Nav("Outside");
+            var go = new GameObject("Row");
+            go.SetActive(false);
+            var row = go.AddComponent<DirectionNavigableGroup>();
+            var a = Nav("A", go.transform);
+            var proxy = new GameObject("Proxy");
+            proxy.transform.SetParent(go.transform, false);
+            Add<NavigableProxy>(proxy, ("_target", new NavigableValueRef(outside)));
+            go.SetActive(true);
+
+            Assert.Equal(new INavigable[] { a, outside }, row.Items);
+        }
+
         // ---- 5. directional groups ----
 
         private DirectionNavigableGroup Row(string name, Transform parent, bool loop, out Navigable[] items, params string[] names)
@@ -491,6 +482,71 @@ namespace Rentetor.Tests
             Move(Vector2.right);
             Assert.Same(items[0], context.Selected);
             Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void AMoveOffTheEndOfAGroupFallsThroughToTheGroupBelow()
+        {
+            var context = Start();
+            var outer = Row("Outer", null, false, out var outerItems, "D");
+            var inner = Row("Inner", outer.transform, false, out var items, "A", "B", "C");
+            inner.transform.SetAsFirstSibling();
+            Assert.Equal(new INavigable[] { inner, outerItems[0] }, outer.Items);
+            context.Push(outer);
+            context.Push(inner);
+            context.Select(items[2]);
+
+            Move(Vector2.right);
+            Assert.Same(outerItems[0], context.Selected);
+            Assert.False(context.StackContains(inner));
+            Assert.True(context.StackContains(outer));
+        }
+
+        [Fact]
+        public void SelectingAPassiveGroupOpensItOnItsFirstItem()
+        {
+            var context = Start();
+            var row = Row("Row", null, false, out var items, "A", "B");
+            context.Select(row);
+            Assert.True(context.StackContains(row));
+            Assert.Same(items[0], context.Selected);
+        }
+
+        [Fact]
+        public void AnActiveGroupOpensOnSubmitAndClosesOnCancel()
+        {
+            var context = Start();
+            var row = Row("Row", null, false, out var items, "A", "B");
+            Set(row, ("_activeNavigation", new BoolValueRef(true)));
+            context.Select(row);
+            Assert.Same(row, context.Selected);
+            Assert.False(context.StackContains(row));
+
+            Press(_pad.buttonSouth);
+            Assert.True(context.StackContains(row));
+            Assert.Same(items[0], context.Selected);
+
+            Press(_pad.buttonEast);
+            Assert.False(context.StackContains(row));
+            Assert.Same(row, context.Selected);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void AnIgnoreGroupHidesItsChildrenFromTheEnclosingGroup()
+        {
+            var go = new GameObject("Row");
+            go.SetActive(false);
+            var row = go.AddComponent<DirectionNavigableGroup>();
+            var a = Nav("A", go.transform);
+            var ignore = new GameObject("Ignore");
+            ignore.transform.SetParent(go.transform, false);
+            ignore.AddComponent<IgnoreNavigableGroup>();
+            Nav("X", ignore.transform);
+            var b = Nav("B", go.transform);
+            go.SetActive(true);
+
+            Assert.Equal(new INavigable[] { a, b }, row.Items);
         }
 
         // ---- 6. spatial navigation ----
@@ -541,6 +597,7 @@ namespace Rentetor.Tests
         {
             var context = Start();
             var go = new GameObject("Text", typeof(RectTransform));
+            ((RectTransform)go.transform).sizeDelta = new Vector2(1000f, 100f);
             go.SetActive(false);
             var tmp = go.AddComponent<TMPro.TextMeshProUGUI>();
             var text = Set(go.AddComponent<Rentetor.Tools.RentetorText>(), ("_tmp", tmp));
@@ -582,12 +639,7 @@ namespace Rentetor.Tests
             var right = Cell("Right", new Vector2(100f, 0f));
             Cell("Diagonal", new Vector2(60f, 80f));
             _eventSystem.SetSelectedGameObject(source);
-            var nav = source.GetComponent<NavigableAxisDirection>();
-            Console.WriteLine("DBG interactable=" + nav.IsInteractable + " right=" + right.GetComponent<NavigableAxisDirection>().IsInteractable + " group=" + new List<INavigable>(go.GetComponent<NavigationGroup>().GetAllNavigables()).Count + " rect=" + ((RectTransform)right.transform).GetWorldRect());
-            var data = new AxisEventData(_eventSystem) { moveVector = Vector2.right, moveDir = MoveDirection.Right };
-            nav.OnMove(data);
-            Console.WriteLine("DBG used=" + data.used + " sel=" + _eventSystem.currentSelectedGameObject);
-            _eventSystem.SetSelectedGameObject(source);
+            Frames(1);
 
             Move(Vector2.right);
             Assert.Same(right, _eventSystem.currentSelectedGameObject);
@@ -618,6 +670,98 @@ namespace Rentetor.Tests
             Press(_pad.selectButton);
             Assert.False(shown.GetValue());
             Assert.Empty(_errors);
+        }
+
+        // ---- 8. extra actions ----
+
+        [Fact]
+        public void AShortcutActionSubmitsItsButtonWhileItsNavigableIsSelected()
+        {
+            var context = Start();
+            var button = Make<Rentetor.Tools.GUI.LButton>();
+            int clicks = 0;
+            button.ListenClick(() => clicks++, true);
+            var menu = Nav("Menu", null, Target("TM"));
+            Make<NavigableInputActionListener>(("_valueRef", new NavigableValueRef(menu)), ("_manager", _manager),
+                ("_inputAction", Fixed(new InputAction("Shortcut", InputActionType.Button, "<Gamepad>/buttonNorth"))), ("_receiver", button));
+
+            Press(_pad.buttonNorth);
+            Assert.Equal(0, clicks);
+
+            context.Select(menu);
+            Press(_pad.buttonNorth);
+            Assert.Equal(1, clicks);
+
+            context.ClearSelect();
+            Press(_pad.buttonNorth);
+            Assert.Equal(1, clicks);
+            Assert.Empty(_errors);
+        }
+
+        [Fact]
+        public void AnOverrideSwapsTheSubmitActionWhileListeningAndRestoresItAfter()
+        {
+            var context = Start();
+            var submit = _module.submit;
+            var alternative = new InputAction("Alternative", InputActionType.Button, "<Gamepad>/buttonWest");
+            var field = Target("TF");
+            var navigable = Nav("Field", null, field);
+            Make<NavigableOverrideInputField>(("_valueRef", new NavigableValueRef(navigable)), ("_manager", _manager), ("_overrideInput", Fixed(alternative)));
+
+            context.Select(navigable);
+            Assert.Same(alternative, _module.submit.action);
+            _log.Clear();
+            Press(_pad.buttonWest);
+            Assert.Equal(new[] { "TF:Submit" }, _log);
+
+            context.ClearSelect();
+            Assert.Same(submit, _module.submit);
+            Assert.Empty(_errors);
+        }
+
+        // ---- 9. views ----
+
+        [Fact]
+        public void TheSelectionFrameFollowsTheSelectedNavigablesRect()
+        {
+            Press(_pad.startButton);
+            var frame = new GameObject("Frame", typeof(RectTransform));
+            var slave = frame.AddComponent<Rentetor.Tools.GUI.RectSlave>();
+            Make<NavigationSelectionView>(("_manager", _manager), ("_selectorSlave", slave));
+            var first = Spot("First", null, Vector2.zero);
+            var second = Spot("Second", null, new Vector2(100f, 50f));
+            var machine = Machine();
+            var controller = StateOwner<NavigationStateController>(machine, ("_firstSelected", new NavigableValueRef(first)));
+            Enter(machine);
+            Assert.Equal(new Rect(-5f, -5f, 10f, 10f), Rentetor.Tools.RectTransformExtensions.GetWorldRect(slave.RectTransform));
+
+            controller.Context.Select(second);
+            Assert.Equal(new Rect(95f, 45f, 10f, 10f), Rentetor.Tools.RectTransformExtensions.GetWorldRect(slave.RectTransform));
+            Assert.Empty(_errors);
+        }
+
+        // ---- 10. EventSystem helpers ----
+
+        [Fact]
+        public void AMoveOnASelectedSliderStepsItsValueAlongItsAxisOnly()
+        {
+            var slider = new GameObject("Slider").AddComponent<UnityEngine.UI.Slider>();
+            slider.value = 0.5f;
+            var handle = Make<SliderNavigation>(("_slider", slider), ("_valueRef", new FloatValueRef(0.1f)));
+            _eventSystem.sendNavigationEvents = true;
+            _eventSystem.SetSelectedGameObject(handle.gameObject);
+            Frames(1);
+
+            Move(Vector2.right);
+            Assert.Equal(0.6f, slider.value, 4);
+            Move(Vector2.left);
+            Assert.Equal(0.5f, slider.value, 4);
+            Move(Vector2.up);
+            Assert.Equal(0.5f, slider.value, 4);
+
+            slider.direction = UnityEngine.UI.Slider.Direction.RightToLeft;
+            Move(Vector2.right);
+            Assert.Equal(0.4f, slider.value, 4);
         }
     }
 }

@@ -636,11 +636,9 @@ namespace Rentetor.Tests
         {
             var prefab = new GameObject("Cell").AddComponent<PoolableTransform>();
             var root = new GameObject("Cells").transform;
-            var pooler = PrefabPooler(prefab, root, null);
-            var transformPooler = new TransformPooler(0);
-            Set(transformPooler, "_prefab", prefab);
-            Set(transformPooler, "_root", root);
-            var component = Build<TransformPoolerComponent>("Spawner", ("_pooler", transformPooler), ("_items", new List<PoolableTransform>()));
+            var component = Build<TransformPoolerComponent>("Spawner");
+            Set(component.Pooler, "_prefab", prefab);
+            Set(component.Pooler, "_root", root);
 
             component.FreeOrGetCount(3);
 

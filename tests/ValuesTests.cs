@@ -528,13 +528,13 @@ namespace Rentetor.Tests
             var fade = Make<ColorTargetCrossFade>(("_target", sink), ("_valueRef", new ColorValueRef(Color.black)));
 
             fade.SetValue(Color.red);
-            Frames(1, .05f);
+            Frames(2, .05f);
             Assert.InRange(sink.GetValue().r, .01f, .99f);
             Frames(10, .05f);
             Assert.Equal(Color.red, sink.GetValue());
 
             fade.SetValue(Color.blue);
-            Frames(1, .05f);
+            Frames(2, .05f);
             fade.enabled = false;
             var stopped = sink.GetValue();
             Frames(10, .05f);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using Rentetor.Helpers.Coroutines;
 using Debug = UnityEngine.Debug;
 
 namespace Rentetor.Tools
@@ -47,6 +48,19 @@ namespace Rentetor.Tools
         {
             var watch = Stopwatch.StartNew();
             while (routine.SafeExceptionMoveNext())
+                if (watch.Elapsed.TotalSeconds > maxSeconds)
+                    return true;
+            return false;
+        }
+
+        /// <summary>
+        /// Steps the waited coroutine by hand for at most maxSeconds of real time; true when the
+        /// time ran out before it ended.
+        /// </summary>
+        public static bool MoveNextTime(this WaitForRentetorCoroutine wait, float maxSeconds)
+        {
+            var watch = Stopwatch.StartNew();
+            while (wait.Routine?.MoveNext() == true)
                 if (watch.Elapsed.TotalSeconds > maxSeconds)
                     return true;
             return false;

@@ -224,9 +224,7 @@ namespace Rentetor.Tools
 
         private Rect GetRect(ref TMP_CharacterInfo character)
         {
-            // The size is bottomLeft - topRight, which is negative for normal glyphs, so the
-            // rect's min and max depend on how Rect handles negative sizes.
-            return new Rect(character.bottomLeft, character.bottomLeft - character.topRight);
+            return new Rect(character.bottomLeft, character.topRight - character.bottomLeft);
         }
         #endregion
 

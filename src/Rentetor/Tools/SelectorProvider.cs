@@ -154,9 +154,10 @@ namespace Rentetor.Tools
             if (TryGetValue(currentSource.RawText, out output) is false) return false;
 
             int suffixCount = _selectorSuffix.Count;
+            selector = currentSource.RawText;
             
-            // Immidately start by looking at next idem
-            for (int i = selectorOffset; i < selectors.Count - 1 && i < suffixCount; i++)
+            // Immidately start by looking at next idem: each suffix, in order, may consume it
+            for (int i = 0; selectorOffset < selectors.Count - 1 && i < suffixCount; i++)
             {
                 var nextValue = selectors[selectorOffset + 1];
                 var suffix = _selectorSuffix[i];

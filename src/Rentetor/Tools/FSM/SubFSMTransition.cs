@@ -14,7 +14,7 @@ namespace Rentetor.Tools.FSM
         [SerializeField] private State _entryState;
         protected override IEnumerator GetRun()
         {
-            WaitForCallbackCoroutine callback = new WaitForCallbackCoroutine();
+            WaitForCallbackCoroutine callback = WaitForCallbackCoroutine.Pool();
             // Subscribes before Init and Request so an exit raised immediately is not missed.
             _subFSM.onExit += callback.Callback;
 

@@ -76,13 +76,13 @@ namespace Rentetor.Tools.GUI
             var result = (float)e;
             // Marks the entry as computing before any cell is queried, so a nested request for the
             // same functor sees the mark.
-            var entry = entries[functor] = e.BeginComputing();
+            entries[functor] = e.BeginComputing();
             try
             {
                 // The scan starts from the last result, so the shared size can grow between passes
                 // but never shrinks here. For example, a stored 120 with cells of 80 and 100 stays
                 // 120.
-                var value = (float)e;
+                var value = result;
                 for (int i = 0; i < _cells.Count; ++i)
                 {
                     var cell = _cells[i];
@@ -114,7 +114,8 @@ namespace Rentetor.Tools.GUI
             {
                 // Clears the computing mark even if a cell throws, so later requests are not stuck
                 // returning the stored value.
-                entry.Dispose();
+                e.Dispose();
+                entries[functor] = e;
             }
         }
         public float minWidth => Request(LayoutFunctors.width.min, ELayoutOrientation.Horizontal);

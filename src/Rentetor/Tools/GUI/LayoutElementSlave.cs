@@ -34,11 +34,13 @@ namespace Rentetor.Tools.GUI
 		{
 			base.OnEnable();
 
+			Register(true);
 			LayoutUtilities.SafeRequestRebuildLayout(transform);
 		}
 
 		protected override void OnDisable()
 		{
+			Register(false);
 			LayoutUtilities.SafeRequestRebuildLayout(transform);
 
 			base.OnDisable();

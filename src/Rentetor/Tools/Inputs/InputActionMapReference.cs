@@ -20,7 +20,7 @@ namespace Rentetor.Tools.Inputs
             {
                 // The cached map is used only while its id still equals the stored id; any other
                 // value leads to a new lookup in the asset.
-                if (_cacheMap != null && _cacheMap.id == new Guid(_mapId))
+                if (_cacheMap != null && !_mapId.IsNullOrEmpty() && _cacheMap.id == new Guid(_mapId))
                     return _cacheMap;
                 // A missing asset or empty id resolves to null and clears the cache.
                 if (_asset == null || _mapId.IsNullOrEmpty())

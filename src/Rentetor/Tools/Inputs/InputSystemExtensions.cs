@@ -142,7 +142,7 @@ namespace Rentetor.Tools.Inputs
                     registered.SafeRegisterPerform(onPerform, toggle);
                     
                     //only automatically toggle enable / disable it if self enable is true
-                    if (action.SelfEnable)
+                    if (action != null && action.SelfEnable)
                     {
                         // Other listeners may still be attached; the action stays enabled only
                         // while any remain.
@@ -183,7 +183,7 @@ namespace Rentetor.Tools.Inputs
         {
             action.SafeGetOrDefault().SafeRegisterPerform(onPerform, toggle);
 
-            if (action.SelfEnable)
+            if (action != null && action.SelfEnable)
             {
                 // When toggling on, the new listener is known to exist, so the listener count is
                 // not queried.

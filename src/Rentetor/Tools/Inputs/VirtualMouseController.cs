@@ -286,14 +286,14 @@ namespace Rentetor.Tools.Inputs
 
         private bool TryGetMouseButton(InputAction action, out int mouseButton)
         {
-            // Index 0 goes to the right button action and 1 to the left. Any other action gives
-            // -1, which is rejected.
+            // Index 0 goes to the left button action and 1 to the right, as IMGUI numbers them.
+            // Any other action gives -1, which is rejected.
             if (action == _virtualMouse.rightButtonAction.action)
             {
-                mouseButton = 0;
+                mouseButton = 1;
             }else if (action == _virtualMouse.leftButtonAction.action)
             {
-                mouseButton = 1;
+                mouseButton = 0;
             }else if (action == _virtualMouse.middleButtonAction.action)
             {
                 mouseButton = 2;

@@ -1149,13 +1149,13 @@ namespace Rentetor.Tools.Localization
 
         /// <summary>
         /// Builds a format that always has nested content, so a formatter can evaluate its item
-        /// text as a placeholder. A null or empty format (as in {0:link}) parses a bare "{}"; a
-        /// format already marked nested is returned unchanged.
+        /// text as a placeholder. A null format parses an empty "{}"; a format already marked
+        /// nested is returned unchanged.
         /// </summary>
         public static Format GetFormatItem(this IFormattingInfo formattingInfo, Format itemFormat = null)
         {
             var formatter = formattingInfo.FormatDetails.Formatter;
-            if (null == itemFormat || itemFormat.Items.Count == 0)
+            if (null == itemFormat)
                 return GetFormatItem(formattingInfo, "{}");
 
             if (false == itemFormat.HasNested)

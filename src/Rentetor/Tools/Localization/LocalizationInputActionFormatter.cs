@@ -24,7 +24,7 @@ namespace Rentetor.Tools.Localization
         [SerializeField] private InputBinding.DisplayStringOptions _options;
 
         /// <summary>
-        /// The character used to split the format when extracting all literals.
+        /// The character that splits the format into its shown and fallback parts.
         /// </summary>
         public char SplitChar
         {
@@ -36,13 +36,14 @@ namespace Rentetor.Tools.Localization
         {
             if (formattingInfo.CurrentValue is not InputAction action) return false;
 
-            // With a format such as {0:shown|fallback}, the first part is used when the action has
-            // a usable control and the second part otherwise. More than two parts are declined.
+            // With a format such as {0:shown|fallback} (split on SplitChar), the first part is used
+            // when the action has a usable control and the second part otherwise. More than two
+            // parts are declined.
             var format = formattingInfo.Format;
 
             if (format != null)
             {
-                var formats = format.Split('|');
+                var formats = format.Split(SplitChar);
 
                 if (formats.Count > 2) return false;
 

@@ -54,7 +54,7 @@ namespace Rentetor.Tools.Platforms
                 }
 
                 // In sequential mode nothing is added to the list, so this wait ends at once.
-                yield return runningRoutines;
+                yield return runningRoutines.WaitForRoutines();
             }
 
             // Each queued id nests one more routine inside the running one.

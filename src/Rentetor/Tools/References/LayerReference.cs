@@ -5,10 +5,7 @@ namespace Rentetor.Tools.References
     [CreateAssetMenu(menuName = "Rentetor/References/Layer")]
     public class LayerReference : ScriptableObject
     {
-        /// <summary>
-        /// The field is not serialized, so it stays at its default unless set at runtime.
-        /// </summary>
-        int _intLayer;
+        [SerializeField] int _intLayer;
 
         public int Layer => _intLayer;
 

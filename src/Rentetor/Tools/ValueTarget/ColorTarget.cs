@@ -53,6 +53,9 @@ namespace Rentetor.Tools.ValueTarget
         }
         protected override void OnBeforeOnDisable()
         {
+            // A running fade is stopped so it no longer writes the target once disabled.
+            _routine.SafeStopIfRunning(true);
+            _routine = null;
             Register(false);
             base.OnBeforeOnDisable();
         }

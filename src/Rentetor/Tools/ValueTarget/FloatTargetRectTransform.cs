@@ -95,7 +95,7 @@ public class FloatTargetRectTransform : FloatTarget {
         if (driven.HasFlag(DrivenTransformProperties.AnchoredPositionY))
             _rect.anchoredPosition         = _rect.anchoredPosition3D.SetY(pos.y);
         if (driven.HasFlag(DrivenTransformProperties.AnchoredPositionZ))
-            _rect.anchoredPosition         = _rect.anchoredPosition3D.SetZ(pos.z);
+            _rect.anchoredPosition3D       = _rect.anchoredPosition3D.SetZ(pos.z);
         // Layout is rebuilt so parents and children pick up the new size.
         _rect.SafeRequestRebuildLayout();
     }

@@ -54,9 +54,10 @@ public class FloatTargetSmoothDamp : FloatTarget {
         }
 
         // Within the precision window, or when the object is inactive, the target snaps and the
-        // component disables itself until the next change.
+        // component disables itself, still listening so the next change wakes it.
         if (!gameObject.IsActiveAndEnabled() || Mathf.Abs(t - value) < _precision) {
             enabled   = false;
+            RegisterSharedValue(true);
             _velocity = 0;
             _target.SafeSetValue(t);
             return;
@@ -86,6 +87,7 @@ public class FloatTargetSmoothDamp : FloatTarget {
             _target.SafeSetValue(target);
         } else if (Mathf.Abs(target - v) < _precision) {
             enabled = false;
+            RegisterSharedValue(true);
             _velocity = 0f;
             _target.SafeSetValue(target);
         } else {

@@ -22,11 +22,7 @@ public class FloatTargetTMPText : FloatTarget {
         Marging = MargingH | MargingV,
         FontSize = 1<<4,
         FontSizeMin = 1<<5,
-        /// <summary>
-        /// FontSizeMax includes the FontSize and FontSizeMin bits, so selecting it also sets both
-        /// of those.
-        /// </summary>
-        FontSizeMax = FontSize | FontSizeMin,
+        FontSizeMax = 1<<7,
         FontWeight = 1<<6,
     }
     

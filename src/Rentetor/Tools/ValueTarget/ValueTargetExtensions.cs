@@ -51,7 +51,7 @@ namespace Rentetor.Tools.ValueTarget
                 yield return current;
                 timer += Time.deltaTime;
                 var evaluate = curve.SafeEvaluate(Mathf.Clamp01(timer / duration));
-                target.SetValue(Mathf.Lerp(origin, value, evaluate));
+                target.SetValue(current = Mathf.Lerp(origin, value, evaluate));
             }
             target.SetValue(value);
         }
@@ -69,7 +69,7 @@ namespace Rentetor.Tools.ValueTarget
                 // Unlike the float version, the evaluation happens before the timer advances, so
                 // the first step re-applies the origin.
                 var evaluate = curve.SafeEvaluate(Mathf.Clamp(timer / duration, 0, 1));
-                target.SetValue(Color.Lerp(origin, value, evaluate));
+                target.SetValue(current = Color.Lerp(origin, value, evaluate));
                 timer += Time.deltaTime;
             }
             target.SetValue(value);
