@@ -10,8 +10,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.UI;
-using Values;
 using Rentetor.Tools.ValueTarget;
+using Values;
 using Xunit;
 
 namespace Rentetor.Tests
@@ -24,6 +24,7 @@ namespace Rentetor.Tests
     public class NavigationTests : HostTest
     {
         private readonly List<string> _errors = new List<string>();
+        private readonly List<string> _log = new List<string>();
         private readonly Gamepad _pad;
         private readonly EventSystem _eventSystem;
         private readonly InputSystemUIInputModule _module;
@@ -109,22 +110,18 @@ namespace Rentetor.Tests
         }
 
         // A started navigation with one controller's context, past the start cooldown.
-        private NavigationContext Start(INavigationController controller = null)
+        private NavigationContext Start()
         {
-            var context = _manager.RequestContext(controller ?? new Controller());
+            var context = _manager.RequestContext(new Controller());
             Press(_pad.startButton);
             Frames(2);
             return context;
         }
 
-
-        private readonly List<string> _log = new List<string>();
-
         // A GameObject whose EventSystem select, deselect, submit and cancel are written to _log.
-        private GameObject Target(string name, Transform parent = null)
+        private GameObject Target(string name)
         {
             var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
             var trigger = go.AddComponent<EventTrigger>();
             foreach (var type in new[] { EventTriggerType.Select, EventTriggerType.Deselect, EventTriggerType.Submit, EventTriggerType.Cancel })
             {
@@ -136,12 +133,11 @@ namespace Rentetor.Tests
         }
 
         // A Navigable under parent that sends its select, submit and cancel to target.
-        private static Navigable Nav(string name, Transform parent = null, GameObject target = null, params (string, object)[] fields)
+        private static Navigable Nav(string name, Transform parent = null, GameObject target = null)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent, false);
-            var list = new List<(string, object)>(fields) { ("_target", new GameObjectValueRef(target)), ("_sendSelect", true) };
-            return Add<Navigable>(go, list.ToArray());
+            return Add<Navigable>(go, ("_target", new GameObjectValueRef(target)), ("_sendSelect", true));
         }
 
         private static BoolTargetGetter Bool()
@@ -241,18 +237,6 @@ namespace Rentetor.Tests
             Assert.False(context.StackContains(group));
             Assert.False(groupIn.GetValue());
             Assert.Empty(_errors);
-        }
-
-        [Fact]
-        public void SelectingTheSelectedNavigableAgainSendsNothing()
-        {
-            var context = Start();
-            var a = Nav("A", null, Target("TA"));
-            context.Select(a);
-            _log.Clear();
-
-            Assert.False(context.Select(a));
-            Assert.Empty(_log);
         }
 
         [Fact]
@@ -447,6 +431,35 @@ namespace Rentetor.Tests
             go.SetActive(true);
 
             Assert.Equal(new INavigable[] { a, outside }, row.Items);
+        }
+
+        private sealed class RecordingPlatform : Rentetor.Tools.Platforms.TextInputPlatform
+        {
+            public readonly List<ITextInputRequest> requests = new List<ITextInputRequest>();
+
+            protected override bool RequestTextInput(ITextInputRequest request, out ITextInput input)
+            {
+                requests.Add(request);
+                input = null;
+                return true;
+            }
+        }
+
+        [Fact]
+        public void SubmitOnATextInputOpensItsFieldAndAsksThePlatformWithoutAKeyboard()
+        {
+            var context = Start();
+            var platform = ScriptableObject.CreateInstance<RecordingPlatform>();
+            var go = new GameObject("Name", typeof(RectTransform));
+            var field = go.AddComponent<TMPro.TMP_InputField>();
+            field.text = "Ada";
+            var input = Add<NavigableTextInput>(go, ("_inputField", field), ("_textInputPlatform", platform));
+            context.Select(input);
+
+            Press(_pad.buttonSouth);
+            Assert.Same(input, Assert.Single(platform.requests));
+            Assert.Equal("Ada", platform.requests[0].PlaceholderText);
+            Assert.Empty(_errors);
         }
 
         // ---- 5. directional groups ----

@@ -583,8 +583,7 @@ namespace Rentetor.Tools.Localization
         /// <summary>
         /// LSharedTableEntryMetadata tracks entry ids itself and is stored on both the entry and
         /// the table. Any other metadata goes into the entry and is counted in a wrapper on the
-        /// table. An existing wrapper gets the id added. A new wrapper's constructor gets only the
-        /// metadata, not the entry id.
+        /// table. The wrapper, existing or new, gets the entry id added.
         /// </summary>
         public static void AddSharedMetadata<TMetadata>(this IMetadataCollection sharedCollection, IMetadataCollection entryCollection, long entryId, TMetadata metadata) where TMetadata : IMetadata
         {
@@ -613,6 +612,7 @@ namespace Rentetor.Tools.Localization
             else
             {
                 wrapper = new LSharedTableEntryMetadataWrapper(metadata);
+                wrapper.AddEntry(entryId);
                 sharedCollection.AddMetadata(wrapper);
             }
 
