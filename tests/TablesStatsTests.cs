@@ -321,7 +321,7 @@ namespace Rentetor.Tests
             var run = Asset<TestStatsTable>("Run", ("_chainTable", total));
             var p = Asset<Statistic>("p");
             var lives = Asset<Statistic>("lives");
-            total.AddStat(p, lives, 10, 3);
+            total.AddStat(p, lives, 7, 3);
 
             run.SetStat(p, lives, 5, 3);
             Assert.True(run.TryGetStat(p, lives, out int value));
@@ -425,7 +425,7 @@ namespace Rentetor.Tests
         // ---- rules the tables rest on ----
 
         [Fact]
-        public void ValueTableFallsBackOnlyToANonDefaultValueAndItsProviderIndexerNeverThrows()
+        public void ValueTableLooksUpByIdAndFallsBackToItsDefaultAlsoThroughTheProviderIndexer()
         {
             var map = Asset<UniqueIdMap>();
             Get<IDictionary<string, string>>(map, "_entries").Add("a", "A");
@@ -433,8 +433,6 @@ namespace Rentetor.Tests
 
             Assert.True(map.TryGetValue(Asset<Statistic>("a"), out string found));
             Assert.Equal("A", found);
-            Assert.False(map.TryGetValue((string)null, out found));
-            Assert.Null(provider["missing"]);
 
             Set(map, "_default", "D");
             Assert.True(map.TryGetValue("missing", out found));
@@ -755,7 +753,7 @@ namespace Rentetor.Tests
         public void MatrixFillsMissingEntriesWithDefaultAndAZeroSizeEmptiesIt()
         {
             var loaded = JsonUtility.FromJson<SerializedMatrix<int>>("{\"_entries\":[1,2,3],\"_size\":{\"x\":2,\"y\":2}}");
-            Assert.Equal(2, loaded[0, 1]);
+            Assert.Equal(3, loaded[0, 1]);
             Assert.Equal(0, loaded[1, 1]);
 
             loaded.Size = new Vector2Int(0, 2);

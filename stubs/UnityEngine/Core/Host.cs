@@ -88,7 +88,12 @@ namespace StandIn
                 if (component.IsAlive && component._enabledState && !component._started)
                 {
                     component._started = true;
-                    Messages.Call(component, "Start");
+                    // An IEnumerator Start runs on as a coroutine of its behaviour, as in Unity.
+                    var start = Messages.Find(component.GetType(), "Start");
+                    if (start != null && Messages.Invoke(component, start, Array.Empty<object>()) is System.Collections.IEnumerator routine && component is MonoBehaviour behaviour)
+                    {
+                        behaviour.StartCoroutine(routine);
+                    }
                 }
             }
 

@@ -81,7 +81,7 @@ namespace Rentetor.Tools.IMGUI
         /// <summary>
         /// Orders styles by name. A null style or a null name sorts as an empty string.
         /// </summary>
-        static Comparer<GUIStyle> StyleComparer => _styleComparer ?? Comparer<GUIStyle>.Create((a, b) => (a?.name ?? string.Empty).CompareTo(b?.name ?? string.Empty));
+        static Comparer<GUIStyle> StyleComparer => _styleComparer ??= Comparer<GUIStyle>.Create((a, b) => (a?.name ?? string.Empty).CompareTo(b?.name ?? string.Empty));
         /// <summary>
         /// The style is always cached under styleName. It goes into skin.customStyles only when its
         /// own name equals the key, so a later lookup by that name on the same skin can match it.

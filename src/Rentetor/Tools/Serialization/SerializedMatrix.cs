@@ -43,7 +43,7 @@ namespace Rentetor.Tools.Serialization
         [SerializeField, HideInInspector] private Vector2Int _size = new Vector2Int(1, 1);
 
         /// <summary>
-        /// Negative sizes clamp to zero, and a zero dimension leaves the array untouched. Growing
+        /// Negative sizes clamp to zero, and a zero dimension empties the array. Growing
         /// from 3x2 to 2x4 keeps cells with x&lt;2 and y&lt;2, and new cells hold default(T).
         /// </summary>
         private Vector2Int EnsureMatrixSize(Vector2Int size)
@@ -51,9 +51,7 @@ namespace Rentetor.Tools.Serialization
             int width = Mathf.Max(0, size.x);
             int height = Mathf.Max(0, size.y);
 
-            if (width == 0 || height == 0) return new(width, height);
-
-            if (_matrix == null)
+            if (width == 0 || height == 0 || _matrix == null)
             {
                 _matrix = new T[width, height];
                 return new(width, height);
@@ -82,7 +80,7 @@ namespace Rentetor.Tools.Serialization
             // to x=1, y=1.
             int totalItems = _size.x * _size.y; for (int index = 0; index < totalItems; index++)
             {
-                T element = _entries.SafeGet(index);
+                T element = _entries.SafeGetWithDefault(index);
                 int x = index.PositiveModulo(_size.x);
                 int y = index / _size.x;
 

@@ -28,8 +28,7 @@ namespace Rentetor.Tools.Tilemaps
             {
                 _tilemaps.SetAnimationFlags(TileAnimationFlags.PauseAnimation);
                 _tilemaps.SetAnimationFrame(0);
-                // This coroutine is never stored in Routine, so StopRoutine does not stop it.
-                CoroutineHelper.StartCoroutine(SetFlags());
+                Routine = CoroutineHelper.StartCoroutine(SetFlags());
             }
             else
             {

@@ -15,7 +15,7 @@ namespace Rentetor.Tools.Tables.Generic
     /// <summary>
     /// Supplies serialized storage for the abstract ValueTable.
     /// </summary>
-    public class ValueTable<TKey, TValue> : Rentetor.Tools.Tables.ValueTable<TKey, TValue>
+    public class ValueTable<TKey, TValue> : Rentetor.Tools.Tables.ValueTable<TKey, TValue>, ISerializationCallbackReceiver
     {
         /// <summary>
         /// FormerlySerializedAs keeps data saved under the older names _values and _value.
@@ -26,6 +26,13 @@ namespace Rentetor.Tools.Tables.Generic
         /// Subclasses override this to discard caches built from the entries.
         /// </summary>
         protected virtual void OnTableChange() { }
+
+        /// <summary>
+        /// The entries change only when Unity writes them (loading, inspector edits), so that is
+        /// when the caches are discarded.
+        /// </summary>
+        void ISerializationCallbackReceiver.OnBeforeSerialize() { }
+        void ISerializationCallbackReceiver.OnAfterDeserialize() => OnTableChange();
     }
 
     /// <summary>
