@@ -551,7 +551,8 @@ namespace Rentetor.Tests
 
             var emptyCollection = Asset<TestSpriteCollection>(null, ("_entries", null));
             Assert.False(emptyCollection.Contains(a));
-            Assert.Equal(0, emptyCollection.Count);
+            int count = emptyCollection.Count;
+            Assert.Equal(0, count);
 
             var dropdown = new TestDropdownList("x", "y");
             Assert.Equal("y", dropdown.Get(1));
@@ -717,7 +718,8 @@ namespace Rentetor.Tests
             var wait = CoroutineHelper.StartCoroutine(AddressableAtlasedSpriteSpriteSheetTargetAnim.WaitForLoadingComplete());
             Frames(5);
 
-            Assert.Equal(new[] { "s1", "s0" }, sheet.GetValue.ConvertAll(sprite => sprite.name));
+            Assert.False(wait.keepWaiting);
+            Assert.Equal(new[] { "s1(Clone)", "s0(Clone)" }, sheet.GetValue.ConvertAll(sprite => sprite.name));
             var loads = Get<List<AsyncOperationHandle<Sprite>>>(anim, "_loadOperations");
             var firstLoad = loads[0];
             Assert.True(firstLoad.IsValid());

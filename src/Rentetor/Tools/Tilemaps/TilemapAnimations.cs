@@ -28,7 +28,7 @@ namespace Rentetor.Tools.Tilemaps
             {
                 _tilemaps.SetAnimationFlags(TileAnimationFlags.PauseAnimation);
                 _tilemaps.SetAnimationFrame(0);
-                Routine = CoroutineHelper.StartCoroutine(SetFlags());
+                CoroutineHelper.StartCoroutine(SetFlags());
             }
             else
             {
