@@ -12,8 +12,9 @@ namespace Rentetor.Tools
     public static class EnumeratorExtensions
     {
         /// <summary>
-        /// Steps a nested routine held in Current first, then the routine itself. An exception is
-        /// logged and ends the routine.
+        /// Steps a nested routine held in Current first, then the routine itself. A newly yielded
+        /// nested routine takes its first step at once, and one that ends there lets the routine go
+        /// on in the same call. An exception is logged and ends the routine.
         /// </summary>
         public static bool SafeExceptionMoveNext(this IEnumerator routine)
         {
@@ -21,7 +22,12 @@ namespace Rentetor.Tools
             {
                 if (routine.Current is IEnumerator nested && nested.SafeExceptionMoveNext())
                     return true;
-                return routine.MoveNext();
+                while (routine.MoveNext())
+                {
+                    if (!(routine.Current is IEnumerator inner) || inner.SafeExceptionMoveNext())
+                        return true;
+                }
+                return false;
             }
             catch (Exception e)
             {

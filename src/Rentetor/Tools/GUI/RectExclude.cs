@@ -19,7 +19,7 @@ namespace Rentetor.Tools.GUI
         {
             base.AdditionnalRegister(toggle);
             var callback = OnRectChangeCallback;
-            _sourceRect.ListenValueRef(this, callback, ref _registeredSourceRef, true);
+            _sourceRect.ListenValueRef(this, callback, ref _registeredSourceRef, toggle);
             if (!toggle)
             {
                 // On unregister the stored source is released whatever the reference now points

@@ -80,7 +80,7 @@ namespace Rentetor.Tools.Serialization
             // to x=1, y=1.
             int totalItems = _size.x * _size.y; for (int index = 0; index < totalItems; index++)
             {
-                T element = _entries.SafeGet(index);
+                T element = _entries.SafeGetWithDefault(index);
                 int x = index.PositiveModulo(_size.x);
                 int y = index / _size.x;
 

@@ -28,7 +28,7 @@ namespace Rentetor.Tools.Tilemaps
             {
                 _tilemaps.SetAnimationFlags(TileAnimationFlags.PauseAnimation);
                 _tilemaps.SetAnimationFrame(0);
-                CoroutineHelper.StartCoroutine(SetFlags());
+                Routine = CoroutineHelper.StartCoroutine(SetFlags());
             }
             else
             {

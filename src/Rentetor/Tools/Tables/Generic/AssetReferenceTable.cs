@@ -32,7 +32,7 @@ namespace Rentetor.Tools.Tables.Generic
         /// when the caches are discarded.
         /// </summary>
         void ISerializationCallbackReceiver.OnBeforeSerialize() { }
-        void ISerializationCallbackReceiver.OnAfterDeserialize() { }
+        void ISerializationCallbackReceiver.OnAfterDeserialize() => OnTableChange();
     }
 
     /// <summary>
