@@ -422,6 +422,32 @@ namespace Rentetor.Tests
             Assert.Equal(0, shownIndex.GetValue);
         }
 
+        [Fact]
+        public void StatisticListShowsOneItemPerDistinctStatistic()
+        {
+            var a = Asset<Statistic>("a");
+            var b = Asset<Statistic>("b");
+            var list = Asset<StatisticList>();
+            list.SetItems(new List<Statistic> { a, b, a, null });
+            var prefab = new GameObject("ItemPrefab");
+            prefab.SetActive(false);
+            var ui = prefab.AddComponent<StatisticUI>();
+            Set(ui, "_views", new StatisticUiElement[0]);
+            Set(prefab.AddComponent<StatisticControllerItem>(), "_view", ui);
+            var root = new GameObject("Root").transform;
+            var controller = Make<StatisticListController>(("_entries", list));
+            var pooler = FindField(typeof(StatisticListController), "_pooler");
+            var items = pooler.GetValue(controller) ?? throw new Exception("DBGNULL"); var unused = Activator.CreateInstance(pooler.FieldType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { 0 }, null);
+            Set(items, "_prefab", prefab.GetComponent<StatisticControllerItem>());
+            Set(items, "_root", root);
+            pooler.SetValue(controller, items);
+
+            controller.Show(true);
+
+            var shown = Get<List<StatisticControllerItem>>(controller, "_items").ConvertAll(item => item.GetComponent<StatisticUI>().GetInstance());
+            Assert.Equal(new[] { a, b }, shown);
+        }
+
         // ---- rules the tables rest on ----
 
         [Fact]
