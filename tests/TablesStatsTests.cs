@@ -312,6 +312,7 @@ namespace Rentetor.Tests
             Assert.Equal(11, loaded[1, 1]);
             Assert.Equal(0, loaded[1, 3]);
         }
+
         // ---- rules the statistics rest on ----
 
         [Fact]
@@ -404,8 +405,7 @@ namespace Rentetor.Tests
                 Make<StatisticIntView>(("_table", new List<Statistic> { a, b }), ("_indexOffset", 5), ("_target", Make<IntTargetValue>(("_target", shownIndex)))),
             };
             var source = Make<StatisticUI>(("_selectedInstance", Asset<StatisticReference>()), ("_views", new StatisticUiElement[0]));
-            Make<StatisticUI>(("_selectedInstance", Asset<StatisticReference>()), ("_views", views));
-            var target = views[0].GetComponent<StatisticUI>() ?? UnityEngine.Object.FindObjectsOfType<StatisticUI>()[1];
+            var target = Make<StatisticUI>(("_selectedInstance", Asset<StatisticReference>()), ("_views", views));
             Make<StatisticBridge>(("_source", source), ("_target", target));
 
             source.SetInstance(a);
@@ -436,16 +436,32 @@ namespace Rentetor.Tests
             Set(prefab.AddComponent<StatisticControllerItem>(), "_view", ui);
             var root = new GameObject("Root").transform;
             var controller = Make<StatisticListController>(("_entries", list));
-            var pooler = FindField(typeof(StatisticListController), "_pooler");
-            var items = pooler.GetValue(controller) ?? throw new Exception("DBGNULL"); var unused = Activator.CreateInstance(pooler.FieldType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { 0 }, null);
+            var items = Get<object>(controller, "_pooler");
             Set(items, "_prefab", prefab.GetComponent<StatisticControllerItem>());
             Set(items, "_root", root);
-            pooler.SetValue(controller, items);
 
             controller.Show(true);
 
             var shown = Get<List<StatisticControllerItem>>(controller, "_items").ConvertAll(item => item.GetComponent<StatisticUI>().GetInstance());
             Assert.Equal(new[] { a, b }, shown);
+        }
+
+        [Fact]
+        public void StatisticTextsComeFromTheLocalizedTablesOrTheAssetName()
+        {
+            StandIn.LocalizationSetup.CreateSettings("en");
+            StandIn.LocalizationSetup.AddString("Stats", "en", "kills.name", "Kills");
+            StandIn.LocalizationSetup.AddString("Stats", "en", "kills.desc", "Enemies defeated");
+            var kills = Asset<Statistic>("kills", ("_displayName", new LocalizedStringHandler("Stats", "kills.name")));
+            var deaths = Asset<Statistic>("deaths");
+            var texts = Asset<StatisticTextTable>();
+            Get<IDictionary<Statistic, LocalizedStringHandler>>(texts, "_entries").Add(kills, new LocalizedStringHandler("Stats", "kills.desc"));
+            var descriptor = Asset<StatisticDescriptor>(null, ("_descriptionTable", texts));
+
+            Assert.Equal("Kills", kills.DisplayName);
+            Assert.Equal("deaths", deaths.DisplayName);
+            Assert.True(descriptor.TryGetUnexpandedDescription(kills, out var description));
+            Assert.Equal("Enemies defeated", description.description);
         }
 
         // ---- rules the tables rest on ----
@@ -666,11 +682,12 @@ namespace Rentetor.Tests
         // ---- rules the asset handles rest on ----
 
         [Fact]
-        public void ResourceHandleKeepsALoadUnderTheSameNameAndAChangedIdDropsIt()
+        public void ResourceHandleKeepsALoadUnderTheSameNameAndReleasesTheOldLoadWhenTheIdChanges()
         {
-            var prefab = new GameObject("enemy");
-            var part = prefab.AddComponent<TestPrefabPart>();
-            StandIn.AddressablesCatalog.Add("enemy", prefab);
+            var enemy = new GameObject("enemy").AddComponent<TestPrefabPart>();
+            var boss = new GameObject("boss").AddComponent<TestPrefabPart>();
+            StandIn.AddressablesCatalog.Add("enemy", enemy.gameObject);
+            StandIn.AddressablesCatalog.Add("boss", boss.gameObject);
             var handle = new ResourceHandle<TestPrefabPart>();
             handle.SetId("enemy");
 
@@ -679,18 +696,21 @@ namespace Rentetor.Tests
             var first = Get<AsyncOperationHandle<GameObject>>(handle, "_loadOperationHandle");
             CoroutineHelper.StartCoroutine(handle.Load());
             Frames(3);
-            Assert.Same(part, handle.LoadedPrefab);
+            Assert.Same(enemy, handle.LoadedPrefab);
             Assert.Equal(first, Get<AsyncOperationHandle<GameObject>>(handle, "_loadOperationHandle"));
-            Assert.Equal(new PrefabHandle<TestPrefabPart>(), new PrefabHandle<TestPrefabPart>());
 
-            handle.Release();
-            Assert.Null(handle.LoadedPrefab);
-            Assert.False(first.IsValid());
-
-            CoroutineHelper.StartCoroutine(handle.Load());
-            Frames(3);
             handle.SetId("boss");
             Assert.Null(handle.LoadedPrefab);
+            CoroutineHelper.StartCoroutine(handle.Load());
+            Frames(3);
+            Assert.Same(boss, handle.LoadedPrefab);
+            Assert.False(first.IsValid());
+
+            var second = Get<AsyncOperationHandle<GameObject>>(handle, "_loadOperationHandle");
+            handle.Release();
+            Assert.Null(handle.LoadedPrefab);
+            Assert.False(second.IsValid());
+            Assert.Equal(new PrefabHandle<TestPrefabPart>(), new PrefabHandle<TestPrefabPart>());
         }
 
         [Fact]

@@ -18,6 +18,7 @@ namespace Rentetor.Tools.ResourceHandling
                 yield break;
             }
 
+            Release();
             _loadOperationHandle = Addressables.LoadAssetAsync<GameObject>(Id);
             yield return _loadOperationHandle;
             _prefab = _loadOperationHandle.Result.GetComponent<T>();
@@ -25,13 +26,13 @@ namespace Rentetor.Tools.ResourceHandling
 
         public void Release()
         {
-            if (_prefab != null)
+            // The load is freed even after a changed id has dropped the prefab.
+            if (_loadOperationHandle.IsValid())
             {
-                // Frees the stored load handle; a prefab that came from the name check without
-                // loading still releases the last handle.
                 Addressables.Release(_loadOperationHandle);
-                _prefab = default;
+                _loadOperationHandle = default;
             }
+            _prefab = default;
         }
     }
 }
