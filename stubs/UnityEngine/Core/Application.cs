@@ -148,22 +148,18 @@ namespace UnityEngine
 
         public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), companyName, productName, "Cache").Replace('\\', '/');
 
-        // Hands the URL to the operating system, as the player does.
+        // There is no browser here: the stand-in records the URL (OpenedURLs), as the place the player
+        // would hand it to the operating system.
         public static void OpenURL(string url)
         {
-            if (string.IsNullOrEmpty(url))
+            if (!string.IsNullOrEmpty(url))
             {
-                return;
-            }
-            try
-            {
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
-            }
-            catch (Exception e)
-            {
-                Debug.LogWarning("Could not open URL " + url + ": " + e.Message);
+                OpenedURLs.Add(url);
             }
         }
+
+        // Stand-in only: the URLs given to OpenURL; Host.Reset clears them.
+        internal static readonly System.Collections.Generic.List<string> OpenedURLs = new System.Collections.Generic.List<string>();
 
         // Raises quitting; the stand-in does not end the process.
         public static void Quit() => Quit(0);

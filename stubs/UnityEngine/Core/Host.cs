@@ -127,6 +127,7 @@ namespace StandIn
             Debug.ResetLogger();
             Application.SetFocus(true);
             Application.SetPlatform(null);
+            Application.OpenedURLs.Clear();
             s_initializedAssemblies.Clear();
             Resetting?.Invoke();
         }
