@@ -390,11 +390,17 @@ namespace Rentetor.Tests
         [Fact]
         public void Job7_TmpLinkText()
         {
-            var text = MakeRentetorText(out _);
+            var text = MakeRentetorText(out var textTmp);
             text.SetText("Hit <link=\"fire\">Fire</link>");
             Assert.Equal(1, text.LinkCount());
             Assert.True(text.TryGetLink(0, out LinkInfo link));
             Assert.Equal("fire", link.link);
+
+            var fireChar = textTmp.textInfo.characterInfo[textTmp.textInfo.linkInfo[0].linkTextfirstCharacterIndex];
+            var hitChar = textTmp.textInfo.characterInfo[0];
+            Assert.True(text.TryGetIntersectingLink(textTmp.transform.TransformPoint((fireChar.bottomLeft + fireChar.topRight) / 2), null, out var hit));
+            Assert.Equal("fire", hit.link);
+            Assert.False(text.TryGetIntersectingLink(textTmp.transform.TransformPoint((hitChar.bottomLeft + hitChar.topRight) / 2), null, out _));
 
             text.SafeSetLink("Hit", "x");
             Assert.True(text.TryGetLink(0, out link));
