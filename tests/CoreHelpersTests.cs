@@ -47,19 +47,6 @@ namespace Rentetor.Tests
 
     public class CoreHelpersTests : HostTest
     {
-        private static void Set(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info == null)
-                    continue;
-                info.SetValue(target, value);
-                return;
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
-
         private static GameObject Child(string name, GameObject parent)
         {
             var go = new GameObject(name);

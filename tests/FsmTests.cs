@@ -22,14 +22,13 @@ namespace Rentetor.Tests
     public class FsmTests : HostTest
     {
         private const float Dt = 0.1f;
-        private readonly List<string> _errors = new List<string>();
         private State _menu, _game, _end;
         private Transition _toMenu, _menuToGame, _gameToEnd;
         private FiniteStateMachine _fsm;
 
         public FsmTests()
         {
-            Application.logMessageReceived += OnLog;
+            CaptureErrors();
             new GameObject("Runner").AddComponent<CoroutineRunner>();
             Make<Tick>(("_frameDuration", Asset<FloatValue>("Frame", ("_value", Dt))));
             _menu = NewState("Menu", EStateType.Entry);
@@ -41,51 +40,7 @@ namespace Rentetor.Tests
             _fsm = NewFsm("Main", new[] { _menu, _game, _end }, _toMenu, _menuToGame, _gameToEnd);
         }
 
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            base.Dispose();
-        }
-
-        private void OnLog(string message, string stack, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception)
-                _errors.Add(message);
-        }
-
         // ---- building the scene and the assets ----
-
-        private static T Set<T>(T target, params (string field, object value)[] fields)
-        {
-            foreach (var (name, value) in fields)
-            {
-                FieldInfo info = null;
-                for (var type = target.GetType(); info == null && type != null; type = type.BaseType)
-                    info = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                Assert.True(info != null, $"{target.GetType().Name} has no field {name}");
-                info.SetValue(target, value);
-            }
-            return target;
-        }
-
-        private static T Asset<T>(string name, params (string, object)[] fields) where T : ScriptableObject
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name;
-            return Set(asset, fields);
-        }
-
-        // Adds a component with its fields set before it wakes, as a loaded scene does.
-        private static T Add<T>(GameObject go, params (string, object)[] fields) where T : Component
-        {
-            bool active = go.activeSelf;
-            go.SetActive(false);
-            var component = Set(go.AddComponent<T>(), fields);
-            go.SetActive(active);
-            return component;
-        }
-
-        private static T Make<T>(params (string, object)[] fields) where T : Component => Add<T>(new GameObject(typeof(T).Name), fields);
 
         private static State NewState(string name, EStateType type = EStateType.Default) => Asset<State>(name, ("_type", type));
 

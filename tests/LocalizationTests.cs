@@ -27,53 +27,17 @@ namespace Rentetor.Tests
     /// </summary>
     public class LocalizationTests : HostTest
     {
-        private readonly List<string> _errors = new List<string>();
         private readonly LocalizationSettings _settings;
 
         public LocalizationTests()
         {
-            Application.logMessageReceived += OnLog;
+            CaptureErrors();
             _settings = LocalizationSetup.CreateSettings("en", "fr");
             LocalizationSetup.AddString("UI", "en", "greet", "Hello");
             LocalizationSetup.AddString("UI", "fr", "greet", "Bonjour");
         }
 
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            base.Dispose();
-        }
-
-        private void OnLog(string message, string stack, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception)
-                _errors.Add(message);
-        }
-
         // ---- building the scene ----
-
-        private static T Set<T>(T target, params (string field, object value)[] fields)
-        {
-            foreach (var (name, value) in fields)
-            {
-                FieldInfo info = null;
-                for (var type = target.GetType(); info == null && type != null; type = type.BaseType)
-                    info = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                Assert.True(info != null, $"{target.GetType().Name} has no field {name}");
-                info.SetValue(target, value);
-            }
-            return target;
-        }
-
-        // Adds a component with its fields set before it wakes, as a loaded scene does.
-        private static T Add<T>(GameObject go, params (string, object)[] fields) where T : Component
-        {
-            bool active = go.activeSelf;
-            go.SetActive(false);
-            var component = Set(go.AddComponent<T>(), fields);
-            go.SetActive(active);
-            return component;
-        }
 
         private static Locale Locale(string code) => LocalizationSettings.AvailableLocales.GetLocale(code);
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Rentetor.Helpers.Coroutines;
 using Rentetor.Tools.FSM;
 using Rentetor.Tools.Inputs;
@@ -23,7 +22,6 @@ namespace Rentetor.Tests
     /// </summary>
     public class NavigationTests : HostTest
     {
-        private readonly List<string> _errors = new List<string>();
         private readonly List<string> _log = new List<string>();
         private readonly Gamepad _pad;
         private readonly EventSystem _eventSystem;
@@ -33,61 +31,20 @@ namespace Rentetor.Tests
 
         public NavigationTests()
         {
-            Application.logMessageReceived += OnLog;
+            CaptureErrors();
             _pad = InputSystem.AddDevice<Gamepad>();
             var system = new GameObject("EventSystem");
             _eventSystem = system.AddComponent<EventSystem>();
             _module = system.AddComponent<InputSystemUIInputModule>();
             _module.AssignDefaultActions();
             var player = Make<PlayerInput>(("m_UIInputModule", _module));
-            _manager = Asset<NavigationManager>(("_log", false),
+            _manager = Asset<NavigationManager>("", ("_log", false),
                 ("_startNavigation", Fixed(new InputAction("Start", InputActionType.Button, "<Gamepad>/start"))),
                 ("_stopNavigation", Fixed(new InputAction("Stop", InputActionType.Button, "<Gamepad>/select"))));
             _proxy = Make<NavigationManagerProxy>(("_manager", _manager), ("_player", player)).gameObject;
         }
 
-        public override void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            base.Dispose();
-        }
-
-        private void OnLog(string message, string stack, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception)
-                _errors.Add(message);
-        }
-
         // ---- building the scene ----
-
-        private static T Set<T>(T target, params (string field, object value)[] fields)
-        {
-            foreach (var (name, value) in fields)
-            {
-                FieldInfo info = null;
-                for (var type = target.GetType(); info == null && type != null; type = type.BaseType)
-                    info = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                Assert.True(info != null, $"{target.GetType().Name} has no field {name}");
-                info.SetValue(target, value);
-            }
-            return target;
-        }
-
-        private static T Asset<T>(params (string, object)[] fields) where T : ScriptableObject
-            => Set(ScriptableObject.CreateInstance<T>(), fields);
-
-        // Adds a component with its fields set before it wakes, as a loaded scene does.
-        private static T Add<T>(GameObject go, params (string, object)[] fields) where T : Component
-        {
-            bool active = go.activeSelf;
-            go.SetActive(false);
-            var component = Set(go.AddComponent<T>(), fields);
-            go.SetActive(active);
-            return component;
-        }
-
-        private static T Make<T>(params (string, object)[] fields) where T : Component
-            => Add<T>(new GameObject(typeof(T).Name), fields);
 
         private static InputActionValueRef Fixed(InputAction action)
         {
@@ -301,9 +258,9 @@ namespace Rentetor.Tests
         private static (FiniteStateMachine fsm, State state) Machine()
         {
             new GameObject("Runner").AddComponent<CoroutineRunner>();
-            var state = Asset<State>(("_type", EStateType.Entry));
-            var enter = Asset<Transition>(("_from", new List<State>()), ("_to", state));
-            var fsm = Asset<FiniteStateMachine>(("_states", new List<State> { state }), ("_transitions", new List<Transition> { enter }));
+            var state = Asset<State>("", ("_type", EStateType.Entry));
+            var enter = Asset<Transition>("", ("_from", new List<State>()), ("_to", state));
+            var fsm = Asset<FiniteStateMachine>("", ("_states", new List<State> { state }), ("_transitions", new List<Transition> { enter }));
             return (fsm, state);
         }
 

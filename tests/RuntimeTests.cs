@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Reflection;
 using System.Threading;
 using Rentetor.Helpers.Coroutines;
 using Rentetor.Tools;
@@ -116,32 +115,6 @@ namespace Rentetor.Tests
         }
 
         private void OnLog(string message, string stackTrace, LogType type) => _logs.Add((type, message));
-
-        // Sets a serialized field as the inspector would.
-        private static void Set(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info == null)
-                    continue;
-                info.SetValue(target, value);
-                return;
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
-
-        // Builds a component on an inactive object, fills its fields, then wakes it.
-        private static T Build<T>(string name, params (string field, object value)[] fields) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields)
-                Set(component, field, value);
-            go.SetActive(true);
-            return component;
-        }
 
         private static CoroutineRunner NewRunner()
         {
@@ -636,7 +609,7 @@ namespace Rentetor.Tests
         {
             var prefab = new GameObject("Cell").AddComponent<PoolableTransform>();
             var root = new GameObject("Cells").transform;
-            var component = Build<TransformPoolerComponent>("Spawner");
+            var component = Add<TransformPoolerComponent>("Spawner");
             Set(component.Pooler, "_prefab", prefab);
             Set(component.Pooler, "_root", root);
 
@@ -741,14 +714,14 @@ namespace Rentetor.Tests
         public void Activation_ChildrenChainAndPlatformComponentsSetTheirTargets()
         {
             var target = new GameObject("Target");
-            var watcher = Build<ActivateGameObjectIfChildren>("Watcher", ("_gameObjects", new List<GameObject> { target }));
+            var watcher = Add<ActivateGameObjectIfChildren>("Watcher", ("_gameObjects", new List<GameObject> { target }));
             var behaviour = new GameObject("Chained").AddComponent<RuntimeDummy>();
-            var chain = Build<BehaviorsChainActivation>("Chain", ("_behaviours", new List<Behaviour> { behaviour }));
+            var chain = Add<BehaviorsChainActivation>("Chain", ("_behaviours", new List<Behaviour> { behaviour }));
             var kept = new GameObject("Kept");
             kept.SetActive(false);
             var doomed = new GameObject("Doomed");
-            Build<PlatformActivation>("Standalone", ("_activeInStandalone", true), ("_activeGameObjects", new List<GameObject> { kept }));
-            Build<PlatformActivation>("Other", ("_destroyGameObject", true), ("_activeGameObjects", new List<GameObject> { doomed }));
+            Add<PlatformActivation>("Standalone", ("_activeInStandalone", true), ("_activeGameObjects", new List<GameObject> { kept }));
+            Add<PlatformActivation>("Other", ("_destroyGameObject", true), ("_activeGameObjects", new List<GameObject> { doomed }));
 
             Assert.False(target.activeSelf);
             var child = new GameObject("Child");
@@ -772,7 +745,7 @@ namespace Rentetor.Tests
         {
             var value = ScriptableObject.CreateInstance<FloatValue>();
             Set(value, "_value", duration);
-            return Build<Tick>("Tick", ("_frameDuration", value));
+            return Add<Tick>("Tick", ("_frameDuration", value));
         }
 
         [Fact]
@@ -806,7 +779,7 @@ namespace Rentetor.Tests
             var director = new GameObject("Director").AddComponent<PlayableDirector>();
             director.playableAsset = asset;
             director.Play();
-            var driver = Build<PlayableDirectorTick>("Driver", ("_director", director));
+            var driver = Add<PlayableDirectorTick>("Driver", ("_director", director));
 
             Frames(1, 0.25f);
             Assert.Equal(DirectorUpdateMode.Manual, director.timeUpdateMode);
@@ -866,7 +839,7 @@ namespace Rentetor.Tests
         public void Framerate_CounterShowsTheRateAndTheCapIsApplied()
         {
             new GameObject("Counter").AddComponent<FPSCounter>();
-            Build<SetTargetFPS>("Cap", ("_target", 45));
+            Add<SetTargetFPS>("Cap", ("_target", 45));
 
             Frames(2, 0.02f);
 
@@ -1022,7 +995,7 @@ namespace Rentetor.Tests
         [Fact]
         public void Log_EnableFormatAndStackTrace()
         {
-            Build<DebugLogStringOnEnable>("Logger", ("_type", LogType.Warning), ("_enableFormat", "{2} on at frame {1}"));
+            Add<DebugLogStringOnEnable>("Logger", ("_type", LogType.Warning), ("_enableFormat", "{2} on at frame {1}"));
 
             var frames = TraceFromHelper();
 

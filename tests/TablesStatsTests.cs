@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using Rentetor.Helpers.Coroutines;
 using Rentetor.Tools;
 using Rentetor.Tools.AddressableAssets;
@@ -70,49 +69,7 @@ namespace Rentetor.Tests
             new GameObject("Runner").AddComponent<CoroutineRunner>();
         }
 
-        private static FieldInfo FindField(Type type, string field)
-        {
-            for (; type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                    return info;
-            }
-            throw new MissingFieldException(field);
-        }
-
-        // Sets a serialized field as the inspector would.
-        private static void Set(object target, string field, object value) => FindField(target.GetType(), field).SetValue(target, value);
-
-        private static T Get<T>(object target, string field) => (T)FindField(target.GetType(), field).GetValue(target);
-
-        private static T Asset<T>(string name = null, params (string field, object value)[] fields) where T : ScriptableObject
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name ?? typeof(T).Name;
-            foreach (var (field, value) in fields)
-                Set(asset, field, value);
-            return asset;
-        }
-
-        // Adds T on an inactive object, fills its fields, then activates it (Awake/OnEnable run).
-        private static T Make<T>(params (string field, object value)[] fields) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields)
-                Set(component, field, value);
-            go.SetActive(true);
-            return component;
-        }
-
-        private static Sprite NewSprite(string name)
-        {
-            var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-            sprite.name = name;
-            return sprite;
-        }
+        private static T Get<T>(object target, string field) => (T)Get(target, field);
 
         // ---- 1. Statistics storage ----
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Rentetor.Tools;
 using Rentetor.Tools.PropertyDriver;
 using Rentetor.Tools.References;
@@ -19,41 +18,6 @@ namespace Rentetor.Tests
     /// </summary>
     public class ValuesTests : HostTest
     {
-        // Sets a serialized field as the inspector would (ints are turned into the field's enum).
-        private static void Set(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info == null)
-                    continue;
-                if (value is int i && info.FieldType.IsEnum)
-                    value = Enum.ToObject(info.FieldType, i);
-                info.SetValue(target, value);
-                return;
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
-
-        // Adds T on an inactive object, fills its fields, then activates it (Awake/OnEnable run).
-        private static T Make<T>(params (string field, object value)[] fields) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            var component = go.AddComponent<T>();
-            foreach (var (field, value) in fields)
-                Set(component, field, value);
-            go.SetActive(true);
-            return component;
-        }
-
-        private static T Asset<T>(string name = null) where T : ScriptableObject
-        {
-            var asset = ScriptableObject.CreateInstance<T>();
-            asset.name = name ?? typeof(T).Name;
-            return asset;
-        }
-
         private static TValue Shared<TValue, T>(T value) where TValue : Value<T>
         {
             var asset = Asset<TValue>();
@@ -386,13 +350,6 @@ namespace Rentetor.Tests
         }
 
         // ---- 12.8 lookups by key or index ----
-
-        private static Sprite NewSprite(string name)
-        {
-            var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-            sprite.name = name;
-            return sprite;
-        }
 
         [Fact]
         public void IntTargetItemFromList_CycleWrapsTheIndex_WithoutCycleItClampsToTheLast()
