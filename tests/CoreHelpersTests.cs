@@ -283,6 +283,10 @@ namespace Rentetor.Tests
                 Assert.Equal(2, decoded.width);
                 Assert.Equal((Color32)Color.blue, (Color32)decoded.GetPixel(1, 0));
                 Assert.Equal((Color32)Color.green, (Color32)decoded.GetPixel(0, 1));
+                Assert.Equal(2, decoded.height);
+                for (int x = 0; x < 2; x++)
+                    for (int y = 0; y < 2; y++)
+                        Assert.Equal((Color32)sprite.texture.GetPixel(x, y), (Color32)decoded.GetPixel(x, y));
             }
             finally
             {
@@ -417,6 +421,9 @@ namespace Rentetor.Tests
             var characters = tmp.textInfo.characterInfo;
             float burnWidth = characters[burn.linkTextfirstCharacterIndex + burn.linkTextLength - 1].bottomRight.x - characters[burn.linkTextfirstCharacterIndex].topLeft.x;
             Assert.Equal(burnWidth, poolerComponent.Items[0].Rect.rect.width, 3);
+            var flame = tmp.textInfo.linkInfo[2];
+            float flameWidth = characters[flame.linkTextfirstCharacterIndex + flame.linkTextLength - 1].bottomRight.x - characters[flame.linkTextfirstCharacterIndex].topLeft.x;
+            Assert.Equal(flameWidth, poolerComponent.Items[1].Rect.rect.width, 3);
             Assert.True(poolerComponent.Items[0].Rect.position.x < poolerComponent.Items[1].Rect.position.x);
         }
 

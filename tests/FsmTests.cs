@@ -114,7 +114,8 @@ namespace Rentetor.Tests
             Assert.True(_fsm.Request(_game));
             Frames(2, Dt);
             Assert.Same(_menuToGame, _fsm.CurrentTransition);
-            RunUntil(() => _fsm.CurrentTransition == null);
+            // Set until its 0.5 s view finishes, 0.2 s of which have passed.
+            Assert.InRange(RunUntil(() => _fsm.CurrentTransition == null), 0.3f, 0.45f);
             Assert.Same(_game, _fsm.CurrentState);
 
             Assert.True(_fsm.Request(_end));
@@ -167,7 +168,7 @@ namespace Rentetor.Tests
             StartFsm(_fsm, _menu);
             RunUntil(() => _fsm.CurrentState == _menu);
             _fsm.Request(_game);
-            RunUntil(() => !_fsm.IsActive);
+            Assert.InRange(RunUntil(() => !_fsm.IsActive), 0f, 0.15f);
             Assert.Same(_end, _fsm.LatestExitState);
         }
 
@@ -442,10 +443,10 @@ namespace Rentetor.Tests
         public void Job6_CompositeRunsItsViewsInTurnAndParallelTogether()
         {
             var composite = View<CompositeTransitionView>(null, null, ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
-            Assert.InRange(RunRoutine(composite.Run()), 2f, 2.5f);
+            Assert.InRange(RunRoutine(composite.Run()), 2f, 2.15f);
 
             var parallel = View<ParallelTransitionView>(null, null, ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
-            Assert.InRange(RunRoutine(parallel.Run()), 1f, 1.35f);
+            Assert.InRange(RunRoutine(parallel.Run()), 1f, 1.15f);
         }
 
         [Fact]
@@ -648,6 +649,7 @@ namespace Rentetor.Tests
             var group = Make<CanvasGroup>();
             Make<TransitionsCanvasGroupController>(("_fsm", _fsm), ("_canvasGroup", group), ("_disableInteractions", true));
             Wait(1f, _fsm, _menuToGame);
+            Wait(1f, _fsm, _gameToEnd);
             StartFsm(_fsm, _menu);
             RunUntil(() => _fsm.CurrentTransition == null);
             Assert.True(group.interactable);
@@ -655,6 +657,12 @@ namespace Rentetor.Tests
             Frames(3, Dt);
             Assert.False(group.interactable);
             RunUntil(() => _fsm.CurrentState == _game);
+            Frames(1, Dt);
+            Assert.True(group.interactable);
+            _fsm.Request(_end);
+            Frames(3, Dt);
+            Assert.False(group.interactable);
+            RunUntil(() => !_fsm.IsActive && _fsm.CurrentTransition == null);
             Frames(1, Dt);
             Assert.True(group.interactable);
 

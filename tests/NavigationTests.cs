@@ -318,7 +318,7 @@ namespace Rentetor.Tests
             var machine = Machine();
             var tab = new InputAction("Tab", InputActionType.Value);
             tab.AddCompositeBinding("1DAxis").With("Negative", "<Gamepad>/leftShoulder").With("Positive", "<Gamepad>/rightShoulder");
-            var previous = new GameObject("Previous").AddComponent<UnityEngine.UI.Button>();
+            var previous = Target("Previous").AddComponent<UnityEngine.UI.Button>();
             var next = new GameObject("Next").AddComponent<UnityEngine.UI.Button>();
             var clicks = new List<string>();
             previous.onClick.AddListener(() => clicks.Add("previous"));
@@ -332,6 +332,7 @@ namespace Rentetor.Tests
 
             Press(_pad.leftShoulder);
             Assert.Equal(new[] { "previous" }, clicks);
+            Assert.Equal(new[] { "Previous:Select", "Previous:Submit", "Previous:Deselect" }, _log);
             Assert.Null(controller.Context.Selected);
 
             Press(_pad.rightShoulder);

@@ -86,6 +86,18 @@ namespace Rentetor.Tests
     {
     }
 
+    // Game code that runs an action once from its Update, inside a host frame.
+    public class RuntimeUpdateCall : MonoBehaviour
+    {
+        public Action OnUpdate;
+
+        private void Update()
+        {
+            OnUpdate?.Invoke();
+            OnUpdate = null;
+        }
+    }
+
     public class RuntimePendingOperation : AsyncOperationBase<string>
     {
         protected override void Execute()
@@ -149,6 +161,24 @@ namespace Rentetor.Tests
             Assert.Equal(3, frames.Count);
             Assert.Equal(1, frames[2] - frames[1]);
             Assert.False(wait.keepWaiting);
+
+            // Started from game code inside a frame, a routine yielding null twice steps on each
+            // of the next frames and its wait ends on the frame it ends.
+            var twice = new List<int>();
+            WaitForRentetorCoroutine inFrame = null;
+            int stepsInStart = 0;
+            new GameObject("Game").AddComponent<RuntimeUpdateCall>().OnUpdate = () =>
+            {
+                inFrame = CoroutineHelper.StartCoroutine(Steps(twice, 2));
+                stepsInStart = twice.Count;
+            };
+            Frames(1);
+            Assert.Equal(1, stepsInStart);
+            Frames(1);
+            Assert.Equal(new[] { twice[0], twice[0] + 1 }, twice);
+            Assert.True(inFrame.keepWaiting);
+            Frames(1);
+            Assert.False(inFrame.keepWaiting);
         }
 
         [Fact]
@@ -550,6 +580,10 @@ namespace Rentetor.Tests
             Assert.Equal(7, root.childCount);
             for (int i = 0; i < 7; i++)
                 Assert.Equal(i % 2 == 1, root.GetChild(i).GetComponent<RuntimePooledSeparator>() != null);
+            for (int i = 0; i < 4; i++)
+                Assert.Same(itemList[i].transform, root.GetChild(2 * i));
+            for (int i = 0; i < 3; i++)
+                Assert.Same(separatorList[i].transform, root.GetChild(2 * i + 1));
             Assert.All(itemList, item => Assert.Equal(7, item.Value));
             Assert.DoesNotContain(prefab, itemList);
 

@@ -609,6 +609,8 @@ namespace Rentetor.Tests
 
             reference.SetObject(cam);
             Assert.Equal(1, calls);
+            Make<RegisterCamera>(("_camera", cam), ("_cameraReference", reference));
+            Assert.Equal(1, calls);
 
             reference.Reset();
             Assert.Null(reference.Object);
