@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Ray, Ray2D and Plane (Unity core module): rays with a normalized direction, and a plane
+// Stand-in for UnityEngine.Ray and Plane (Unity core module): rays with a normalized direction, and a plane
 // by normal and distance from the origin.
 using System;
 using System.Globalization;
@@ -30,46 +30,6 @@ namespace UnityEngine
         }
 
         public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
-
-        public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
-
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format))
-            {
-                format = "F2";
-            }
-            formatProvider ??= CultureInfo.InvariantCulture.NumberFormat;
-            return "Origin: " + m_Origin.ToString(format, formatProvider) + ", Dir: " + m_Direction.ToString(format, formatProvider);
-        }
-    }
-
-    [Serializable]
-    public struct Ray2D : IFormattable
-    {
-        private Vector2 m_Origin;
-        private Vector2 m_Direction;
-
-        public Ray2D(Vector2 origin, Vector2 direction)
-        {
-            m_Origin = origin;
-            m_Direction = direction.normalized;
-        }
-
-        public Vector2 origin
-        {
-            get => m_Origin;
-            set => m_Origin = value;
-        }
-
-        public Vector2 direction
-        {
-            get => m_Direction;
-            set => m_Direction = value.normalized;
-        }
-
-        public Vector2 GetPoint(float distance) => m_Origin + m_Direction * distance;
 
         public override string ToString() => ToString(null, null);
         public string ToString(string format) => ToString(format, null);

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI.ScrollRect (Unity's uGUI package): moves its content inside its viewport
 // by dragging and scrolling, keeps it inside (Clamped), springs it back (Elastic) or lets it go
-// (Unrestricted), with inertia, linked scrollbars and onValueChanged carrying the normalized position.
+// (Unrestricted), with inertia and onValueChanged carrying the normalized position.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -38,8 +38,6 @@ namespace UnityEngine.UI
         [SerializeField] private float m_DecelerationRate = 0.135f;
         [SerializeField] private float m_ScrollSensitivity = 1f;
         [SerializeField] private RectTransform m_Viewport;
-        [SerializeField] private Scrollbar m_HorizontalScrollbar;
-        [SerializeField] private Scrollbar m_VerticalScrollbar;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         private Vector2 _velocity;
@@ -66,42 +64,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public Vector2 velocity { get => _velocity; set => _velocity = value; }
-
-        public Scrollbar horizontalScrollbar
-        {
-            get => m_HorizontalScrollbar;
-            set
-            {
-                if (m_HorizontalScrollbar != null)
-                {
-                    m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition);
-                }
-
-                m_HorizontalScrollbar = value;
-                if (m_HorizontalScrollbar != null && IsActive())
-                {
-                    m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontalNormalizedPosition);
-                }
-            }
-        }
-
-        public Scrollbar verticalScrollbar
-        {
-            get => m_VerticalScrollbar;
-            set
-            {
-                if (m_VerticalScrollbar != null)
-                {
-                    m_VerticalScrollbar.onValueChanged.RemoveListener(SetVerticalNormalizedPosition);
-                }
-
-                m_VerticalScrollbar = value;
-                if (m_VerticalScrollbar != null && IsActive())
-                {
-                    m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalNormalizedPosition);
-                }
-            }
-        }
 
         protected RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
 
@@ -131,10 +93,6 @@ namespace UnityEngine.UI
         {
             _velocity = Vector2.zero;
         }
-
-        private void SetHorizontalNormalizedPosition(float value) => SetNormalizedPosition(value, 0);
-
-        private void SetVerticalNormalizedPosition(float value) => SetNormalizedPosition(value, 1);
 
         // 0 when the content's start edge is at the view's, 1 when its end edge is.
         private float GetNormalizedPosition(int axis)
@@ -427,7 +385,6 @@ namespace UnityEngine.UI
                 || view.min != _prevView.min || view.max != _prevView.max;
             if (changed)
             {
-                UpdateScrollbars(contentExtent, view);
                 m_OnValueChanged.Invoke(normalizedPosition);
             }
 
@@ -437,47 +394,8 @@ namespace UnityEngine.UI
             _hasPrevious = true;
         }
 
-        private void UpdateScrollbars(Extent contentExtent, Extent view)
-        {
-            if (m_HorizontalScrollbar != null)
-            {
-                m_HorizontalScrollbar.size = contentExtent.size.x > 0f ? Mathf.Clamp01(view.size.x / contentExtent.size.x) : 1f;
-                m_HorizontalScrollbar.SetValueWithoutNotify(horizontalNormalizedPosition);
-            }
-
-            if (m_VerticalScrollbar != null)
-            {
-                m_VerticalScrollbar.size = contentExtent.size.y > 0f ? Mathf.Clamp01(view.size.y / contentExtent.size.y) : 1f;
-                m_VerticalScrollbar.SetValueWithoutNotify(verticalNormalizedPosition);
-            }
-        }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            if (m_HorizontalScrollbar != null)
-            {
-                m_HorizontalScrollbar.onValueChanged.AddListener(SetHorizontalNormalizedPosition);
-            }
-
-            if (m_VerticalScrollbar != null)
-            {
-                m_VerticalScrollbar.onValueChanged.AddListener(SetVerticalNormalizedPosition);
-            }
-        }
-
         protected override void OnDisable()
         {
-            if (m_HorizontalScrollbar != null)
-            {
-                m_HorizontalScrollbar.onValueChanged.RemoveListener(SetHorizontalNormalizedPosition);
-            }
-
-            if (m_VerticalScrollbar != null)
-            {
-                m_VerticalScrollbar.onValueChanged.RemoveListener(SetVerticalNormalizedPosition);
-            }
-
             _dragging = false;
             _velocity = Vector2.zero;
             base.OnDisable();
