@@ -389,6 +389,9 @@ namespace Rentetor.Tests
 
             var fireChar = textTmp.textInfo.characterInfo[textTmp.textInfo.linkInfo[0].linkTextfirstCharacterIndex];
             var hitChar = textTmp.textInfo.characterInfo[0];
+            // The box ends on the link's last character, here the text's last one.
+            var lastChar = textTmp.textInfo.characterInfo[textTmp.textInfo.linkInfo[0].linkTextfirstCharacterIndex + 3];
+            Assert.Equal(textTmp.transform.TransformPoint(lastChar.bottomRight).x, link.end.x, 3);
             Assert.True(text.TryGetIntersectingLink(textTmp.transform.TransformPoint((fireChar.bottomLeft + fireChar.topRight) / 2), null, out var hit));
             Assert.Equal("fire", hit.link);
             Assert.False(text.TryGetIntersectingLink(textTmp.transform.TransformPoint((hitChar.bottomLeft + hitChar.topRight) / 2), null, out _));
@@ -438,10 +441,10 @@ namespace Rentetor.Tests
             var info = tmp.textInfo;
             int first = info.linkInfo[0].linkTextfirstCharacterIndex;
             var firstChar = info.characterInfo[first];
-            var afterLink = info.characterInfo[first + info.linkInfo[0].linkTextLength];
-            Assert.True(afterLink.lineNumber > firstChar.lineNumber);
+            var lastChar = info.characterInfo[first + info.linkInfo[0].linkTextLength - 1];
+            Assert.True(lastChar.lineNumber > firstChar.lineNumber);
             Assert.True(link.end.y >= firstChar.topLeft.y);
-            Assert.True(link.start.y <= afterLink.bottomLeft.y);
+            Assert.True(link.start.y <= lastChar.bottomLeft.y);
         }
 
         [Fact]

@@ -720,6 +720,21 @@ namespace Rentetor.Tests
         }
 
         [Fact]
+        public void InstantModeEndsTheRoutinesTimedWaitWithinTheFrame()
+        {
+            var skip = Asset<SkipTime>("Skip", ("_skipTimeScale", new FloatValueRef(3f)), ("_instant", new BoolValueRef(true)));
+            var view = View<WaitOrSkipTransitionView>(null, null, ("_duration", new FloatValueRef(1.5f)), ("_skipTime", skip));
+            skip.FastMode();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            var wait = view.Run().StartAndWait();
+            Frames(1, Dt);
+
+            Assert.True(wait.IsNullOrStopped());
+            Assert.True(watch.Elapsed.TotalSeconds < 0.1, watch.Elapsed.TotalSeconds.ToString());
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
         public void HoldingTheSkipInputBlendsTheSpeedWhileASkippableViewRuns()
         {
             var gamepad = UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Gamepad>();

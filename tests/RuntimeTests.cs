@@ -444,6 +444,20 @@ namespace Rentetor.Tests
             Assert.False(Moving(counts, 1));
         }
 
+        [Fact]
+        public void Async_ARoutineThatEndsByItselfLeavesTheList()
+        {
+            NewRunner();
+            var routine = Steps(new List<int>(), 2);
+            CoroutineHelper.StartCoroutineAsync(routine);
+
+            var watch = Stopwatch.StartNew();
+            while (CoroutineHelper.HasRoutineAsync(routine.ToString()) && watch.ElapsedMilliseconds < 2000)
+                Frames(1);
+
+            Assert.False(CoroutineHelper.HasRoutineAsync(routine.ToString()));
+        }
+
         // ---- 11.4 plain pools and pooled collections ----
 
         [Fact]

@@ -11,6 +11,9 @@ namespace Rentetor.Tools
     /// </summary>
     public static class EnumeratorExtensions
     {
+        // Set while a routine is stepped by hand (Foreach, MoveNextTime), so its skippable waits end.
+        [ThreadStatic] private static bool _handStepping;
+
         /// <summary>
         /// Steps a nested routine held in Current first, then the routine itself. A newly yielded
         /// nested routine takes its first step at once, and one that ends there lets the routine go
@@ -20,6 +23,8 @@ namespace Rentetor.Tools
         {
             try
             {
+                if (_handStepping && routine is ISkipableYieldInstruction skipable)
+                    skipable.Skip();
                 if (routine.Current is IEnumerator nested && nested.SafeExceptionMoveNext())
                     return true;
                 while (routine.MoveNext())
@@ -37,13 +42,28 @@ namespace Rentetor.Tools
         }
 
         /// <summary>
+        /// Steps by hand while the function runs: skippable waits met on the way are skipped.
+        /// </summary>
+        private static T HandStep<T>(Func<T> step)
+        {
+            bool previous = _handStepping;
+            _handStepping = true;
+            try
+            {
+                return step();
+            }
+            finally
+            {
+                _handStepping = previous;
+            }
+        }
+
+        /// <summary>
         /// Runs the routine to its end in this call.
         /// </summary>
         public static void Foreach(this IEnumerator routine)
         {
-            while (routine.SafeExceptionMoveNext())
-            {
-            }
+            routine.MoveNextTime(float.PositiveInfinity);
         }
 
         /// <summary>
@@ -52,11 +72,14 @@ namespace Rentetor.Tools
         /// </summary>
         public static bool MoveNextTime(this IEnumerator routine, float maxSeconds)
         {
-            var watch = Stopwatch.StartNew();
-            while (routine.SafeExceptionMoveNext())
-                if (watch.Elapsed.TotalSeconds > maxSeconds)
-                    return true;
-            return false;
+            return HandStep(() =>
+            {
+                var watch = Stopwatch.StartNew();
+                while (routine.SafeExceptionMoveNext())
+                    if (watch.Elapsed.TotalSeconds > maxSeconds)
+                        return true;
+                return false;
+            });
         }
 
         /// <summary>
@@ -65,11 +88,14 @@ namespace Rentetor.Tools
         /// </summary>
         public static bool MoveNextTime(this WaitForRentetorCoroutine wait, float maxSeconds)
         {
-            var watch = Stopwatch.StartNew();
-            while (wait.Routine?.MoveNext() == true)
-                if (watch.Elapsed.TotalSeconds > maxSeconds)
-                    return true;
-            return false;
+            return HandStep(() =>
+            {
+                var watch = Stopwatch.StartNew();
+                while (wait.Routine?.MoveNext() == true)
+                    if (watch.Elapsed.TotalSeconds > maxSeconds)
+                        return true;
+                return false;
+            });
         }
 
         /// <summary>

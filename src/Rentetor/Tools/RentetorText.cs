@@ -165,10 +165,8 @@ namespace Rentetor.Tools
             
             TMP_CharacterInfo[] characters = textInfo.characterInfo;
             TMP_CharacterInfo start = textInfo.characterInfo[firstCharacterIndex];
-            // This reads the character just after the link, since linkTextLength counts characters
-            // from the first index; a link at the very end of the text needs a character array
-            // entry past it.
-            TMP_CharacterInfo end = textInfo.characterInfo[firstCharacterIndex + length];
+            // linkTextLength counts characters from the first index, so the last one is at length - 1.
+            TMP_CharacterInfo end = textInfo.characterInfo[firstCharacterIndex + length - 1];
 
             int startLine = start.lineNumber;
             int endLine = end.lineNumber;

@@ -109,9 +109,8 @@ namespace Rentetor.Tools
                 int length = link.linkTextLength;
 
                 Vector2 start = _tmp.textInfo.characterInfo[link.linkTextfirstCharacterIndex].topLeft;
-                // Unlike RentetorText, this uses length - 1 for the last character and ignores
-                // line wrapping, so a wrapped link gets a single box from its first to its last
-                // character.
+                // This ignores line wrapping, so a wrapped link gets a single box from its first to
+                // its last character.
                 Vector2 end = _tmp.textInfo.characterInfo[link.linkTextfirstCharacterIndex + length - 1].bottomRight;
 
                 start += position;

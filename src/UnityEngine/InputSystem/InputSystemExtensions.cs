@@ -442,7 +442,7 @@ namespace UnityEngine.InputSystem
     /// <summary>
     /// In progress and driven by a valid, unconsumed active control.
     /// </summary>
-    public static bool SafeIsInProgress(this InputAction action) => action.IsInProgress() && action.SafeIsActiveControlValid(true);
+    public static bool SafeIsInProgress(this InputAction action) => action is not null && action.IsInProgress() && action.SafeIsActiveControlValid(true);
 
     /// <summary>
     /// Reads only while in progress, so false means no live input rather than a zero value.

@@ -237,7 +237,7 @@ namespace Rentetor.Helpers.Coroutines
             this.StartCoroutineAsync(routine, out var task);
             _asyncRoutines.Add(routineName, task);
             if (Application.isPlaying)
-                StartCoroutine(CheckAsyncTask(task));
+                StartCoroutine(CheckAsyncTask(task, routineName));
         }
 
         public void StopAsync(string routineName)
@@ -252,12 +252,13 @@ namespace Rentetor.Helpers.Coroutines
             return _asyncRoutines.ContainsKey(routineName);
         }
 
-        private System.Collections.IEnumerator CheckAsyncTask(Task task)
+        private System.Collections.IEnumerator CheckAsyncTask(Task task, string routineName)
         {
             while (task.State != TaskState.Done)
             {
                 yield return null;
             }
+            OnAsyncRoutineEnd(routineName);
         }
 
         /// <summary>

@@ -17,6 +17,11 @@ namespace Rentetor.Tools.GUI
         [SerializeField] private Start _startFrom;
         [SerializeField] private int _startOrder;
 
+        private void OnEnable()
+        {
+            UpdateOrder();
+        }
+
         private void UpdateOrder()
         {
             int order = _startOrder;

@@ -70,6 +70,7 @@ namespace Rentetor.Tools.GUI
             {
                 return;
             }
+            _enterTime = Time.time;
             _enterRoutine = CoroutineHelper.StartCoroutine(EnterRoutine());
         }
          
@@ -103,7 +104,7 @@ namespace Rentetor.Tools.GUI
             }
             float delay = _interruptionDelay;
             interruptTime = _enterTime + delay;
-            if (Time.time - _enterTime > interruptTime)
+            if (Time.time > interruptTime)
             {
                 CoroutineHelper.SafeStopIfRunning(_enterRoutine);
                 _enterRoutine = null;

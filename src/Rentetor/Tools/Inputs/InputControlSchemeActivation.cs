@@ -31,6 +31,7 @@ namespace Rentetor.Tools.Inputs
         private void OnEnable()
         {
             Register(true);
+            OnSchemeChange();
         }
         
         private void OnDisable()
