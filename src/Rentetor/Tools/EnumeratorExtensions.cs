@@ -42,15 +42,20 @@ namespace Rentetor.Tools
         }
 
         /// <summary>
-        /// Steps by hand while the function runs: skippable waits met on the way are skipped.
+        /// Calls step until it returns false, for at most maxSeconds of real time; true when the
+        /// time ran out first. Skippable waits met on the way are skipped.
         /// </summary>
-        private static T HandStep<T>(Func<T> step)
+        private static bool HandStep(Func<bool> step, float maxSeconds)
         {
             bool previous = _handStepping;
             _handStepping = true;
             try
             {
-                return step();
+                var watch = Stopwatch.StartNew();
+                while (step())
+                    if (watch.Elapsed.TotalSeconds > maxSeconds)
+                        return true;
+                return false;
             }
             finally
             {
@@ -72,14 +77,7 @@ namespace Rentetor.Tools
         /// </summary>
         public static bool MoveNextTime(this IEnumerator routine, float maxSeconds)
         {
-            return HandStep(() =>
-            {
-                var watch = Stopwatch.StartNew();
-                while (routine.SafeExceptionMoveNext())
-                    if (watch.Elapsed.TotalSeconds > maxSeconds)
-                        return true;
-                return false;
-            });
+            return HandStep(routine.SafeExceptionMoveNext, maxSeconds);
         }
 
         /// <summary>
@@ -88,14 +86,7 @@ namespace Rentetor.Tools
         /// </summary>
         public static bool MoveNextTime(this WaitForRentetorCoroutine wait, float maxSeconds)
         {
-            return HandStep(() =>
-            {
-                var watch = Stopwatch.StartNew();
-                while (wait.Routine?.MoveNext() == true)
-                    if (watch.Elapsed.TotalSeconds > maxSeconds)
-                        return true;
-                return false;
-            });
+            return HandStep(() => wait.Routine?.MoveNext() == true, maxSeconds);
         }
 
         /// <summary>
