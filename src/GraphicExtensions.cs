@@ -134,14 +134,14 @@ public static class GraphicExtensions {
 	}
 
 	public static Texture2D SetTexture(this Texture2D texture, Color color) {
-		// The raw data is reinterpreted as Color, so every entry is overwritten regardless of the
+		// Every pixel of the top mip level is set to the color, converted to the
 		// texture's format.
-		var buffer = texture.GetRawTextureData<Color>();
+		var buffer = new Color[texture.width * texture.height];
 		int bufferLength = buffer.Length;
 		for (int index = 0; index < bufferLength; ++index) {
 			buffer[index] = color;
 		}
-		texture.SetPixelData(buffer, 0);
+		texture.SetPixels(buffer, 0);
 		texture.Apply();
 		return texture;
 	}
