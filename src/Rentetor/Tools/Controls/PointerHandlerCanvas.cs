@@ -99,7 +99,10 @@ namespace Rentetor.Tools.Controls
             _onPointerDownCallback?.Invoke(eventData, false);
             // Cleared after the up callbacks, so PointerEventData is null when nothing is pressed
             // or hovered.
-            _pointerEventData = null; 
+            if (!_isIn)
+            {
+                _pointerEventData = null;
+            }
         }
 
         public delegate void OnPointerCallback(PointerEventData enventData);
