@@ -28,13 +28,14 @@ namespace Rentetor.Tools
         protected abstract bool TryGetValue(T contextualizable, out Description<T> description);
 
         /// <summary>
-        /// Expands keywords in place on the returned object, which is the shared cached instance in
-        /// the table-backed subclass.
+        /// Expands keywords on a copy of the stored object, so the shared cached instance in
+        /// the table-backed subclass stays unexpanded.
         /// </summary>
         public bool TryGetDescription(T contextualizable, out Description<T> description)
         {
             if (TryGetValue(contextualizable, out description))
             {
+                description = new Description<T>(contextualizable, description.description);
                 _formatter.ExpandKeywords(description);
                 return true;
             }
