@@ -28,6 +28,7 @@ namespace Rentetor.Tools.FSM.Controllers
             // Zero or negative duration applies the increment at once.
             if (duration <= 0f)
             {
+                _progress.SafeSetValue(_curve.Evaluate(1f));
                 _output.SafeSetValue(target);
                 yield break;
             }
@@ -46,6 +47,7 @@ namespace Rentetor.Tools.FSM.Controllers
 
             // Exact final value, since the loop may stop short and flooring never quite reaches
             // the target.
+            _progress.SafeSetValue(_curve.Evaluate(1f));
             _output.SafeSetValue(target);
         }
     }
