@@ -25,7 +25,8 @@ namespace Rentetor.Tools.FSM
             Register(true);
             // Reports the current activity once at startup, so subclasses begin in sync with the
             // machine.
-            SetActivity();
+            if (_fsm.IsNotNull())
+                SetActivity();
         }
 
         private void OnDestroy()
