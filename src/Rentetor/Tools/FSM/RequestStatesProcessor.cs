@@ -54,6 +54,8 @@ internal class RequestStatesProcessor : FlowPostProcessor
                     {
                         yield break;
                     }
+
+                    yield return null;
                 }
             }
         }
