@@ -184,7 +184,7 @@ public class SkipTime : RentetorScriptableObject
     {
         // The mode before the toggle is kept so the once rule applies only when moving into fast
         // mode.
-        bool isBoosted = IsInFastMode;
+        bool isBoosted = SavedMode;
         // Flips against the saved mode, not the current one, so a hold between taps does not
         // change the result.
         SetSkip((SavedMode ? 0 : 1), true);
@@ -217,6 +217,7 @@ public class SkipTime : RentetorScriptableObject
         if (value <= 0)
         {
             Time.timeScale = 1;
+            _coroutine.SafeStopIfRunning();
             return;
         }
 
