@@ -370,10 +370,13 @@ namespace Rentetor.Tools.FSM
         {
             Debug.Log( $"<color=blue>{this}</color> partial activation after sub fsm exit", this );
             _active = true;
-            foreach (var controller in Controllers)
+            using (var poolled = PoolableList<StateController>.Pool(Controllers))
             {
-                if (controller.ActivateDuringSubFSM) continue;
-                controller.OnStateActivated();
+                foreach (var controller in poolled.List)
+                {
+                    if (controller.ActivateDuringSubFSM) continue;
+                    controller.OnStateActivated();
+                }
             }
             ActivateOverriders();
             onActivation?.Invoke();
