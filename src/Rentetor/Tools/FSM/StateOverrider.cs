@@ -28,7 +28,6 @@ namespace Rentetor.Tools.FSM
                 _state.SetOverrideState(_overrideState);
             }
             _state.RegisterOverrider(this, toggle);
-            AdditionalRegister(toggle);
         }
 
         /// <summary>
