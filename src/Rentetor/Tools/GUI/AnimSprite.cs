@@ -216,8 +216,11 @@ namespace Rentetor.Tools.GUI
                     // Past the last frame, a random delay from the range is started as a negative
                     // frame count, e.g. a delay of 5 gives -5 and five ticks of the delay sprite.
                     _currentFrame = -_delayRange.SafeGetOrDefault().Random();
-                    _target.SafeSetValue(_delaySprite);
-                    return;
+                    if (_currentFrame < 0)
+                    {
+                        _target.SafeSetValue(_delaySprite);
+                        return;
+                    }
                 }
                 else
                 {
