@@ -182,9 +182,8 @@ namespace Rentetor.Tools.GUI
                 _ => Visible,
             };
             
-            // Callbacks run before progression and state are reset, so a callback that starts a
-            // new fade is then overwritten by the Idle reset below.
-            InvokeCallback(state);
+            // Callbacks run after progression and state are reset, so a callback that starts a
+            // new fade is not overwritten by the Idle reset below.
             Progression = visible.ToInt();
 
             State = EState.Idle;
@@ -194,6 +193,7 @@ namespace Rentetor.Tools.GUI
             ApplyFade();
             SetActive(visible);
             SetInteractable(visible);
+            InvokeCallback(state);
         }
 
         public void FadeOutImmediate()
