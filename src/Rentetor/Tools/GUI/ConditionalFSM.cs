@@ -34,6 +34,7 @@ namespace Rentetor.Tools.GUI
         private void OnDisable()
         {
             SetCurrentState(null);
+            RegisterConditions(false);
         }
 
         #endregion
@@ -48,7 +49,7 @@ namespace Rentetor.Tools.GUI
 
         private void SetCurrentState(State state)
         {
-            // Setting null always runs, so disabling fully unregisters even when nothing was
+            // Setting null always runs, so listeners are refreshed even when nothing was
             // current.
             if(state != null && _currentState == state) return;
 
