@@ -31,7 +31,8 @@ namespace Rentetor.Tools.GUI
 		private void OnEnable()
 		{
 			Register(true);
-			CallOnConditionChange(CheckCondition());
+			PreviousValue = CheckCondition();
+			CallOnConditionChange(PreviousValue);
 		}
 
 		private void OnDisable()
