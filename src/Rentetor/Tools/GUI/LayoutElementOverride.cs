@@ -22,11 +22,11 @@ namespace Rentetor.Tools.GUI
                 {
                     GetComponents(LayoutElements);
                     // Unlike the other components, this one is not sorted. It starts with the
-                    // first sibling and then moves to higher priorities below its own. The first
-                    // sibling is kept even when its priority is at or above this one.
+                    // first sibling below its own priority and then moves to higher priorities
+                    // below its own. Siblings at or above this one's priority are skipped.
                     foreach (var element in LayoutElements)
                     {
-                        if (this.Equals(element)) { continue; }
+                        if (this.Equals(element) || element.layoutPriority >= layoutPriority) { continue; }
                         if (_reference == null) { _reference = element; }
                         else if (_reference.layoutPriority < element.layoutPriority &&
                             element.layoutPriority < layoutPriority)
