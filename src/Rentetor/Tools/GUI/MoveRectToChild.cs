@@ -195,7 +195,7 @@ namespace Rentetor.Tools.GUI
 			// disabling more.
 			if (IsActive() == false)
 				ReleaseLayout();
-			else
+			else if (_disableLayoutDuringMove)
 				DisableLayouts();
 		}
 
@@ -316,10 +316,13 @@ namespace Rentetor.Tools.GUI
 
 		private void UpdateTargetInstant()
 		{
-			// Leaves the dirty flag set when the child is missing or reparented, so the move
-			// retries next frame.
+			// Clears the dirty flag when the child is missing or reparented, since there is
+			// nothing to move to.
 			if (_child.IsNull() || _child.parent != transform)
+			{
+				ClearDirty();
 				return;
+			}
 
 			var rt = Root;
 			var target = -_child.localPosition;
