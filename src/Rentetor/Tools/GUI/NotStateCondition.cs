@@ -41,7 +41,8 @@ namespace Rentetor.Tools.GUI
 
 		private void Register(bool toggle)
 		{
-			_condition.Register(OnConditionChangeCallback, toggle, this);
+			if (_condition)
+				_condition.Register(OnConditionChangeCallback, toggle, this);
 		}
 	}
 
