@@ -57,6 +57,7 @@ namespace Rentetor.Tools.GUI
 		private void FetchStateConditions()
 		{
 			GetComponentsInChildren(true, _conditions);
+			_conditions.Remove(this);
 		}
 
 #endif
