@@ -29,7 +29,7 @@ namespace Rentetor.Tools.GUI
         protected override void Register(bool toggle)
         {
             // Registers with the item root, which must be assigned for listeners to attach.
-            _itemRoot.RegisterUpdateCallback(this, OnComponentsChangeCallback, toggle);
+            _itemRoot.Safe()?.RegisterUpdateCallback(this, OnComponentsChangeCallback, toggle);
         }
 
         public void Prepare()
