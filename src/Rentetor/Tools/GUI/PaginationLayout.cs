@@ -164,7 +164,7 @@ namespace Rentetor.Tools.GUI
         private bool TryGetCurrentPage(Transform child, out PageItem page, out int pageIndex)
         {
             pageIndex = 0;
-            while (pageIndex < _pages.Count)
+            while (child != null && pageIndex < _pages.Count)
             {
                 page = _pages[pageIndex];
                 if (child.parent == page.ItemRoot)
