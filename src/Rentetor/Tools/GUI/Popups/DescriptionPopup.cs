@@ -98,7 +98,10 @@ namespace Rentetor.Tools.GUI.Popups
             
             _root.SafeSetGameobjectActive(!isOverride);
             overridePopup.SafeSetParent(_overrideRoot);
-            overridePopup.transform.ResetLocalRect();
+            if (isOverride)
+            {
+                overridePopup.transform.ResetLocalRect();
+            }
             _overrideRoot.SafeSetGameobjectActive(isOverride);
         }
 
