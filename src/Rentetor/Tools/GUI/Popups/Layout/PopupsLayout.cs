@@ -106,7 +106,9 @@ namespace Rentetor.Tools.GUI.Popups.Layout
             float x = prevRefPos.x + (_padding.x + popupRect.width / 2) * _preferredDirection.x;
             // Example: with direction y 0 and a height of 80, the centre is 40 below the reference
             // y, so the popup's top lines up with the opener's top.
-            float y = prevRefPos.y - popupRect.height / 2 + (_padding.y + popupRect.height) * _preferredDirection.y;
+            float y = _preferredDirection.y < 0
+                ? prevRefPos.y + (_padding.y + popupRect.height / 2) * _preferredDirection.y
+                : prevRefPos.y - popupRect.height / 2 + (_padding.y + popupRect.height) * _preferredDirection.y;
 
             Vector2 newPos = new(x, y);
 
