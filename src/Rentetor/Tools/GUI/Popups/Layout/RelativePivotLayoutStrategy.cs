@@ -64,7 +64,7 @@ public class RelativePivotLayoutStrategy : ILayoutStrategyGetter, ILayoutStrateg
             return popupRect;
 
         var padding = _padding.Scale(scale);
-        isValid = this.IsValidWithPadding(context, popupRect, padding);
+        isValid = this.IsValidWithPadding(context, popupRect, _padding);
         // When invalid, the rect is pushed inside the padded constraints when they exist, but
         // isValid stays false.
         if (!isValid && context.TryGetConstraintRect(out var constraints))
