@@ -151,11 +151,11 @@ namespace Rentetor.Tools.GUI
 					}
 				}
 
-				// A failed operation clears the tracker, but the block below still runs and
-				// applies the out value.
+				// A failed operation clears the tracker and leaves the transform untouched.
 				if (TryPerformRect(worlds, out Rect screen) is false)
 				{
 					_tracker.Clear();
+					return;
 				}
 
 				if (transform is RectTransform self)
