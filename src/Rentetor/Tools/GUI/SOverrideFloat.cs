@@ -57,7 +57,7 @@ namespace Rentetor.Tools.GUI
 
 		public float Max(float value)
 		{
-			return Mathf.Min(value, Value);
+			return IsOverride ? Mathf.Min(value, Value) : value;
 		}
 
 		public static implicit operator float(SOverrideFloat value)
