@@ -387,7 +387,7 @@ namespace Rentetor.Tools.GUI
                 var sSelectors = Selectors;
 
                 // Without duplicates, null entries are also dropped; with duplicates, a null entry
-                // would fail at item.Equals below.
+                // is kept and never counts as selected.
                 if (_showDuplicate) // Just fill with every item, duplicate or not
                     showedItems.AddRange(sSource);
                 else
@@ -408,7 +408,7 @@ namespace Rentetor.Tools.GUI
                     
                     selector.Setup(this, item);
 
-                    var selected = item.Equals(preSelectedItem);
+                    var selected = item?.Equals(preSelectedItem) ?? false;
                     selector.SetIsSelected(selected);
                     // Input actions are handed out by position; widgets past the end of the action
                     // list get none.
@@ -482,7 +482,8 @@ namespace Rentetor.Tools.GUI
             int index;
             // Non-short-circuit & so index is always assigned by TryGetIndex, even when TryGetItem
             // fails.
-            if (TryGetItem(runtimeSelecteditem, out item) & TryGetIndex(item, out index))
+            var fromCurrent = TryGetItem(runtimeSelecteditem, out item) & TryGetIndex(item, out index);
+            if (fromCurrent)
             {
                 // We were on an item, so we start from there
                 origin = (index + indexOffset).PositiveModulo(ItemsCount);
@@ -512,9 +513,9 @@ namespace Rentetor.Tools.GUI
                 targetItemSelector = GetItem(origin);
             }
 
-            // The item at the starting index is never the result, so with one item navigation
-            // always fails here.
-            if (index == origin)
+            // The current item is never the result; with no current item, the last slot visited is
+            // accepted when it can be navigated.
+            if (index == origin && (fromCurrent || targetItemSelector == null || !CanNavigate(targetItemSelector)))
             {
                 Debug.LogError($"Can't get the next item of [{index}]", this);
                 return false;
