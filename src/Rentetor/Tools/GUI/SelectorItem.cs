@@ -263,7 +263,7 @@ namespace Rentetor.Tools.GUI
         {
             if (_lButton)
                 return _lButton.IsInteractable;
-            return _button && _button.interactable;
+            return _button ? _button.interactable : IsInteractable;
         }
 
         private void OnCanBeSelectedCondition(bool a) => SetCanBeSelected();
