@@ -136,9 +136,9 @@ namespace Rentetor.Tools.GUI
             RectTransform.sizeDelta          = Vector2.zero;
             RectTransform.anchorMin          = Vector2.zero;
             RectTransform.anchorMax          = Vector2.one;
-            // The adjustment is in world units but is written as a local anchored position, so it
-            // only matches when the parent has unit scale.
-            RectTransform.anchoredPosition3D = adjustment;
+            // The adjustment is in world units and is converted to the parent's local space before
+            // being written as the anchored position.
+            RectTransform.anchoredPosition3D = (Vector2)ParentRectTransform.InverseTransformVector(adjustment);
             
             // Children laid out by a layout group must be rebuilt after the shift.
             LayoutUtilities.SafeRequestRebuildLayout(RectTransform);
