@@ -87,7 +87,10 @@ namespace Rentetor.Tools.GUI
                 return;
             }
             
-            _children.Remove(child);
+            if (!_children.Remove(child))
+            {
+                return;
+            }
             child.Safe()?.DestroyProxy();
             UpdateProxy();
         }
