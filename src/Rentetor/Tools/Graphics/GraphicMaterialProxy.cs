@@ -67,6 +67,11 @@ namespace Rentetor.Tools.Graphics {
             SetMaterialDirty();
         }
 
+        private void OnEnable() {
+            if(_graphic)
+                SetMaterialDirty();
+        }
+
 
         #region Methods
         public void Clear() {
