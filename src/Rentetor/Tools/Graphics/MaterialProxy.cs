@@ -25,6 +25,12 @@ namespace Rentetor.Tools.Graphics {
             } else {
                 Listeners.Remove(listener);
                 _onChangeCallback -= callback;
+                if(Application.IsPlaying(this) || CanUpdateInEditor()) {
+                    var instance = GetInstancedMaterial();
+                    var shared = GetSharedMaterial();
+                    if(instance != null && shared != null && instance != shared)
+                        instance.CopyPropertiesFromMaterial(shared);
+                }
             }
 
             SetMaterialDirty();
