@@ -17,8 +17,7 @@ namespace Rentetor.Tools.Graphics {
 
         /// <summary>
         /// Maps the sprite's rect inside its texture to tiling and offset. Example: a 64x32 rect at
-        /// (128,0) in a 256x256 texture gives scale (0.25,0.125) and offset
-        /// textureRectOffset+(0.5,0).
+        /// (128,0) in a 256x256 texture gives scale (0.25,0.125) and offset (0.5,0).
         /// </summary>
         protected override void UpdateProperty(Material material) {
             var propertyNameId = PropertyNameId;
@@ -41,7 +40,7 @@ namespace Rentetor.Tools.Graphics {
             var textureSizeInv = new Vector2(1f / texture.width, 1f / texture.height);
 
             var scale = Vector2.Scale(rect.size, textureSizeInv);
-            var offset = actualSprite.textureRectOffset + Vector2.Scale(rect.position, textureSizeInv);
+            var offset = Vector2.Scale(rect.position, textureSizeInv);
 
             material.SetTexture(propertyNameId, texture);
             material.SetTextureScale(propertyNameId, scale);
