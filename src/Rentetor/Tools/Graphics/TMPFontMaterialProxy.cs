@@ -96,6 +96,12 @@ namespace Rentetor.Tools.Graphics
             Clear();
         }
 
+        protected void OnEnable()
+        {
+            if (_tmp)
+                _tmp.SetMaterialDirty();
+        }
+
         public void Clear()
         {
             Dictionary<Material, Material> materials = InstanceMaterials;
@@ -103,6 +109,9 @@ namespace Rentetor.Tools.Graphics
                 material.SafeDestroy();
 
             materials.Clear();
+
+            if (_tmp)
+                _tmp.SetMaterialDirty();
         }
 
         /// <summary>
