@@ -26,6 +26,7 @@ namespace Rentetor.Tools.IMGUI
         [SerializeField] protected InputActionValueRef _triggerAction;
         private Vector2 _scrollPosition;
         private bool _busy;
+        private readonly int _windowId = GetWindowId();
 
         private System.Action<InputAction> _onPerformCallback;
 
@@ -140,7 +141,7 @@ namespace Rentetor.Tools.IMGUI
             var ratioX = Screen.width / _screenSizeReference.x;
             var ratioY = Screen.height / _screenSizeReference.y;
             GUIUtility.ScaleAroundPivot(new Vector2(ratioX, ratioY), Vector2.zero);
-            var controlId = GUIUtility.GetControlID(FocusType.Passive);
+            var controlId = _windowId;
             _windowRect = UnityEngine.GUI.Window(controlId, _windowRect, Draw, _windowName);
             AfterOnGUI();
             UnityEngine.GUI.skin = storeSkin;
