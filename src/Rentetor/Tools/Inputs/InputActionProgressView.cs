@@ -128,6 +128,8 @@ namespace Rentetor.Tools.Inputs {
                 action.started -= OnInputStarted;
                 action.performed -= OnInputPerformed;
                 action.canceled -= OnInputCanceled;
+                InputSystem.onAfterUpdate -= OnInputUpdate;
+                _activeControl = null;
             }
         }
 
