@@ -102,7 +102,7 @@ namespace Rentetor.Tools.Inputs
 
             m_ButtonEvent = m_ButtonEvent.ResetOrCreate();
             // Without a target the events go to this object.
-            ExecuteEvents.Execute((_target ?? this.gameObject), m_ButtonEvent, ExecuteSubmitEvents.SubmitDownHandler);
+            ExecuteEvents.Execute((_target != null ? _target : this.gameObject), m_ButtonEvent, ExecuteSubmitEvents.SubmitDownHandler);
         }
 
         private void OnPerform(InputAction action)
@@ -113,7 +113,7 @@ namespace Rentetor.Tools.Inputs
             if (!action.SafeIsTriggerred()) return;
 
             m_ButtonEvent = m_ButtonEvent.ResetOrCreate();
-            ExecuteEvents.Execute((_target ?? this.gameObject), m_ButtonEvent, ExecuteEvents.submitHandler);
+            ExecuteEvents.Execute((_target != null ? _target : this.gameObject), m_ButtonEvent, ExecuteEvents.submitHandler);
         }
 
         private void InputAction_canceled(InputAction.CallbackContext ctx)
@@ -121,7 +121,7 @@ namespace Rentetor.Tools.Inputs
             if (!IsInterractable) return;
 
             m_ButtonEvent = m_ButtonEvent.ResetOrCreate();
-            ExecuteEvents.Execute((_target ?? this.gameObject), m_ButtonEvent, ExecuteSubmitEvents.SubmitUpHandler);
+            ExecuteEvents.Execute((_target != null ? _target : this.gameObject), m_ButtonEvent, ExecuteSubmitEvents.SubmitUpHandler);
         }
 
         /// <summary>
