@@ -72,7 +72,7 @@ namespace Rentetor.Tools.Inputs
             {
                 if (_regex is null)
                 {
-                    _regex = new Regex(_regexPattern, RegexOptions.Compiled | RegexOptions.Singleline);
+                    _regex = new Regex(_regexPattern, _regexOptions);
                 }
 
                 return _regex;
@@ -202,12 +202,12 @@ namespace Rentetor.Tools.Inputs
                     // under AND or a success under OR.
                     if (check != _and)
                     {
+                        path = ComputePath(control);
                         if (_and)
                         {
                             return _exclude;
                         }
 
-                        path = ComputePath(control);
                         return !_exclude;
                     }
                 }
@@ -347,7 +347,7 @@ namespace Rentetor.Tools.Inputs
                 return;
             }
 
-            // This uses the serialized options, whereas the table regex property ignores them.
+            // This uses the serialized options, as the table regex property does.
             Regex regex = new Regex(_debugRegex, _regexOptions);
 
             using (PoolableHashSet<string>.Pool(out var set))
