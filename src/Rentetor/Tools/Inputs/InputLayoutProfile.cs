@@ -80,8 +80,15 @@ namespace Rentetor.Tools.Inputs
 
         private bool TryGetBinding(string id, out InputAction action, out int index, out InputBinding binding)
         {
-            // The id must be a valid GUID string; otherwise this constructor throws.
-            binding = new InputBinding { id = new Guid(id) };
+            // The id must be a valid GUID string; otherwise the binding is skipped.
+            if (!Guid.TryParse(id, out var guid))
+            {
+                action = null;
+                index = -1;
+                binding = default;
+                return false;
+            }
+            binding = new InputBinding { id = guid };
             // The lookup matches on the id only, since that is the only field set.
             index = _actions.FindBinding(binding, out action);
             if (action is null || index < 0)
