@@ -92,7 +92,7 @@ namespace Rentetor.Tools.Localization
                     var placeholder = formattingInfo.Placeholder;
                     if (placeholder != null)
                     {
-                        formattingInfo.WriteItem(placeholder);
+                        formattingInfo.WriteItem(item);
                     }
                     else
                     {
