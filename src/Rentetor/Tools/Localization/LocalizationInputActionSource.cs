@@ -83,6 +83,7 @@ namespace Rentetor.Tools.Localization
 				if (action is null)
 					return false;
 
+				ListenInputAction(selectorInfo, action);
 				SetResult(selectorInfo, selectorIndex, action);
 				return true;
 			}
