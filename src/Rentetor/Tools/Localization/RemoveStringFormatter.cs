@@ -31,11 +31,11 @@ namespace Rentetor.Tools.Localization
             if (str.IsNullOrEmpty()) return false;
             
             // Each token is removed in order, so a later token can match text left joined by an
-            // earlier removal. An empty token between two split chars, as in "a||b", gives an
-            // empty string, which string.Replace rejects.
+            // earlier removal. An empty token between two split chars, as in "a||b", is skipped.
             var tokensToRemove = foundToken.Split(SplitChar);
             foreach (var token in tokensToRemove)
             {
+                if (token.Length == 0) continue;
                 // Every occurrence of the token is removed, not only the first.
                 str = str.Replace(token, string.Empty);
             }
