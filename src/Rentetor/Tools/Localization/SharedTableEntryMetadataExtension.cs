@@ -20,7 +20,9 @@ namespace Rentetor.Tools.Localization
         {
             var method = typeof(SharedTableEntryMetadata).GetMethod("IsRegistered", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             if (method != null) IsRegistered = (Func<SharedTableEntryMetadata, TableEntry, bool>)Delegate.CreateDelegate(typeof(Func<SharedTableEntryMetadata, TableEntry, bool>), method.DeAliasMethod());
-            // Unregister is never resolved here, so UnregisterdEx never has any effect.
+            // Unregister is resolved here, so UnregisterdEx takes effect when the method exists.
+            method = typeof(SharedTableEntryMetadata).GetMethod("Unregister", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (method != null) Unregister = (Action<SharedTableEntryMetadata, TableEntry>)Delegate.CreateDelegate(typeof(Action<SharedTableEntryMetadata, TableEntry>), method.DeAliasMethod());
             method = typeof(SharedTableEntryMetadata).GetMethod("Register", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             if (method != null) Register = (Action<SharedTableEntryMetadata, TableEntry>)Delegate.CreateDelegate(typeof(Action<SharedTableEntryMetadata, TableEntry>), method.DeAliasMethod());
         }
