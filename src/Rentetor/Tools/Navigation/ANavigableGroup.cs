@@ -53,8 +53,8 @@ namespace Rentetor.Tools.Navigation
         /// Reuses an existing UIInteractable, or adds one, so a group always has something to gate
         /// interaction on.
         /// </summary>
-        protected UIInteractable Interactable => _interactable ??= GetComponent<UIInteractable>()
-            ?? gameObject.AddComponent<UIInteractable>();
+        protected UIInteractable Interactable => _interactable ??= TryGetComponent<UIInteractable>(out var interactable)
+            ? interactable : gameObject.AddComponent<UIInteractable>();
 
         private Action OnItemChangeCallback => _onItemChangeCallback ??= OnItemChange;
         private Action<bool> OnInteractionChangeCallback => _onInteractionChangeCallback ??= OnInteractionChange;
