@@ -36,6 +36,7 @@ namespace Rentetor.Tools.Navigation
 
         protected override void OnEnable()
         {
+            _listenNoNavigable.Reset();
             _listenSelect.Reset();
             _listenPush.Reset();
             // Starts every enable from the disabled state. Context may still be null here.
