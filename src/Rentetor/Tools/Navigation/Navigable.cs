@@ -42,7 +42,7 @@ namespace Rentetor.Tools.Navigation
         /// Falls back to adding a UIInteractable when none exists, so reading IsInteractable can
         /// create a component.
         /// </summary>
-        private UIInteractable              Interactable => _interactable ?? (_interactable = GetComponent<UIInteractable>() ?? gameObject.AddComponent<UIInteractable>());
+        private UIInteractable              Interactable => _interactable ??= TryGetComponent<UIInteractable>(out var interactable) ? interactable : gameObject.AddComponent<UIInteractable>();
         /// <summary>
         /// A missing _isInteractable getter counts as interactable; all three conditions must hold.
         /// </summary>
@@ -146,6 +146,7 @@ namespace Rentetor.Tools.Navigation
                 // returnValue stays true if the pop branch already used the event, so a failing
                 // second Use does not block the submit.
                 returnValue |= context.Use();
+                _isSubmitDown = returnValue;
 
                 if (returnValue == true)
                 {
