@@ -29,9 +29,10 @@ public class NavigableInputAxisListener : ANavigableInputActionListener {
 
 	protected override bool TryListen(NavigationContext context, InputAction input, bool toggle) {
 		var forwardCallback = OnInteractionChangeCallback;
-		// Short-circuit: when the previous receiver is usable, the next one is not toggled in this
-		// call.
-		return _previous.TryListen(forwardCallback, toggle) || _next.TryListen(forwardCallback, toggle);
+		// Both receivers are toggled in this call, whichever of them is usable.
+		var previousListening = _previous.TryListen(forwardCallback, toggle);
+		var nextListening = _next.TryListen(forwardCallback, toggle);
+		return previousListening || nextListening;
 	}
 
 	public override void OnInputEnable(NavigationContext context, InputAction input) {
