@@ -35,7 +35,7 @@ public class NavigableTextInput : ANavigable, TextInputPlatform.ITextInputReques
 	/// <summary>
 	/// Creates a UIInteractable when none exists, so interactability always has a source.
 	/// </summary>
-	private UIInteractable Interactable => _interactable ??= GetComponent<UIInteractable>() ?? gameObject.AddComponent<UIInteractable>();
+	private UIInteractable Interactable => _interactable ??= TryGetComponent<UIInteractable>(out var interactable) ? interactable : gameObject.AddComponent<UIInteractable>();
 
 	/// <summary>
 	/// Also requires the component to be active, so disabled fields are skipped.
