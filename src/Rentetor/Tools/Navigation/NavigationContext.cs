@@ -358,10 +358,12 @@ namespace Rentetor.Tools.Navigation
             }
             // The provider may replace the remembered item. Its pick counts only if the group
             // still contains it.
+            INavigable picked = navigable;
             if ((group is INavigableGroupSelected provider || group.gameObject.TryGetComponent(out provider)) &&
-                provider.TryGetSelected(this, ref navigable) &&
-                navigable.TryGetNavigable(out navigable) && group.Contains(navigable))
+                provider.TryGetSelected(this, ref picked) &&
+                picked.TryGetNavigable(out picked) && group.Contains(picked))
             {
+                navigable = picked;
                 return true;
             }
             return navigable.SafeIsNotNull();
