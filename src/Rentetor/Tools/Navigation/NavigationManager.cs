@@ -369,7 +369,7 @@ namespace Rentetor.Tools.Navigation
                 Player = player;
                 // Prefers the EventSystem on the UI input module object and makes it current.
                 // Otherwise it falls back to the existing current EventSystem.
-                if (InputSystemUI.TryGetComponent(out EventSystem eventSystem))
+                if (InputSystemUI != null && InputSystemUI.TryGetComponent(out EventSystem eventSystem))
                 {
                     EventSystem = eventSystem;
                     EventSystem.current = eventSystem;
