@@ -82,7 +82,11 @@ namespace Rentetor.Tools.Navigation
                 NavigationContext refreshedContext = _manager.RestoreContext(this, savedContext);
                 // The saved context is returned to the pool only when the manager handed back a
                 // different instance.
-                if (!ReferenceEquals(savedContext, refreshedContext) && savedContext != null) { StaticPooler.Free(savedContext); }
+                if (!ReferenceEquals(savedContext, refreshedContext) && savedContext != null)
+                {
+                    StaticPooler.Free(savedContext);
+                    if (ReferenceEquals(savedContext, _sharedSavedContext.SafeGetObject())) { _sharedSavedContext.SafeSetObject(null); }
+                }
                 _context = refreshedContext;
                 // A restored context keeps its old selection; the first navigable is picked only
                 // when it had none.
@@ -136,7 +140,7 @@ namespace Rentetor.Tools.Navigation
             NavigationContext oldContext = _sharedSavedContext.SafeGetObject();
             // The shared slot holds one saved context; the previous one is freed before being
             // replaced.
-            if (oldContext != null) { StaticPooler.Free(oldContext); }
+            if (oldContext != null && !ReferenceEquals(oldContext, context)) { StaticPooler.Free(oldContext); }
             // Navigables on the stack are told they are suspended before the context is pooled
             // inactive.
             context.CallOnStack(NavigationInterfaceMessage.NavigationSuspend, out INavigableSuspend _);
