@@ -97,7 +97,7 @@ namespace Rentetor.Tools.Navigation
             SClosestContext<TComponent> context = new SClosestContext<TComponent>
             {
                 source = source, loop = loop, minimalDot = float.IsNaN(minimalDot) ? 0f : minimalDot,
-                dir = dir, oppositeDirection = -dir
+                dir = dir, oppositeDirection = -dir, maxScore = float.NaN
             };
 
             // The source rect, center and edge point facing the direction are computed once and
