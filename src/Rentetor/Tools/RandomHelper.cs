@@ -17,11 +17,11 @@ namespace Rentetor.Tools
 				return true;
 			}
 
-			// The int Range excludes its upper end, so this gives 0 to 100, which is 101 values.
-			// The chance of success is then (p+1)/101; for example 50 gives 51/101.
-			int roll = Random.Range(0, 101);
+			// The int Range excludes its upper end, so this gives 0 to 99, which is 100 values.
+			// The chance of success is then p/100; for example 50 gives 50/100.
+			int roll = Random.Range(0, 100);
 			Debug.Log($"Roll100: {probabilityInPercentage}%, rolled {roll}");
-			return roll <= probabilityInPercentage;
+			return roll < probabilityInPercentage;
 		}
 
 		public static Vector3 NoisePosition(Vector3 position, float maxRadius)
