@@ -247,7 +247,7 @@ namespace Rentetor.Tools
 		/// <param name="pivot">The pivot measure reference</param>
 		public static Rect SetSize(this Rect rect, Vector2 size, Vector2 pivot = default)
 		{
-			return new Rect(rect.GetPositionByPivot(pivot), size);
+			return new Rect(Vector2.zero, size).SetPositionByPivot(pivot, rect.GetPositionByPivot(pivot));
 		}
 
 		/// <summary>
