@@ -34,7 +34,7 @@ namespace Rentetor.Tools
             get
             {
 #if UNITY_EDITOR
-                return BuildPipeline.isBuildingPlayer || EditorApplication.isPlayingOrWillChangePlaymode;
+                return BuildPipeline.isBuildingPlayer;
 #else
                 return false;
 #endif
@@ -235,12 +235,12 @@ namespace Rentetor.Tools
             AssetDatabase.LoadAssetAtPath<T>(AssetDatabase.GUIDToAssetPath(str))).GetEnumerator();
 
             int count = 0;
-            instances.MoveNext();
+            T result = null;
 
-            while (instances.Current != null)
+            while (instances.MoveNext() && instances.Current != null)
             {
+                result = instances.Current;
                 count++;
-                instances.MoveNext();
 
                 if (count > 1)
                 {
@@ -249,10 +249,9 @@ namespace Rentetor.Tools
                 }
             }
 
-            if (instances.Current != null)
-                instances.Dispose();
+            instances.Dispose();
 
-            return instances.Current;
+            return result;
 #endif
         }
 
