@@ -120,6 +120,8 @@ namespace Rentetor.Tools.Stats
       if (stat.IsNull())
         return;
       
+      _entries ??= new StatsTable();
+
       if(!_entries.TryGetValue(key, out IntStatTable table))
       {
         table = new IntStatTable();
