@@ -48,6 +48,7 @@ namespace Rentetor.Tools {
                     result.SetPixel(x - xScan, y - yScan, color);
                 }
             }
+            Object.DestroyImmediate(texture);
 
             return result;
         }
@@ -60,7 +61,9 @@ namespace Rentetor.Tools {
             if (sprite is null)
                 return;
 
-            var bytes = sprite.GetFrameTexture().EncodeToPNG();
+            var frame = sprite.GetFrameTexture();
+            var bytes = frame.EncodeToPNG();
+            Object.DestroyImmediate(frame);
             File.WriteAllBytes(directory + "/" + fileName + ".png", bytes);
         }
     }
