@@ -119,9 +119,9 @@ namespace Rentetor.Tools.ValueTarget
             if (!toggle)
                 return;
 
-            foreach (var getter in _entries)
-                getter.Register(this, OnChangeCallback, true);
             registereds.AddRangeNotNullNoDuplicate(_entries);
+            foreach (var getter in registereds)
+                getter.Register(this, OnChangeCallback, true);
         }
 
         /// <summary>
