@@ -76,7 +76,7 @@ public class SliderStep : MonoBehaviour
 		var offsettedMin = min + _offset;
 		var steppedIndex = Mathf.RoundToInt((value - offsettedMin) / _period);
 
-		var midValue = offsettedMin + (steppedIndex * _period);
+		var midValue = Mathf.Clamp(offsettedMin + (steppedIndex * _period), min, max);
 		// Returning when already on the step stops the re-entrant call caused by assigning
 		// _slider.value below.
 		if (Mathf.Approximately(value, midValue))
