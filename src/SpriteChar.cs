@@ -90,6 +90,12 @@ internal class SpriteChar : MonoBehaviour, IPoolable
 	/// </summary>
 	public void SetVisibleImmediate(bool isVisible)
 	{
+		if (_renderer.sprite == null)
+		{
+			SetAlpha();
+			return;
+		}
+
 		_renderer.SafeSetAlpha(isVisible ? 1 : 0);
 		if (isVisible)
 		{
