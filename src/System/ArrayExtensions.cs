@@ -119,9 +119,9 @@ namespace System
 
             for (int i = 0, n = array.Length; i < n; i++)
             {
-                // Throws if an element is null; equality comes from the element's Equals, not a
+                // Null elements are allowed; equality comes from the element's Equals, not a
                 // reference check.
-                if (array[i].Equals(element))
+                if (EqualityComparer<T>.Default.Equals(array[i], element))
                     return true;
             }
 
