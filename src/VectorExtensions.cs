@@ -255,11 +255,10 @@ public static class VectorExtensions
         float y = maxY - minY;
         float z = maxZ - minZ;
 
-        // Min is set before size, because setting size keeps the centre and the order matters for
-        // the final corner.
+        // Centre is set before size, because setting size keeps the centre.
         return new Bounds()
         {
-            min = new(minX, minY, minZ),
+            center = new((minX + maxX) / 2, (minY + maxY) / 2, (minZ + maxZ) / 2),
             size = new(x, y, z)
         };
     }
