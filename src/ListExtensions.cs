@@ -930,8 +930,8 @@ public static partial class ListExtensions
     {
         for (int i = 0; i < list.Count - 1; i++) {
             for (int j = i + 1; j < list.Count; j++) {
-                // O(n²) comparison. A null element at position i throws.
-                if(list[i].Equals(list[j]))
+                // O(n²) comparison. Null elements are allowed.
+                if(EqualityComparer<T>.Default.Equals(list[i], list[j]))
                     return false;
             }
         }
@@ -1293,8 +1293,8 @@ public static partial class ListExtensions
         if(collection.IsNullOrEmpty()) return false;
         foreach (var e in collection)
         {
-            // A null element in the collection throws here.
-            if(e.Equals(element)) return true;
+            // Null elements are allowed.
+            if(EqualityComparer<T>.Default.Equals(e, element)) return true;
         }
         return false;
     }
@@ -1304,7 +1304,7 @@ public static partial class ListExtensions
         if(collection.IsNullOrEmpty()) return false;
         foreach (var e in collection)
         {
-            if(e.Equals(element)) return true;
+            if(EqualityComparer<T>.Default.Equals(e, element)) return true;
         }
         return false;
     }
