@@ -34,7 +34,7 @@ namespace Rentetor.Tools.Navigation {
         private NavigableReference _register;
         private Action _onReferenceChangeCallback;
         protected UIInteractable Interactable
-            => _interactable ??= GetComponent<UIInteractable>() ?? gameObject.AddComponent<UIInteractable>();
+            => _interactable ??= TryGetComponent<UIInteractable>(out var interactable) ? interactable : gameObject.AddComponent<UIInteractable>();
         private Action OnReferenceChangeCallback
             => _onReferenceChangeCallback ??= OnReferenceChange;
 
