@@ -14,6 +14,7 @@ namespace Rentetor.Tools.IMGUI
         [SerializeField] private bool _dynamicSize = true;
         [SerializeField] private Rect _windowRect = new Rect(540, 0, 500, 150);
         [SerializeField] protected string _windowName = "Task Bar";
+        private readonly int _windowId = BaseAdminInterface.GetWindowId();
 
 #region IMGUI
         private void Update()
@@ -30,8 +31,7 @@ namespace Rentetor.Tools.IMGUI
                 || BaseAdminInterface.AllActiveAdminInterface.IsNullOrEmpty())
                 return;
 
-            var controlId = GUIUtility.GetControlID(FocusType.Passive);
-            _windowRect = UnityEngine.GUI.Window(controlId, _windowRect, Draw, _windowName);
+            _windowRect = UnityEngine.GUI.Window(_windowId, _windowRect, Draw, _windowName);
         }
 
         void Draw(int windowId)

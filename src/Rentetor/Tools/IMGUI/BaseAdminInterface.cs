@@ -167,7 +167,7 @@ namespace Rentetor.Tools.IMGUI
             this.Toggle();
         }
 
-        private static int GetWindowId() => s_nextID++;
+        internal static int GetWindowId() => s_nextID++;
 
         void Draw(int windowID)
         {
