@@ -48,7 +48,7 @@ namespace Rentetor.Tools
             // otherwise the display name is written.
             if (format != null && placeholder != null)
             {
-                formattingInfo.Write(format, placeholder);
+                formattingInfo.Write(format, contextualizable);
             }
             else
             {
