@@ -170,6 +170,14 @@ namespace Rentetor.Tests
             Assert.True(context.IsSuspended);
         }
 
+        [Fact]
+        public void APlayerWithoutAUiInputModuleFallsBackToTheCurrentEventSystem()
+        {
+            var manager = Asset<NavigationManager>("", ("_log", false));
+            Make<NavigationManagerProxy>(("_manager", manager), ("_player", Make<PlayerInput>()));
+            Assert.Same(_eventSystem, manager.EventSystem);
+        }
+
         // ---- 2. the context ----
 
         [Fact]
@@ -312,6 +320,21 @@ namespace Rentetor.Tests
         }
 
         [Fact]
+        public void AContextRestoredFromTheSharedSlotIsNotHandedOutAgainWhileStillInTheSlot()
+        {
+            var slot = Asset<NavigationContextReference>("Slot");
+            var go = new GameObject("Controller");
+            go.AddComponent<StateListener>();
+            Add<NavigationStateController>(go, ("_manager", _manager), ("_delayActivation", new BoolValueRef(false)),
+                ("_saveContextBetweenState", true), ("_sharedSavedContext", slot), ("_firstSelected", new NavigableValueRef(Nav("First"))));
+            go.SetActive(false);
+            go.SetActive(true);
+
+            var other = _manager.RequestContext(new Controller());
+            Assert.NotSame(other, slot.Object);
+        }
+
+        [Fact]
         public void ATabActionOfMinusOneSelectsAndSubmitsThePreviousTab()
         {
             Press(_pad.startButton);
@@ -349,7 +372,8 @@ namespace Rentetor.Tests
             var button = new GameObject("Button").AddComponent<UnityEngine.UI.Button>();
             int clicks = 0;
             button.onClick.AddListener(() => clicks++);
-            context.Select(Nav("N", null, button.gameObject));
+            var submitted = Bool();
+            context.Select(Set(Nav("N", null, button.gameObject), ("_isSubmit", submitted)));
             var seen = _proxy.AddComponent<EventTrigger>();
             bool used = false;
             var entry = new EventTrigger.Entry { eventID = EventTriggerType.Submit };
@@ -359,6 +383,7 @@ namespace Rentetor.Tests
             Press(_pad.buttonSouth);
             Assert.Equal(1, clicks);
             Assert.True(used);
+            Assert.True(submitted.GetValue());
             Assert.Empty(_errors);
         }
 
@@ -501,6 +526,29 @@ namespace Rentetor.Tests
             Assert.False(context.StackContains(row));
             Assert.Same(row, context.Selected);
             Assert.Empty(_errors);
+        }
+
+        private sealed class Picker : MonoBehaviour, INavigableGroupSelected
+        {
+            public INavigable pick;
+
+            public bool TryGetSelected(NavigationContext context, ref INavigable selected)
+            {
+                selected = pick;
+                return true;
+            }
+        }
+
+        [Fact]
+        public void AProviderPickOutsideTheGroupKeepsTheRememberedItem()
+        {
+            var context = Start();
+            var row = Row("Row", null, false, out var items, "A", "B");
+            row.gameObject.AddComponent<Picker>().pick = Nav("Outside");
+            context.RegisterLastSelected(row, items[1]);
+
+            Assert.True(context.TryGetLastSelected(row, out var last));
+            Assert.Same(items[1], last);
         }
 
         [Fact]
