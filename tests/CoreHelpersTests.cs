@@ -173,6 +173,9 @@ namespace Rentetor.Tests
             var bounds = new List<Vector3Int> { new Vector3Int(2, 0, 0), new Vector3Int(5, 1, 0) }.GetBounds();
             Assert.Equal(new Vector3Int(2, 0, 0), bounds.min);
             Assert.Equal(new Vector3Int(3, 1, 0), bounds.size);
+            var floatBounds = new List<Vector3> { new Vector3(2, 2, 2), new Vector3(4, 6, 2) }.GetBounds();
+            Assert.Equal(new Vector3(2, 2, 2), floatBounds.min);
+            Assert.Equal(new Vector3(4, 6, 2), floatBounds.max);
 
             Assert.Equal("#FF0000", Color.red.ToHexWithHashTag());
             Assert.Equal(new Vector2(5, 5), new Rect(0, 0, 10, 10).GetPositionByPivot(new Vector2(.5f, .5f)));

@@ -248,6 +248,7 @@ namespace Rentetor.Tests
         {
             AddFormatters(new RemoveStringFormatter(), new RegexReplaceFormatter());
             Assert.Equal("c", "{0:rm(a|b)}".LFormatSmart((object)"abcab"));
+            Assert.Equal("c", "{0:rm(a||b)}".LFormatSmart((object)"abcab"));
             Assert.Equal("xy", "{0:regex(a||b):x|y}".LFormatSmart((object)"ab"));
         }
 
@@ -428,16 +429,22 @@ namespace Rentetor.Tests
                 ("_device", Key("device")), ("_interaction", Key("interactions")), ("_validSelector", Key("valid")), ("_enabledSelector", Key("enabled"))));
             AddFormatters(new LocalizationInputActionFormatter { SplitChar = '/' });
             LocalizationSetup.AddString("UI", "en", "jump", "Jump: {inputs.Player.Jump}");
+            LocalizationSetup.AddString("UI", "en", "jumpByName", "Jump: {inputs.Jump}");
 
             var go = new GameObject("Label");
             var tmp = go.AddComponent<TextMeshProUGUI>();
             Add<LocalizeTMP>(go, ("_tmp", tmp), ("_stringHandler", new LocalizedStringHandler("UI", "jump")));
+            var byNameGo = new GameObject("LabelByName");
+            var byName = byNameGo.AddComponent<TextMeshProUGUI>();
+            Add<LocalizeTMP>(byNameGo, ("_tmp", byName), ("_stringHandler", new LocalizedStringHandler("UI", "jumpByName")));
             Frames(1);
             Assert.Equal("Jump: <style=\"input\">Space</style>", tmp.text);
+            Assert.Equal("Jump: <style=\"input\">Space</style>", byName.text);
 
             UnityEngine.InputSystem.InputActionRebindingExtensions.ApplyBindingOverride(jump, 0, "<Keyboard>/enter");
             Frames(1);
             Assert.Equal("Jump: <style=\"input\">Enter</style>", tmp.text);
+            Assert.Equal("Jump: <style=\"input\">Enter</style>", byName.text);
 
             Assert.Equal("True True", "{inputs.Player.Jump.valid} {inputs.Jump.enabled}".LFormatSmart());
             Assert.Equal("Keyboard", "{inputs.Player.Jump.device.name}".LFormatSmart());
