@@ -218,8 +218,8 @@ namespace Rentetor.Helpers.Coroutines
 
         public RentetorCoroutine GetRentetorCoroutine(string name)
         {
-            if (_routines.TryGetValue(name, out var leicorout))
-                return leicorout;
+            if (_routines.TryGetValue(name, out var routine))
+                return routine;
             return null;
         }
 

@@ -1005,8 +1005,7 @@ namespace Rentetor.Tools.Navigation
                 // Chained overrides start from the current override, so each stack entry holds the
                 // binding that was active just before its push.
                 var input = _override.action?? field.Get(systemUI);
-                var override1 = new SInputState(input);
-                Stack.Add(override1);
+                Stack.Add(new SInputState(input));
                 
                 SetInput(systemUI, field, overrideInput, input);
 

@@ -27,8 +27,7 @@ namespace Rentetor.Tools.ValueTarget
 			// Without an id the value is passed positionally to the format.
 			if (_id.IsNullOrEmpty())
 			{
-				string pipi = _format.LFormatSmart(_culture.GetCulture(), value);
-				_target.SafeSetValue(pipi);
+				_target.SafeSetValue(_format.LFormatSmart(_culture.GetCulture(), value));
 			}
 			else
 			{
@@ -38,8 +37,7 @@ namespace Rentetor.Tools.ValueTarget
 				{
 					if(!_id.IsNullOrEmpty())
 						arg.Add(_id, value);
-					string pipi = _format.LFormatSmart(_culture.GetCulture(), arg);
-					_target.SafeSetValue(pipi);
+					_target.SafeSetValue(_format.LFormatSmart(_culture.GetCulture(), arg));
 				}
 			}
 		}
