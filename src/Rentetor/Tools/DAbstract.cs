@@ -56,7 +56,7 @@ namespace Rentetor.Tools
             return false;
         }
 
-        public string Contextualize(T contextualizable) => _formatter.Format((IContextualizable)contextualizable, _format);
+        public string Contextualize(T contextualizable) => _formatter.Format(contextualizable, _format);
 
         /// <summary>
         /// Null or empty list gives null; otherwise names are joined with the separator, none

@@ -118,7 +118,7 @@ namespace Rentetor.Tools
 			// When toggling on with a different or no prior register, the prior register has
 			// released obj, so this call re-targets the register onto the new reference and sets
 			// obj there.
-			register = (TReference)reference;
+			register = reference;
 			register.RegisterObject(obj, toggle);
 		}
 

@@ -41,7 +41,7 @@ namespace Rentetor.Tools.GUI
         /////////////////////////////////////// METHODS ////////////////////////////////////
         protected override void Register(bool register)
         {
-            _reference.RegisterValue(this, this as LayoutCellGroupComponent, OnReferenceChangeCallback, ref _register, register);
+            _reference.RegisterValue(this, this, OnReferenceChangeCallback, ref _register, register);
         }
         public void Register(LayoutElementGridCell cell, bool toggle) => _cells.RegisterElement(cell, toggle);
         public float Request(LayoutElementGridCell _, System.Func<ILayoutElement, float> functor, ELayoutOrientation orientation) => Request(functor, orientation);

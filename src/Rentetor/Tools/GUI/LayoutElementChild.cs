@@ -126,7 +126,7 @@ namespace Rentetor.Tools.GUI
                 using (var layoutElements = Child.PoolComponents<ILayoutElement>())
                 {
                     var elements = layoutElements.List;
-                    (Child as Component).GetComponents(elements);
+                    Child.GetComponents(elements);
                     foreach (var layoutElement in elements)
                     {
                         layoutElement.CalculateLayoutInputHorizontal();
@@ -141,7 +141,7 @@ namespace Rentetor.Tools.GUI
                 using (var layoutElements = Child.PoolComponents<ILayoutElement>())
                 {
                     var elements = layoutElements.List;
-                    (Child as Component).GetComponents(elements);
+                    Child.GetComponents(elements);
                     foreach (var layoutElement in elements)
                     {
                         layoutElement.CalculateLayoutInputVertical();
@@ -159,7 +159,7 @@ namespace Rentetor.Tools.GUI
                 using (var layoutGroups = Child.PoolComponents<ILayoutGroup>())
                 {
                     var layouts = layoutGroups.List;
-                    (Child as Component).GetComponents(layouts);
+                    Child.GetComponents(layouts);
                     foreach (var layout in layouts)
                     {
                         layout.SetLayoutHorizontal();
@@ -175,7 +175,7 @@ namespace Rentetor.Tools.GUI
                 using (var layoutGroups = Child.PoolComponents<ILayoutGroup>())
                 {
                     var layouts = layoutGroups.List;
-                    (Child as Component).GetComponents(layouts);
+                    Child.GetComponents(layouts);
                     foreach (var layout in layouts)
                     {
                         layout.SetLayoutVertical();

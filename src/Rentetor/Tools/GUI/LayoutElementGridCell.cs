@@ -30,7 +30,7 @@ namespace Rentetor.Tools.GUI
         /// Subscribes to the group link; when the link changes, the cell registers again with the
         /// new group.
         /// </summary>
-        protected override void Register(bool toggle) => _groupValueRef.ListenValueRef(this, OnReferenceChangeCallback, ref _registerGroup, ref _registerReference, toggle, this as LayoutElementGridCell);
+        protected override void Register(bool toggle) => _groupValueRef.ListenValueRef(this, OnReferenceChangeCallback, ref _registerGroup, ref _registerReference, toggle, this);
         public bool ignoreLayout => false;
         /// <summary>
         /// These values come from the group, so this cell's own content never sets its size

@@ -163,7 +163,7 @@ namespace Rentetor.Tools.Tilemaps
 		/// </summary>
 		public static Vector3 GetElevatedPosition(this Tilemap tilemap, Vector3 groundPosition, int elevation)
 		{
-			return new Vector3(groundPosition.x, groundPosition.y + 0.25f * (float)elevation, groundPosition.z);
+			return new Vector3(groundPosition.x, groundPosition.y + 0.25f * elevation, groundPosition.z);
 		}
 
 		/// <summary>
@@ -343,7 +343,7 @@ namespace Rentetor.Tools.Tilemaps
 		/// </summary>
 		public static IEnumerator PlayAnim(this Tilemap tilemap, Vector3Int cell, int spritesCount)
 		{
-			float duration = 1f / tilemap.animationFrameRate * (float)spritesCount;
+			float duration = 1f / tilemap.animationFrameRate * spritesCount;
 			// Clears tile flags so the colour can be changed when the routine ends.
 			tilemap.SetTileFlags(cell, TileFlags.None);
 			tilemap.SetAnimationTime(cell, 0f);

@@ -600,7 +600,7 @@ namespace Rentetor.Tools.GUI.Popups
             public bool AnyMatches(RectTransform rect, out ChainEntry match, out bool matchesOptionalTrigger)
             {
                 matchesOptionalTrigger = false;
-                if(rect == (UnityEngine.Object) null)
+                if(rect == null)
                 {
                     match = null;
                     return false;
@@ -608,7 +608,7 @@ namespace Rentetor.Tools.GUI.Popups
 
                 // Walks up through the parents so that hovering any child of a popup or trigger
                 // counts as hovering it. The first ancestor that matches wins.
-                for(RectTransform wR = rect; wR != (UnityEngine.Object) null; wR = wR.parent as RectTransform)
+                for(RectTransform wR = rect; wR != null; wR = wR.parent as RectTransform)
                 {
                     foreach(var entry in entries)
                     {
