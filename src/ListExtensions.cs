@@ -806,8 +806,7 @@ public static partial class ListExtensions
         }
         foreach(var c in collection) {
             if(c is V) {
-                var cast = (V)c;
-                value = cast;
+                value = (V)c;
                 return true;
             }
         }

@@ -141,8 +141,7 @@ namespace Rentetor.Tools.IMGUI
             var ratioX = Screen.width / _screenSizeReference.x;
             var ratioY = Screen.height / _screenSizeReference.y;
             GUIUtility.ScaleAroundPivot(new Vector2(ratioX, ratioY), Vector2.zero);
-            var controlId = _windowId;
-            _windowRect = UnityEngine.GUI.Window(controlId, _windowRect, Draw, _windowName);
+            _windowRect = UnityEngine.GUI.Window(_windowId, _windowRect, Draw, _windowName);
             AfterOnGUI();
             UnityEngine.GUI.skin = storeSkin;
         }

@@ -117,9 +117,7 @@ public abstract class ANavigableInputActionListener : ANavigableListener, INavig
 		}
 		
 		public bool Execute(NavigationContext context) {
-			var submit = context.Execute<ISubmitHandler>(_receiver.gameObject, ExecuteEvents.submitHandler);
-
-			return submit;
+			return context.Execute<ISubmitHandler>(_receiver.gameObject, ExecuteEvents.submitHandler);
 		}
 
 		public void FillDrivenProperty(HashSet<SDrivenProperty> tracked) {

@@ -51,10 +51,9 @@ namespace Rentetor.Tools.Navigation
 
             if (closest != null)
             {
-                GameObject go = closest.gameObject;
                 // Setting selectedObject and using the event makes the event system select the
                 // found object.
-                eventData.selectedObject = go;
+                eventData.selectedObject = closest.gameObject;
                 eventData.Use();
             }
         }

@@ -16,8 +16,7 @@ namespace Rentetor.Tools.References
             get
             {
                 // The array is returned as its base element type through array covariance.
-                ContextObjectKeyValue<BoolValueRef>[] configurations = _configurations;
-                return configurations;
+                return _configurations;
             }
         }
 

@@ -65,9 +65,7 @@ namespace Rentetor.Tools.ValueTarget
 		{
 			get
 			{
-				var v = _loadingInstances ?? new HashSet<AddressableAtlasedSpriteSpriteSheetTargetAnim>(10);
-				_loadingInstances = v;
-				return v;
+				return _loadingInstances ??= new HashSet<AddressableAtlasedSpriteSpriteSheetTargetAnim>(10);
 			}
 		}
 

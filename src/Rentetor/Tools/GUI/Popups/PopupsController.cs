@@ -221,8 +221,7 @@ namespace Rentetor.Tools.GUI.Popups
                 ClearAll();
                 trigger.OnOpen();
                 Chain.optionalTrigger = trigger;
-                var rect = trigger.Rect;
-                Chain.trigRect = rect;
+                Chain.trigRect = trigger.Rect;
 
                 MoveSignTo(trigger);
             }
@@ -340,8 +339,7 @@ namespace Rentetor.Tools.GUI.Popups
             ClearAll();
             trigger.OnOpen();
             Chain.optionalTrigger = trigger;
-            var rect = trigger.Rect;
-            Chain.trigRect = rect;
+            Chain.trigRect = trigger.Rect;
 
             MoveSignTo(trigger);
             SetFeedbackCompletion(1);
