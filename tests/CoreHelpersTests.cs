@@ -64,10 +64,10 @@ namespace Rentetor.Tests
             return Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), ppu);
         }
 
-        // ---------------------------------------------------------------- job 1
+        // ---------------------------------------------------------------- null-safe checks and hierarchy
 
         [Fact]
-        public void Job1_NullSafeChecksAndHierarchyHelpers()
+        public void NullSafeChecksAndHierarchyHelpers()
         {
             var doomed = new GameObject("Doomed");
             Object.Destroy(doomed);
@@ -88,7 +88,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job1_InactiveAwareLookupsAndSafe()
+        public void InactiveAwareLookupsAndSafe()
         {
             var root = new GameObject("Root");
             var hidden = Child("Hidden", root);
@@ -114,10 +114,10 @@ namespace Rentetor.Tests
             Assert.Equal("fallback", image.Safe()?.name ?? "fallback");
         }
 
-        // ---------------------------------------------------------------- job 2
+        // ---------------------------------------------------------------- collections
 
         [Fact]
-        public void Job2_CollectionHelpers()
+        public void CollectionHelpers()
         {
             var list = new List<string> { "a", "x", "b", "x" };
             Assert.Equal(2, list.RemoveAll("x"));
@@ -143,7 +143,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job2_CollectionRules()
+        public void CollectionRules()
         {
             var empty = new List<string>();
             Assert.False(empty.TryRandom(out string _, out int none));
@@ -165,10 +165,10 @@ namespace Rentetor.Tests
             Assert.Equal(new[] { "x" }, ((string[])null).Add("x"));
         }
 
-        // ---------------------------------------------------------------- job 3
+        // ---------------------------------------------------------------- math and geometry
 
         [Fact]
-        public void Job3_MathAndGeometry()
+        public void MathAndGeometry()
         {
             var bounds = new List<Vector3Int> { new Vector3Int(2, 0, 0), new Vector3Int(5, 1, 0) }.GetBounds();
             Assert.Equal(new Vector3Int(2, 0, 0), bounds.min);
@@ -183,7 +183,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job3_OffsetsAnchorsAndRectRules()
+        public void OffsetsAnchorsAndRectRules()
         {
             var offset = new SRectOffset(new Vector2Int(1, 2), new Vector2Int(3, 4));
             Assert.Equal((1, 2, 3, 4), (offset.Right, offset.Top, offset.Left, offset.Bottom));
@@ -216,10 +216,10 @@ namespace Rentetor.Tests
             Assert.Equal((.5f, 2f), (lerped.XMin, lerped.XMax));
         }
 
-        // ---------------------------------------------------------------- job 4
+        // ---------------------------------------------------------------- strings and rich text
 
         [Fact]
-        public void Job4_StringsAndRichText()
+        public void StringsAndRichText()
         {
             Assert.Equal("HelloWorldFoo", "hello world_foo".ToIdCase());
             Assert.True(1994.TryConvertToRoman(out string roman));
@@ -235,7 +235,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job4_StringRules()
+        public void StringRules()
         {
             using ("a,,b".PoolSplit(out List<string> parts, ','))
                 Assert.Equal(new[] { "a", "b" }, parts);
@@ -249,10 +249,10 @@ namespace Rentetor.Tests
                 Assert.Equal("12", groups["n"]);
         }
 
-        // ---------------------------------------------------------------- job 5
+        // ---------------------------------------------------------------- rendering and materials
 
         [Fact]
-        public void Job5_RenderAndMaterialHelpers()
+        public void RenderAndMaterialHelpers()
         {
             var front = new GameObject("Front").AddComponent<SpriteRenderer>();
             var back = new GameObject("Back").AddComponent<SpriteRenderer>();
@@ -298,7 +298,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job5_MaterialKeywordsAndSceneSettings()
+        public void MaterialKeywordsAndSceneSettings()
         {
             var material = new Material(Shader.Find("Sprites/Default")) { name = "Src" };
             material.ToggleKeyword("GLOW");
@@ -318,10 +318,10 @@ namespace Rentetor.Tests
             Assert.Equal(Color.cyan, RenderSettings.ambientLight);
         }
 
-        // ---------------------------------------------------------------- job 6
+        // ---------------------------------------------------------------- uGUI, TMP and events
 
         [Fact]
-        public void Job6_UguiTmpAndEventHelpers()
+        public void UguiTmpAndEventHelpers()
         {
             int calls = 0;
             UnityAction count = () => calls++;
@@ -346,7 +346,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job6_ListenerAndTextRules()
+        public void ListenerAndTextRules()
         {
             int calls = 0;
             UnityAction count = () => calls++;
@@ -370,7 +370,7 @@ namespace Rentetor.Tests
             Assert.Equal(new Vector2(.5f, .5f), image.rectTransform.pivot);
         }
 
-        // ---------------------------------------------------------------- job 7
+        // ---------------------------------------------------------------- TMP link text
 
         private static RentetorText MakeRentetorText(out TextMeshProUGUI tmp)
         {
@@ -382,7 +382,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job7_TmpLinkText()
+        public void TmpLinkText()
         {
             var text = MakeRentetorText(out var textTmp);
             text.SetText("Hit <link=\"fire\">Fire</link>");
@@ -434,7 +434,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job7_WrappedLinkCoversBothLines()
+        public void WrappedLinkCoversBothLines()
         {
             var text = MakeRentetorText(out var tmp);
             tmp.rectTransform.sizeDelta = new Vector2(60, 200);
@@ -451,7 +451,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job7_LinkResolverAsksModulesInOrder()
+        public void LinkResolverAsksModulesInOrder()
         {
             var first = ScriptableObject.CreateInstance<CoreLinkModule>();
             first.Id = "fire";
@@ -473,10 +473,10 @@ namespace Rentetor.Tests
             Assert.Null(mud);
         }
 
-        // ---------------------------------------------------------------- job 8
+        // ---------------------------------------------------------------- small components
 
         [Fact]
-        public void Job8_SmallComponentsAndUtilities()
+        public void SmallComponentsAndUtilities()
         {
             var sliderGo = new GameObject("Slider");
             var slider = sliderGo.AddComponent<Slider>();
@@ -528,7 +528,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job8_SpriteTextSpawnsOneCharPerLetter()
+        public void SpriteTextSpawnsOneCharPerLetter()
         {
             var font = ScriptableObject.CreateInstance<SpriteFont>();
             var spritesField = typeof(SpriteFont).GetField("_sprites", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -563,7 +563,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job8_SmallUtilityRules()
+        public void SmallUtilityRules()
         {
             var format = new SFormat(true, "kw");
             var fire = new CoreUid { UniqueId = "fire", DisplayName = "Fire" };

@@ -100,10 +100,10 @@ namespace Rentetor.Tests
 
         private static void Click(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
 
-        // ---- 1. FSM core ----
+        // ---- FSM core ----
 
         [Fact]
-        public void Job1_FsmRunsFromEntryThroughGameToExit()
+        public void FsmRunsFromEntryThroughGameToExit()
         {
             bool exited = false;
             _fsm.onExit += () => exited = true;
@@ -172,10 +172,10 @@ namespace Rentetor.Tests
             Assert.Same(_end, _fsm.LatestExitState);
         }
 
-        // ---- 2. State-driven components ----
+        // ---- State-driven components ----
 
         [Fact]
-        public void Job2_HudIsShownOnlyInGameAndTheTimerEndsGameAfterTwoSeconds()
+        public void HudIsShownOnlyInGameAndTheTimerEndsGameAfterTwoSeconds()
         {
             var hud = new GameObject("HUD");
             Make<GameObjectsStateController>(("_fsm", _fsm), ("_state", _game), ("_gameObjects", new List<GameObject> { hud }));
@@ -299,10 +299,10 @@ namespace Rentetor.Tests
             Assert.Null(sub.CurrentTransition);
         }
 
-        // ---- 3. State activators ----
+        // ---- State activators ----
 
         [Fact]
-        public void Job3_ButtonActivatorIsInteractableOnlyWhenItsStateCanBeRequested()
+        public void ButtonActivatorIsInteractableOnlyWhenItsStateCanBeRequested()
         {
             var button = Make<Button>();
             Make<ButtonStateActivator>(("_fsm", _fsm), ("_state", _game), ("_button", button));
@@ -334,10 +334,10 @@ namespace Rentetor.Tests
             RunUntil(() => _fsm.CurrentState == _game);
         }
 
-        // ---- 4. State overriders ----
+        // ---- State overriders ----
 
         [Fact]
-        public void Job4_KeyPressSwapsGameControllersForPauseAndBack()
+        public void KeyPressSwapsGameControllersForPauseAndBack()
         {
             var keyboard = UnityEngine.InputSystem.InputSystem.AddDevice<UnityEngine.InputSystem.Keyboard>();
             var action = new UnityEngine.InputSystem.InputAction("Pause", binding: "<Keyboard>/escape");
@@ -377,10 +377,10 @@ namespace Rentetor.Tests
             Assert.False(_menu.GetOverriden());
         }
 
-        // ---- 5. Conditions ----
+        // ---- Conditions ----
 
         [Fact]
-        public void Job5_AndOfNothingIsTrueOrOfNothingIsFalse()
+        public void AndOfNothingIsTrueOrOfNothingIsFalse()
         {
             Assert.True(Asset<FsmConditionAnd>("And", ("_conditions", new List<FsmCondition>())).IsValid());
             Assert.False(Asset<FsmConditionOr>("Or", ("_conditions", new List<FsmCondition>())).IsValid());
@@ -437,10 +437,10 @@ namespace Rentetor.Tests
             Assert.True(once.IsValid());
         }
 
-        // ---- 6. Transition views ----
+        // ---- Transition views ----
 
         [Fact]
-        public void Job6_CompositeRunsItsViewsInTurnAndParallelTogether()
+        public void CompositeRunsItsViewsInTurnAndParallelTogether()
         {
             var composite = View<CompositeTransitionView>(null, null, ("_transitions", new List<TransitionView> { Wait(1f), Wait(1f) }));
             Assert.InRange(RunRoutine(composite.Run()), 2f, 2.15f);
@@ -500,10 +500,10 @@ namespace Rentetor.Tests
             Assert.Equal(1f, target.GetValue());
         }
 
-        // ---- 7. Animated steps ----
+        // ---- Animated steps ----
 
         [Fact]
-        public void Job7_LinearCurveRisesToExactlyOneAndIncrementIntCountsUp()
+        public void LinearCurveRisesToExactlyOneAndIncrementIntCountsUp()
         {
             var target = Make<FloatTargetValue>(("_valueRef", new FloatValueRef(-1f)));
             var curve = View<PlayAnimationCurveTransition>(null, null, ("_curve", new CurveValueRef(AnimationCurve.Linear(0, 0, 1, 1))),
@@ -528,10 +528,10 @@ namespace Rentetor.Tests
             Assert.Equal(15, output.GetValue());
         }
 
-        // ---- 8. Logic steps ----
+        // ---- Logic steps ----
 
         [Fact]
-        public void Job8_SubFsmTransitionLastsUntilTheSubFsmExits()
+        public void SubFsmTransitionLastsUntilTheSubFsmExits()
         {
             var sub = NewSubFsm(out var intro, out var done);
             View<SubFSMTransition>(_fsm, _menuToGame, ("_subFSM", sub), ("_entryState", intro));
@@ -577,7 +577,7 @@ namespace Rentetor.Tests
             Assert.False(both.activeSelf);
         }
 
-        // ---- 9. Flow post-processes ----
+        // ---- Flow post-processes ----
 
         private static FlowPostProcessor SetBool(BoolValue flag, bool value)
         {
@@ -588,7 +588,7 @@ namespace Rentetor.Tests
         }
 
         [Fact]
-        public void Job9_FlowSetsTheFlagThenStartsTheFsmAndReportsItsSteps()
+        public void FlowSetsTheFlagThenStartsTheFsmAndReportsItsSteps()
         {
             var flag = Asset<BoolValue>("Flag", ("_value", false));
             var initFsm = Asset<InitFSMProcessor>("InitFSM", ("_targetFSM", _fsm), ("_entryState", _menu));
@@ -641,10 +641,10 @@ namespace Rentetor.Tests
             Assert.Same(_end, _fsm.LatestExitState);
         }
 
-        // ---- 10. Monitoring and listeners ----
+        // ---- Monitoring and listeners ----
 
         [Fact]
-        public void Job10_CanvasGroupIsLockedDuringTransitionsAndFsmPausePausesAll()
+        public void CanvasGroupIsLockedDuringTransitionsAndFsmPausePausesAll()
         {
             var group = Make<CanvasGroup>();
             Make<TransitionsCanvasGroupController>(("_fsm", _fsm), ("_canvasGroup", group), ("_disableInteractions", true));
@@ -693,10 +693,10 @@ namespace Rentetor.Tests
             Assert.False(group.interactable);
         }
 
-        // ---- 11. Skip and fast-forward ----
+        // ---- Skip and fast-forward ----
 
         [Fact]
-        public void Job11_FastModeSpeedsTimeUpByTheSkipScaleAndNormalModeRestoresIt()
+        public void FastModeSpeedsTimeUpByTheSkipScaleAndNormalModeRestoresIt()
         {
             var skip = Asset<SkipTime>("Skip", ("_skipTimeScale", new FloatValueRef(4f)));
             skip.FastMode();
@@ -757,10 +757,10 @@ namespace Rentetor.Tests
             RunUntil(() => wait.IsNullOrStopped());
         }
 
-        // ---- 12. Splash screen ----
+        // ---- Splash screen ----
 
         [Fact]
-        public void Job12_SplashShowsEachSpriteForItsDurationOnce()
+        public void SplashShowsEachSpriteForItsDurationOnce()
         {
             var sprites = new List<Sprite>();
             var references = new List<UnityEngine.AddressableAssets.AssetReferenceAtlasedSprite>();

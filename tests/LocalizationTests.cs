@@ -43,7 +43,7 @@ namespace Rentetor.Tests
 
         private static SmartFormatter Smart => LocalizationSettings.StringDatabase.SmartFormatter;
 
-        // ---- 1. localized text on components ----
+        // ---- localized text on components ----
 
         [Fact]
         public void LocalizeTMP_ShowsTheEntryAndFollowsTheSelectedLocale()
@@ -78,7 +78,7 @@ namespace Rentetor.Tests
             Assert.True(empty.GetValue());
         }
 
-        // ---- 2. the string handler and its redirects ----
+        // ---- the string handler and its redirects ----
 
         private static UnityEngine.Localization.Tables.SharedTableData.SharedTableEntry Shared(string key) =>
             LocalizationSetup.GetOrCreateSharedTableData("UI").GetEntry(key);
@@ -162,7 +162,7 @@ namespace Rentetor.Tests
             Assert.NotEmpty(_errors);
         }
 
-        // ---- 3. smart-string variables ----
+        // ---- smart-string variables ----
 
         [Fact]
         public void Variables_IntTargetDrivesTheStringThroughItsVariableComponent()
@@ -212,7 +212,7 @@ namespace Rentetor.Tests
             Assert.Equal(0, changes);
         }
 
-        // ---- 4. the project's formatters ----
+        // ---- the project's formatters ----
 
         private static void AddFormatters(params IFormatter[] formatters) => Smart.FormatterExtensions.InsertRange(0, formatters);
 
@@ -283,7 +283,7 @@ namespace Rentetor.Tests
             Assert.Throws<FormattingException>(() => "{0:case}".LFormatSmart((object)""));
         }
 
-        // ---- 5. the project's sources ----
+        // ---- the project's sources ----
 
         private static void AddSources(params ISource[] sources) => Smart.SourceExtensions.InsertRange(0, sources);
 
@@ -415,7 +415,7 @@ namespace Rentetor.Tests
             Assert.Equal("Text of fire.card", "{kw.fire.desc}".LFormatSmart());
         }
 
-        // ---- 6. input bindings in text ----
+        // ---- input bindings in text ----
 
         [Fact]
         public void Inputs_ActionBindingIsShownAndFollowsARebind()
@@ -454,7 +454,7 @@ namespace Rentetor.Tests
             Assert.Equal("Unbound", "{inputs.Player.Jump:Press {}/Unbound}".LFormatSmart());
         }
 
-        // ---- 7. table tags and metadata ----
+        // ---- table tags and metadata ----
 
         [Fact]
         public void Tags_TaggingAnEntryFindsItByTagAndRemovingDropsIt()
@@ -536,7 +536,7 @@ namespace Rentetor.Tests
             Assert.Empty(table.Metadata.MetadataEntries);
         }
 
-        // ---- 8. empty-is-valid string database ----
+        // ---- empty-is-valid string database ----
 
         [Fact]
         public void EmptyValid_TaggedEmptyEntryGivesEmptyTextInsteadOfTheMissingMessage()
@@ -552,7 +552,7 @@ namespace Rentetor.Tests
             Assert.Equal("Hello", new LocalizedString("UI", "greet").GetLocalizedString());
         }
 
-        // ---- 9. per-locale TMP fallback fonts ----
+        // ---- per-locale TMP fallback fonts ----
 
         [Fact]
         public void Fonts_SwitchingLocaleSetsTheRootFallbacksToThatLocaleFonts()
@@ -575,7 +575,7 @@ namespace Rentetor.Tests
             Assert.Equal(new[] { french }, root.fallbackFontAssetTable);
         }
 
-        // ---- 10. locale debug window ----
+        // ---- locale debug window ----
 
         [Fact]
         public void AdminWindow_ListsTheLocalesAndAClickSelectsOne()
@@ -595,7 +595,7 @@ namespace Rentetor.Tests
             Assert.Contains($"Current selected locale \"{fr}\"", StandIn.GuiDriver.Texts(StandIn.GuiControlKind.Label));
         }
 
-        // ---- 11. smart-format helpers and state swap ----
+        // ---- smart-format helpers and state swap ----
 
         [Fact]
         public void Helpers_NamedArgumentsAndTheSelectedLocaleFallback()
@@ -641,7 +641,7 @@ namespace Rentetor.Tests
             Assert.Equal("Off", tmp.text);
         }
 
-        // ---- 13. progress reporting ----
+        // ---- progress reporting ----
 
         [Fact]
         public void Progress_WeightedSubTasksMoveTheMainTask()
@@ -681,7 +681,7 @@ namespace Rentetor.Tests
             Assert.Contains(logs, l => l.StartsWith("Save took "));
         }
 
-        // ---- 12. keyword glossary, link tooltips and keyword views ----
+        // ---- keyword glossary, link tooltips and keyword views ----
 
         private static KeywordsTable Keywords(params ContextualizableKeyword[] keywords) =>
             Set(ScriptableObject.CreateInstance<KeywordsTable>(),

@@ -16,7 +16,7 @@ using Xunit;
 namespace Rentetor.Tests
 {
     /// <summary>
-    /// Jobs of issue 16 (navigation framework): a scene built in code with an EventSystem, a
+    /// Jobs of the navigation framework: a scene built in code with an EventSystem, a
     /// PlayerInput with an InputSystemUIInputModule, a NavigationManager and its proxy, input given
     /// through the Input System stand-in, frames run by the stand-in host.
     /// </summary>
@@ -108,7 +108,7 @@ namespace Rentetor.Tests
             Frames(1);
         }
 
-        // ---- 1. navigation mode on and off ----
+        // ---- navigation mode on and off ----
 
         [Fact]
         public void StartActionTurnsNavigationOnAndStopSuspendsTheContexts()
@@ -178,7 +178,7 @@ namespace Rentetor.Tests
             Assert.Same(_eventSystem, manager.EventSystem);
         }
 
-        // ---- 2. the context ----
+        // ---- the context ----
 
         [Fact]
         public void ContextSelectsPushesAndPopsWithMessagesInOrder()
@@ -256,7 +256,7 @@ namespace Rentetor.Tests
             Assert.Empty(_errors);
         }
 
-        // ---- 3. controllers owning a context ----
+        // ---- controllers owning a context ----
 
         private sealed class StateListener : AStateControllerListener
         {
@@ -363,7 +363,7 @@ namespace Rentetor.Tests
             Assert.Empty(_errors);
         }
 
-        // ---- 4. leaf navigables ----
+        // ---- leaf navigables ----
 
         [Fact]
         public void SubmitOnASelectedNavigableClicksItsButtonAndUsesTheEvent()
@@ -445,7 +445,7 @@ namespace Rentetor.Tests
             Assert.Empty(_errors);
         }
 
-        // ---- 5. directional groups ----
+        // ---- directional groups ----
 
         private DirectionNavigableGroup Row(string name, Transform parent, bool loop, out Navigable[] items, params string[] names)
         {
@@ -568,7 +568,7 @@ namespace Rentetor.Tests
             Assert.Equal(new INavigable[] { a, b }, row.Items);
         }
 
-        // ---- 6. spatial navigation ----
+        // ---- spatial navigation ----
 
         // A navigable with a 10x10 rect centred at the given world position.
         private static Navigable Spot(string name, Transform parent, Vector2 position)
@@ -668,7 +668,7 @@ namespace Rentetor.Tests
             Assert.Same(source, _eventSystem.currentSelectedGameObject);
         }
 
-        // ---- 7. listeners ----
+        // ---- listeners ----
 
         [Fact]
         public void ANavigableTargetBoolIsTrueWhileItsGroupIsPushedOnAnActiveContext()
@@ -691,7 +691,7 @@ namespace Rentetor.Tests
             Assert.Empty(_errors);
         }
 
-        // ---- 8. extra actions ----
+        // ---- extra actions ----
 
         [Fact]
         public void AShortcutActionSubmitsItsButtonWhileItsNavigableIsSelected()
@@ -738,7 +738,7 @@ namespace Rentetor.Tests
             Assert.Empty(_errors);
         }
 
-        // ---- 9. views ----
+        // ---- views ----
 
         [Fact]
         public void TheSelectionFrameFollowsTheSelectedNavigablesRect()
@@ -759,7 +759,7 @@ namespace Rentetor.Tests
             Assert.Empty(_errors);
         }
 
-        // ---- 10. EventSystem helpers ----
+        // ---- EventSystem helpers ----
 
         [Fact]
         public void AMoveOnASelectedSliderStepsItsValueAlongItsAxisOnly()

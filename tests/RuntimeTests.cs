@@ -106,8 +106,8 @@ namespace Rentetor.Tests
     }
 
     /// <summary>
-    /// Runtime services of issue 11 (coroutines, pools, messaging, activation, tick and time,
-    /// randomness, tweens, log capture), each run from the stand-in host.
+    /// Runtime services (coroutines, pools, messaging, activation, tick and time, randomness,
+    /// tweens, log capture), each run from the stand-in host.
     /// </summary>
     public class RuntimeTests : HostTest
     {
@@ -144,7 +144,7 @@ namespace Rentetor.Tests
             }
         }
 
-        // ---- 11.1 coroutine scheduler ----
+        // ---- coroutine scheduler ----
 
         [Fact]
         public void Coroutine_FirstStepRunsInStartThenOneStepAFrameAndTheWaitEndsWithIt()
@@ -292,7 +292,7 @@ namespace Rentetor.Tests
             Assert.Null(GameObject.Find("(TEMPORARY) CoroutineRunner"));
         }
 
-        // ---- 11.2 waits ----
+        // ---- waits ----
 
         [Fact]
         public void Wait_CallbackResumesTheRoutineWithItsResult()
@@ -394,7 +394,7 @@ namespace Rentetor.Tests
             Assert.False(request.WaitForResource().MoveNext());
         }
 
-        // ---- 11.3 threaded routines ----
+        // ---- threaded routines ----
 
         private static IEnumerator Spin(int[] counts, int index)
         {
@@ -458,7 +458,7 @@ namespace Rentetor.Tests
             Assert.False(CoroutineHelper.HasRoutineAsync(routine.ToString()));
         }
 
-        // ---- 11.4 plain pools and pooled collections ----
+        // ---- plain pools and pooled collections ----
 
         [Fact]
         public void Pool_ReusesFreedInstancesAndPooledCollections()
@@ -564,7 +564,7 @@ namespace Rentetor.Tests
             Assert.Equal(0, wrapper.value);
         }
 
-        // ---- 11.5 prefab pools ----
+        // ---- prefab pools ----
 
         private static BehaviourPooler<T> PrefabPooler<T>(T prefab, Transform root, Transform storage) where T : MonoBehaviour, IPoolable
         {
@@ -668,7 +668,7 @@ namespace Rentetor.Tests
             Assert.All(component.Items, item => Assert.Same(root, item.transform.parent));
         }
 
-        // ---- 11.6 interface messaging ----
+        // ---- interface messaging ----
 
         [Fact]
         public void Message_OnlyEnabledHandlersRunAndAThrowingOneDoesNotStopTheOthers()
@@ -727,7 +727,7 @@ namespace Rentetor.Tests
             Assert.DoesNotContain(_logs, l => l.type == LogType.Exception);
         }
 
-        // ---- 11.7 activation and priority ----
+        // ---- activation and priority ----
 
         private static ComponentPriority Priority(PriorityList list, string name, int priority, out RuntimeDummy target)
         {
@@ -787,7 +787,7 @@ namespace Rentetor.Tests
             Assert.True(doomed == null);
         }
 
-        // ---- 11.8 tick and time ----
+        // ---- tick and time ----
 
         private static Tick NewTick(float duration)
         {
@@ -896,7 +896,7 @@ namespace Rentetor.Tests
             Assert.Equal(0, QualitySettings.vSyncCount);
         }
 
-        // ---- 11.9 randomness ----
+        // ---- randomness ----
 
         [Fact]
         public void Random_SameSeedScopesGiveTheSameValueAndRestoreTheOuterState()
@@ -953,7 +953,7 @@ namespace Rentetor.Tests
             Assert.True(RandomHelper.Roll100(100));
         }
 
-        // ---- 11.10 tweens ----
+        // ---- tweens ----
 
         [Fact]
         public void Tween_AnchoredPositionEndsExactlyOnTheDestination()
@@ -997,7 +997,7 @@ namespace Rentetor.Tests
             Assert.InRange(actions[0], 0.7, 0.8);
         }
 
-        // ---- 11.11 log capture ----
+        // ---- log capture ----
 
         [Fact]
         public void Log_WarningInsideAScopeIsCapturedNotPrinted()

@@ -59,7 +59,7 @@ namespace Rentetor.Tests
     }
 
     /// <summary>
-    /// Jobs of issue 19 (statistics, tables, tilemaps, asset handles and the small tools), run from
+    /// Jobs of the statistics, tables, tilemaps, asset handles and small tools, run from
     /// the stand-in host on assets and components built in code.
     /// </summary>
     public class TablesStatsTests : HostTest
@@ -71,7 +71,7 @@ namespace Rentetor.Tests
 
         private static T Get<T>(object target, string field) => (T)Get(target, field);
 
-        // ---- 1. Statistics storage ----
+        // ---- Statistics storage ----
 
         [Fact]
         public void StatsAddUpAndFollowTheChainAndSurviveASaveAndLoad()
@@ -103,7 +103,7 @@ namespace Rentetor.Tests
             Assert.Equal(0, value);
         }
 
-        // ---- 2. Statistic UI ----
+        // ---- Statistic UI ----
 
         [Fact]
         public void IntViewShowsTheSelectedStatisticsPositionPlusTheOffset()
@@ -124,7 +124,7 @@ namespace Rentetor.Tests
             Assert.Equal(0, shown.GetValue);
         }
 
-        // ---- 3. Keyed lookup tables with fallback ----
+        // ---- Keyed lookup tables with fallback ----
 
         [Fact]
         public void IdSpriteTableFallsBackToItsDefault()
@@ -144,7 +144,7 @@ namespace Rentetor.Tests
             Assert.Null(found);
         }
 
-        // ---- 4. Localized text tables ----
+        // ---- Localized text tables ----
 
         [Fact]
         public void TextTableLookupAddsTheKeyToTheTextArgumentsOnce()
@@ -160,7 +160,7 @@ namespace Rentetor.Tests
             Assert.Equal(new object[] { "sword" }, found.LocalizedString.Arguments);
         }
 
-        // ---- 5. Collections, providers and runtime tables ----
+        // ---- Collections, providers and runtime tables ----
 
         [Fact]
         public void CollectionFillSkipsNullsAndDuplicatesAndRuntimeTableNotifiesRealChanges()
@@ -185,7 +185,7 @@ namespace Rentetor.Tests
             Assert.False(table.HasValue);
         }
 
-        // ---- 6. Tilemaps ----
+        // ---- Tilemaps ----
 
         [Fact]
         public void TilemapHelpersWalkPlaceFlipAndPlayOnce()
@@ -212,7 +212,7 @@ namespace Rentetor.Tests
             Assert.False(tilemap.gameObject.activeSelf);
         }
 
-        // ---- 7. Asset handles and Addressables helpers ----
+        // ---- Asset handles and Addressables helpers ----
 
         [Fact]
         public void PrefabHandleLoadsTheComponentOfTheAddressedPrefabAndReleasesIt()
@@ -234,7 +234,7 @@ namespace Rentetor.Tests
             Assert.False(operation.IsValid());
         }
 
-        // ---- 8. Check chains ----
+        // ---- Check chains ----
 
         [Fact]
         public void AFailedCheckSkipsTheRestOfTheChain()
@@ -247,7 +247,7 @@ namespace Rentetor.Tests
             Assert.Equal("x", monad.ErrorMessage);
         }
 
-        // ---- 9. 2-D array serialization ----
+        // ---- 2-D array serialization ----
 
         [Fact]
         public void MatrixIsSavedRowMajorAndResizingKeepsTheOverlap()

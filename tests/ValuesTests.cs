@@ -13,7 +13,7 @@ using Xunit;
 namespace Rentetor.Tests
 {
     /// <summary>
-    /// Jobs of issue 12 (shared values, value targets, property paths and references), each run
+    /// Jobs of the shared values, value targets, property paths and references, each run
     /// from the stand-in host on components built in code.
     /// </summary>
     public class ValuesTests : HostTest
@@ -38,7 +38,7 @@ namespace Rentetor.Tests
         private static BoolTargetGetter BoolGetter(bool v = false) => Make<BoolTargetGetter>(("_valueRef", new BoolValueRef(v)));
         private static ColorTargetGetter ColorGetter(Color v) => Make<ColorTargetGetter>(("_valueRef", new ColorValueRef(v)));
 
-        // ---- 12.1 shared value assets ----
+        // ---- shared value assets ----
 
         [Fact]
         public void SharedValue_SetNotifiesOnce_SameValueIsSilent_ResetGivesDefault()
@@ -78,7 +78,7 @@ namespace Rentetor.Tests
             Assert.Equal(1, freeCalls);
         }
 
-        // ---- 12.2 shared list assets ----
+        // ---- shared list assets ----
 
         [Fact]
         public void SharedList_AddNotifiesOnce_OutOfRangeGivesDefault_ProductMultiplies()
@@ -110,7 +110,7 @@ namespace Rentetor.Tests
             Assert.False(list.Contains(x));
         }
 
-        // ---- 12.3 fixed-or-shared fields ----
+        // ---- fixed-or-shared fields ----
 
         [Fact]
         public void ValueRef_FixedThenSharedReadsAndWritesTheAsset()
@@ -155,7 +155,7 @@ namespace Rentetor.Tests
             Assert.Null(registered);
         }
 
-        // ---- 12.4 ResetValues ----
+        // ---- ResetValues ----
 
         [Fact]
         public void ResetValues_OnDisableResetsTheValueWithANotification()
@@ -172,7 +172,7 @@ namespace Rentetor.Tests
             Assert.Equal(1, calls);
         }
 
-        // ---- 12.5 value targets driving properties ----
+        // ---- value targets driving properties ----
 
         [Fact]
         public void FloatTargetCanvasGroup_FollowsTheSharedValueUntilAFixedValueIsSet()
@@ -257,7 +257,7 @@ namespace Rentetor.Tests
             Assert.Equal(20f, text.fontSize);
         }
 
-        // ---- 12.6 write back into shared assets ----
+        // ---- write back into shared assets ----
 
         [Fact]
         public void IntTargetValue_WritesTheAssetAndNotifiesItsListeners()
@@ -274,7 +274,7 @@ namespace Rentetor.Tests
             Assert.Equal(1, calls);
         }
 
-        // ---- 12.7 value chains ----
+        // ---- value chains ----
 
         [Fact]
         public void FloatTargetOperation_PowComputesAndFollowsTheOtherOperand()
@@ -349,7 +349,7 @@ namespace Rentetor.Tests
             Assert.Equal("Hi Bob", sink.GetValue());
         }
 
-        // ---- 12.8 lookups by key or index ----
+        // ---- lookups by key or index ----
 
         [Fact]
         public void IntTargetItemFromList_CycleWrapsTheIndex_WithoutCycleItClampsToTheLast()
@@ -377,7 +377,7 @@ namespace Rentetor.Tests
             Assert.Equal(new Color(0, 0, 0, 0), sink.GetValue());
         }
 
-        // ---- 12.9 boolean logic ----
+        // ---- boolean logic ----
 
         [Fact]
         public void ListOperations_EmptyAndIsTrue_EmptyOrIsFalse_AndFollowsItsEntries()
@@ -423,7 +423,7 @@ namespace Rentetor.Tests
             Assert.False(sink.GetValue());
         }
 
-        // ---- 12.10 observing a target ----
+        // ---- observing a target ----
 
         [Fact]
         public void TargetGetter_RegisteredCallbackGetsTheValueSet()
@@ -458,7 +458,7 @@ namespace Rentetor.Tests
             Assert.Equal(new[] { 1, 3 }, got);
         }
 
-        // ---- 12.11 easing ----
+        // ---- easing ----
 
         [Fact]
         public void FloatTargetSmoothDamp_EasesToTheSharedValueEachTimeItChanges()
@@ -517,7 +517,7 @@ namespace Rentetor.Tests
             Assert.Equal(10f, target.GetValue());
         }
 
-        // ---- 12.12 pooled repeated items ----
+        // ---- pooled repeated items ----
 
         [Fact]
         public void IntTargetPoolCount_PoolsOneItemPerCountSetToItsIndex_WithSeparatorsBetween()
@@ -547,7 +547,7 @@ namespace Rentetor.Tests
             Assert.Same(separators.Items[0].transform, root.GetChild(1));
         }
 
-        // ---- 12.13 two-way int input ----
+        // ---- two-way int input ----
 
         [Fact]
         public void IntTargetInput_TypedNumberReachesTheTarget_TextIsIgnored_IncomingValueWritesTheField()
@@ -576,7 +576,7 @@ namespace Rentetor.Tests
             field.ProcessEvent(new Event { type = EventType.KeyDown, keyCode = KeyCode.Return });
         }
 
-        // ---- 12.14 id to name ----
+        // ---- id to name ----
 
         [Fact]
         public void StringTargetId_NamesTheObject_UniqueIdTargetPushesTheId()
@@ -592,7 +592,7 @@ namespace Rentetor.Tests
 
         private class IdTargetString : UUniqueIdTargetString<StringTargetId> { }
 
-        // ---- 12.15 shared scene references ----
+        // ---- shared scene references ----
 
         [Fact]
         public void RegisterCamera_PublishesTheCameraOnce_ResetClearsIt()
@@ -693,7 +693,7 @@ namespace Rentetor.Tests
             Assert.False((bool)contextual.Object);
         }
 
-        // ---- 12.16 driven-property paths ----
+        // ---- driven-property paths ----
 
         [Fact]
         public void FillDrivenProperty_NamesTheSerializedFieldsATargetDrives()
