@@ -532,10 +532,9 @@ public static partial class ListExtensions
         if(list.IsNullOrEmpty())
             return;
 
-        // Keeping the element moves the count of removed items down by one. Example: index 3 with
-        // removeElement false removes the first 2 items, which is not the same result as the
-        // element-based overload.
-        if(!removeElement) --index;
+        // Removing the element moves the count of removed items up by one. Example: index 3 with
+        // removeElement false removes the first 3 items, as the element-based overload does.
+        if(removeElement) ++index;
         if(index < 0)
             return;
 
@@ -551,7 +550,7 @@ public static partial class ListExtensions
     public static void RemoveOutstideRange<T>(this List<T> list, int startIndex, int endIndex)
     {
         // Order matters: the tail is trimmed first so the indices before it still point to the
-        // same items. The second call relies on the fact that startIndex - 1 items sit before
+        // same items. The second call relies on the fact that startIndex items sit before
         // startIndex.
         list.RemoveAllAfterElement(endIndex);
         list.RemoveAllBeforeElement(startIndex, false);
@@ -830,10 +829,11 @@ public static partial class ListExtensions
 
     public static bool TryFind<T>(this List<T> list, Predicate<T> predicate, out T result)
     {
-        result = list.Find(predicate);
+        var index = list.FindIndex(predicate);
+        result = index < 0 ? default : list[index];
 
-        // A found element that is itself null or default still reports false.
-        if (result == null)
+        // A found element that is itself null still reports false.
+        if (index < 0 || result == null)
             return false;
         return true;
     }

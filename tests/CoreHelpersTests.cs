@@ -163,6 +163,13 @@ namespace Rentetor.Tests
             Assert.Equal("1,NULL", new List<object> { 1, null }.ConcatToString(","));
             Assert.Equal(new[] { 1, 2, 3 }, new[] { 1, 2, 3, 4, 5 }.SetLength(3));
             Assert.Equal(new[] { "x" }, ((string[])null).Add("x"));
+
+            var range = new List<int> { 0, 1, 2, 3, 4, 5 };
+            range.RemoveOutstideRange(1, 3);
+            Assert.Equal(new[] { 1, 2, 3 }, range);
+            range.RemoveAllBeforeElement(1, true);
+            Assert.Equal(new[] { 3 }, range);
+            Assert.False(new List<int> { 1, 2 }.TryFind(i => i > 5, out _));
         }
 
         // ---------------------------------------------------------------- math and geometry
@@ -448,6 +455,15 @@ namespace Rentetor.Tests
             Assert.True(lastChar.lineNumber > firstChar.lineNumber);
             Assert.True(link.end.y >= firstChar.topLeft.y);
             Assert.True(link.start.y <= lastChar.bottomLeft.y);
+
+            // Over exactly two lines, the box still reaches the end of the first one.
+            text = MakeRentetorText(out tmp);
+            tmp.rectTransform.sizeDelta = new Vector2(60, 200);
+            text.SetText("<link=\"w\">abcd</link>");
+            Assert.Equal(1, text.LinkCount());
+            Assert.True(text.TryGetLink(0, out link));
+            Assert.Equal(1, tmp.textInfo.characterInfo[3].lineNumber);
+            Assert.True(link.end.x >= tmp.textInfo.characterInfo[2].topRight.x);
         }
 
         [Fact]

@@ -497,7 +497,7 @@ namespace Rentetor.Tests
 
             target.SetValue(0.3f);
             RunRoutine(View<ResetTransitionView>(null, null, ("_views", new List<ResetableTransitionView> { curve })).Run());
-            Assert.Equal(1f, target.GetValue());
+            Assert.Equal(0f, target.GetValue());
         }
 
         // ---- Animated steps ----

@@ -413,6 +413,9 @@ namespace Rentetor.Tests
             Assert.Equal("<style=kw><nobr><link=fire.card>Name of fire.card</link></nobr></style>", "{fire.card}".LFormatSmart());
             Assert.Equal("<style=kw><nobr><link=fire.card>Name of fire.card</link></nobr></style>", "{kw.fire.card}".LFormatSmart());
             Assert.Equal("Text of fire.card", "{kw.fire.desc}".LFormatSmart());
+            // Only prefixes left: the last one is looked up as the source and fails as an unknown
+            // selector, not as an index past the selectors.
+            Assert.Null(Assert.Throws<FormattingException>(() => "{kw}".LFormatSmart()).InnerException);
         }
 
         // ---- input bindings in text ----

@@ -432,6 +432,9 @@ namespace Rentetor.Tests
 
             CoroutineHelper.StartCoroutineAsync(first);
             Assert.True(Moving(counts, 0));
+            // A unique start leaves the running one alone.
+            CoroutineHelper.StartCoroutineAsync(Spin(counts, 1), true);
+            Assert.True(Moving(counts, 0));
             CoroutineHelper.StartCoroutineAsync(Spin(counts, 1));
 
             Assert.True(CoroutineHelper.HasRoutineAsync(name));

@@ -189,9 +189,9 @@ namespace Rentetor.Tools
 
             TMP_LineInfo[] lines = textInfo.lineInfo;
             
-            // The loop stops before endLine - 1, so the last line break of a link spanning three
-            // or more lines is not visited; only the end character covers that line.
-            for (int i = startLine; i < endLine - 1; i++)
+            // Each line break of the link is visited: the last character of a line and the first
+            // of the next.
+            for (int i = startLine; i < endLine; i++)
             {
                 int last = lines[i].lastCharacterIndex;
                 Expand(ref characters[last], ref startCharacter);

@@ -156,7 +156,7 @@ namespace Rentetor.Tools
         public static List<T> SafeGetAssets<T>() where T : UnityEngine.Object
         {
 #if UNITY_EDITOR
-            return new List<T>(AssetDatabase.FindAssets($"t:{typeof(T)}").Select(
+            return new List<T>(AssetDatabase.FindAssets($"t:{typeof(T).Name}").Select(
                 (str) => AssetDatabase.LoadAssetAtPath<T>(AssetDatabase.GUIDToAssetPath(str))));
 #else
             return null;
@@ -165,7 +165,7 @@ namespace Rentetor.Tools
         public static string[] SafeGetAssetNames<T>() where T : UnityEngine.Object
         {
 #if UNITY_EDITOR
-            return AssetDatabase.FindAssets($"t:{typeof(T)}").Select(
+            return AssetDatabase.FindAssets($"t:{typeof(T).Name}").Select(
                 (str) => AssetDatabase.LoadMainAssetAtPath(AssetDatabase.GUIDToAssetPath(str)).name).ToArray();
 #else
             return null;
@@ -174,7 +174,7 @@ namespace Rentetor.Tools
         public static List<string> GetNames<T>()
         {
 #if UNITY_EDITOR
-            return new List<string>(AssetDatabase.FindAssets($"t:{typeof(T)}").Select(
+            return new List<string>(AssetDatabase.FindAssets($"t:{typeof(T).Name}").Select(
                 (str) => AssetDatabase.LoadMainAssetAtPath(AssetDatabase.GUIDToAssetPath(str)).name));
 #else
             return null;

@@ -135,8 +135,8 @@ namespace Rentetor.Tools
             // Initialize selectorOffset starting at current selectorIndex
             int selectorOffset = selectorIndex;
 
-            // Ensure our starting index matches no non valid prefix
-            for (int i = selectorIndex; i < selectors.Count && i <= prefixCount; i++)
+            // Ensure our starting index matches no non valid prefix; the last selector is always the source
+            for (int i = selectorIndex; i < selectors.Count - 1 && i <= prefixCount; i++)
             {
                 var testOffset = selectors[i];
 

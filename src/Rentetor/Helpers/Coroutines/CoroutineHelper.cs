@@ -123,7 +123,12 @@ namespace Rentetor.Helpers.Coroutines
 
         public static void StopCoroutine(string routineName) => GetRunner().Stop(routineName);
 
-        public static void StartCoroutineAsync(IEnumerator routine, bool unique = false) => GetRunner().RunAsync(routine);
+        public static void StartCoroutineAsync(IEnumerator routine, bool unique = false)
+        {
+            // Async routines are keyed by their ToString; a unique one does not replace a running one.
+            if (!unique || !HasRoutineAsync($"{routine}"))
+                GetRunner().RunAsync(routine);
+        }
 
         public static void StopCoroutineAsync(string routineName) => GetRunner().StopAsync(routineName);
 

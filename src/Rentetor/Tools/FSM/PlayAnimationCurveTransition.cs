@@ -42,11 +42,11 @@ namespace Rentetor.Tools.FSM
         }
 
         /// <summary>
-        /// Reset writes the end value at t = 1, not the start value.
+        /// Reset writes the start value at t = 0.
         /// </summary>
         protected override void OnReset()
         {
-            _target.SafeSetValue(Evaluate(1f));
+            _target.SafeSetValue(Evaluate(0f));
         }
 
         private float Evaluate(float t) => _curve.Evaluate(t);

@@ -30,8 +30,15 @@ namespace Rentetor.Tools.Graphics {
 
         protected bool IsValid() => GetSharedMaterial();
 
-        private void OnEnable() => UpdateKeyword();
-        private void OnDisable() => UpdateKeyword();
+        // Listening makes the proxy write the keyword into every copy it rebuilds.
+        private void OnEnable() {
+            if(_materialProxy) _materialProxy.Listen(this, UpdateKeyword, true);
+            UpdateKeyword();
+        }
+        private void OnDisable() {
+            if(_materialProxy) _materialProxy.Listen(this, UpdateKeyword, false);
+            UpdateKeyword();
+        }
 
         public void UpdateKeyword() {
             // Only in play mode, so edit mode never asks the proxy for a copy. A shared material

@@ -1441,14 +1441,13 @@ namespace Rentetor.Tools.Localization
         }
 
         /// <summary>
-        /// True only when the index has reached or passed the selector count; SelectorIndex is
-        /// compared directly against Count.
+        /// True when the zero-based index has reached the last selector (Count - 1) or passed it.
         /// </summary>
         public static bool IsLastSelector(this ISelectorInfo selector)
         {
             int current = selector.SelectorIndex;
             int count = selector.SelectorCount();
-            return current >= count;
+            return current >= count - 1;
         }
 
         /// <summary>

@@ -351,10 +351,11 @@ namespace Rentetor.Tools.GUI.Popups
         /// </summary>
         private void PushEntry(SNavigationLink navLink)
         {
-            MoveSignTo(navLink);
-            SetFeedbackCompletion(1);
             Chain.FixLastEntry();
             DisplayPopup(_hoveredRect.Object, navLink.description, navLink.trigger, navLink.linkInfo.link);
+            // After DisplayPopup, whose chain clearing hides the feedback.
+            MoveSignTo(navLink);
+            SetFeedbackCompletion(1);
         }
         
         private bool TryGetLinkCurrentLinkIndex(List<SNavigationLink> navLinks, out int index)
