@@ -196,6 +196,15 @@ namespace Rentetor.Tests
 
             variable.SetValue(Burn);
             Assert.Equal("x<style=Title><nobr><link=Burn>Burn</link></nobr></style>", handler.GetLocalizedString(false));
+
+            // As an argument of a LocalizeTMP, the variable is nested in another and still wraps.
+            variable.SetValue(3);
+            var go = new GameObject("Label");
+            var tmp = go.AddComponent<TextMeshProUGUI>();
+            Add<LocalizeTMP>(go, ("_tmp", tmp), ("_stringHandler", new LocalizedStringHandler("UI", "count")),
+                ("_arguments", new List<LocalizeStringVariable> { variable }));
+            Frames(1);
+            Assert.Equal("x<style=Title>3</style>", tmp.text);
         }
 
         [Fact]
@@ -416,6 +425,14 @@ namespace Rentetor.Tests
             // Only prefixes left: the last one is looked up as the source and fails as an unknown
             // selector, not as an index past the selectors.
             Assert.Null(Assert.Throws<FormattingException>(() => "{kw}".LFormatSmart()).InnerException);
+        }
+
+        [Fact]
+        public void Sources_AnIdTrimmedOfItsSuffixDoesNotHideTheExactId()
+        {
+            AddSources(new SkipSelector(), KeywordTextSource(new List<string>(), new List<string> { "card" }, "fire", "firecard"));
+            AddFormatters(new LocalizableFormatter(), new TMPLinkableFormatter(), new TMPStyleFormatter(), new WrapperLocalizable());
+            Assert.Equal("<style=kw><nobr><link=fire>Name of fire</link></nobr></style>", "{fire}".LFormatSmart());
         }
 
         // ---- input bindings in text ----

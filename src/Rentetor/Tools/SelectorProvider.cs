@@ -92,7 +92,8 @@ namespace Rentetor.Tools
                         if (id.SafeEquals(newId, IdComparison) is false)
                         {
                             id      = newId;
-                            _ids[id] = obj;
+                            // A trimmed id never replaces an exact one.
+                            _ids.TryAdd(id, obj);
                         }
                     }
                 }

@@ -1346,7 +1346,9 @@ namespace Rentetor.Tools.Localization
                     formatCache.AddTrigger(asStageListener);
             }
 
-            if (input is INestedVariable nestedVariable)
+            // A nested variable that is also a variable goes through its own GetSourceValue below,
+            // which may wrap what it nests (a LocalizeStringVariable's style and link).
+            if (input is INestedVariable nestedVariable && input is not IVariable)
             {
                 var nestedValue = nestedVariable.Variable;
                 // Recursion stops when the nested variable returns itself, which would otherwise
