@@ -170,9 +170,9 @@ public static partial class ListExtensions
         // Picks come from a pooled copy of source, so source itself is never changed.
         using var _ = source.Pool(out var availables);
         
-        // picked may receive fewer than picks items: once availables runs out, Random returns
-        // default, and default and null items are skipped by AddNotNullNoDuplicate.
-        for (int i = 0; i < picks; i++)
+        // picked may receive fewer than picks items: picking stops once availables runs out, and
+        // null items are skipped by AddNotNullNoDuplicate.
+        for (int i = 0; i < picks && availables.Count > 0; i++)
         {
             var pick = availables.Random();
             availables.Remove(pick);
@@ -248,7 +248,8 @@ public static partial class ListExtensions
             var weight = getWeight != null? getWeight(list[i]) : 1;
             // The sum is an int, so very large weights can overflow; if the total ends at zero or
             // below, nothing is picked.
-            acc += Mathf.Clamp(weight, 0, int.MaxValue);
+            weight = Mathf.Clamp(weight, 0, int.MaxValue);
+            acc += weight;
             weights.Add(weight);
         }
         if(acc <= 0)
@@ -263,8 +264,8 @@ public static partial class ListExtensions
         int value = RandomRange(0, acc);
         for (int i = 0; i < count; i++)
         {
-            // Raw weights are subtracted here, while acc summed them clamped at zero. An entry
-            // with weight 0 can never make value negative, so it is never picked.
+            // Weights are clamped at zero, as in acc. An entry with weight 0 (or below) can never
+            // make value negative, so it is never picked.
             value -= weights[i];
             if(value < 0)
             {

@@ -126,7 +126,7 @@ namespace Rentetor.Tests
             var weighted = new List<string> { "never", "always" };
             for (int i = 0; i < 20; i++)
             {
-                Assert.True(weighted.TryRandom(s => s == "always" ? 5 : 0, out string pick, out int index));
+                Assert.True(weighted.TryRandom(s => s == "always" ? 5 : -3, out string pick, out int index));
                 Assert.Equal(1, index);
                 Assert.Equal("always", pick);
             }
@@ -136,6 +136,10 @@ namespace Rentetor.Tests
             Assert.Equal(20, counts.AddInt("k", 5));
 
             Assert.Equal(new[] { "a", "c" }, new[] { "a", "b", "c" }.RemoveAt(1));
+            var picked = new List<int>();
+            new List<int> { 1, 2 }.FillRandoms(3, picked);
+            picked.Sort();
+            Assert.Equal(new[] { 1, 2 }, picked);
 
             var clamped = new IntRange { min = 2, max = 4 }.Clamp(0, 3);
             Assert.Equal(2, clamped.min);
@@ -216,6 +220,8 @@ namespace Rentetor.Tests
             CoroutineHelper.StartCoroutine(mover.LerpPosition(.2f, new Vector3(3f, 2f, 9f)));
             Frames(4);
             Assert.Equal(new Vector3(3f, 2f, 9f), mover.position);
+            CoroutineHelper.StartCoroutine(mover.LerpLocalPosition(0f, new Vector3(1f, 1f, 1f)));
+            Assert.Equal(Vector3.one, mover.localPosition);
 
             var anchors = new RectAnchors { XMin = 0, XMax = 1, YMin = 0, YMax = 1 };
             var lerped = new RectAnchors();

@@ -515,6 +515,8 @@ namespace Rentetor.Tools
                 else
                     transform.position = Vector3.LerpUnclamped(origin, position, lerp);
             }
+
+            transform.position = position;
         }
         
         /// <summary>
@@ -563,6 +565,8 @@ namespace Rentetor.Tools
                 else
                     transform.localPosition = Vector3.LerpUnclamped(origin, position, lerp);
             }
+
+            transform.localPosition = position;
         }
 
         /// <summary>
