@@ -415,6 +415,10 @@ namespace Rentetor.Tests
             text.SafeSetLink("Hit", "x");
             Assert.True(text.TryGetLink(0, out link));
             Assert.Equal("x", link.link);
+            // The whole-text box is scaled as the links inside the text are.
+            textTmp.transform.localScale = new Vector3(2f, 2f, 1f);
+            Assert.True(text.TryGetLink(0, out link));
+            Assert.Equal(2f * textTmp.textBounds.size.x, link.end.x - link.start.x, 3);
 
             var canvas = new GameObject("Canvas").AddComponent<Canvas>();
             var spawnerGo = Child("Spawner", canvas.gameObject);

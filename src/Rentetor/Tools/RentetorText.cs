@@ -114,8 +114,8 @@ namespace Rentetor.Tools
             CallOnUpdateCallback();
         }
         /// <summary>
-        /// Uses the text bounds as an offset from the transform position, so the result is in world
-        /// space but not scaled.
+        /// Uses the text bounds, scaled by lossyScale, as an offset from the transform position, as
+        /// the links inside the text do.
         /// </summary>
         private bool TryGetWholeTextLink (out LinkInfo link)
         {
@@ -127,11 +127,12 @@ namespace Rentetor.Tools
             
             Bounds rect = _tmp.textBounds;
             Vector3 position = _tmp.transform.position;
+            Vector3 scale = _tmp.transform.lossyScale;
             link = new LinkInfo
             {
                 link = _link,
-                start = position + rect.min,
-                end = position + rect.max,
+                start = position + Vector3.Scale(rect.min, scale),
+                end = position + Vector3.Scale(rect.max, scale),
             };
             return true;
         }

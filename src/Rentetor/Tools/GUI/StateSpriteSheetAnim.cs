@@ -128,6 +128,8 @@ namespace Rentetor.Tools.GUI
             {
                 yield return null;
             }
+            // An enter routine that ended by itself meanwhile has shown the sheet.
+            _target.SafeSetValue(null);
         }
         
         private void RegisterGetter(bool toggle)

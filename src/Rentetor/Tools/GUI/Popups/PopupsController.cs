@@ -111,6 +111,7 @@ namespace Rentetor.Tools.GUI.Popups
         private void InvalidHover()
         {
             _triggerTimer = 0;
+            _initialTriggerTimer = 0;
             HideFeedback();
             if(Chain.Empty)
             {
