@@ -53,11 +53,6 @@ namespace Rentetor.Tests
             return valueRef;
         }
 
-        private sealed class Controller : INavigationController
-        {
-            public NavigationContext Context { get; set; }
-        }
-
         private void Press(InputControl control)
         {
             InputDriver.Press(control);
