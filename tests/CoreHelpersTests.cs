@@ -222,6 +222,10 @@ namespace Rentetor.Tests
             Assert.Equal(new Vector3(3f, 2f, 9f), mover.position);
             CoroutineHelper.StartCoroutine(mover.LerpLocalPosition(0f, new Vector3(1f, 1f, 1f)));
             Assert.Equal(Vector3.one, mover.localPosition);
+            // A vertical-offset lerp keeps the depth of its start and target while it runs.
+            CoroutineHelper.StartCoroutine(mover.LerpLocalPositionVerticalOffset(1f, new Vector3(3f, 1f, 1f)));
+            Frames(2);
+            Assert.Equal(1f, mover.localPosition.z);
 
             var anchors = new RectAnchors { XMin = 0, XMax = 1, YMin = 0, YMax = 1 };
             var lerped = new RectAnchors();
